@@ -1,0 +1,19 @@
+using TalbeRia.Infrastructure;
+using TalbeRia.Shared;
+using System.Windows;
+using System.Windows.Controls;
+
+namespace TalbeRia.App.ApplicationModule.Views
+{
+    /// <summary>
+    /// Interaction logic for ConfigurationTab_AboutView.xaml
+    /// </summary>
+    public partial class ConfigurationTab_AboutView : RibbonViewTab
+    {
+        public ConfigurationTab_AboutView()
+        {
+            // Layout and bindings come from the XAML; this tab adds no code-behind logic.
+            InitializeComponent();
+        }
+    }
+}

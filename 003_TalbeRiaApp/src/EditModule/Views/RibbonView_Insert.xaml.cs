@@ -1,0 +1,31 @@
+using System.Windows;
+using System.Windows.Controls;
+using Telerik.Windows.Controls;
+using TalbeRia.Controls.Diagrams;
+using TalbeRia.Core.Diagrams.Data;
+using System.Windows.Controls.Primitives;
+using Prism.Regions;
+using Prism.Logging;
+using Microsoft.Practices.Unity;
+using log4net;
+using System.Windows.Interop;
+using System.Windows.Media.Animation;
+using System.Windows.Threading;
+
+namespace TalbeRia.App.EditModule.Views
+{
+    /// <summary>
+    /// Interaction logic for RibbonView_Insert.xaml
+    /// </summary>
+    public partial class RibbonView_Insert : TalbeRia.Shared.RibbonViewTab
+    {
+        /// <summary>
+        /// Has no behaviour beyond loading its XAML; any wiring for the Insert tab lives in the
+        /// markup or in RibbonViewTab.
+        /// </summary>
+        public RibbonView_Insert()
+        {
+            InitializeComponent();
+        }
+    }
+}

@@ -1,0 +1,16 @@
+using System;
+using System.Collections.Specialized;
+
+namespace TalbeRia.Core.Collections
+{
+  /// <summary>
+  /// Holds back collection-changed notifications.
+  /// </summary>
+  internal interface ICollectionChangedDeferrer
+  {
+    /// <summary>
+    /// Disposing the handle ends the deferral.
+    /// </summary>
+    IDisposable DeferCollectionChanged(NotifyCollectionChangedEventArgs args);
+  }
+}

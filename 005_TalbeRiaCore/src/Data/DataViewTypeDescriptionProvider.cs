@@ -1,0 +1,20 @@
+using System;
+using System.ComponentModel;
+
+namespace TalbeRia.Core.Data
+{
+    public class DataViewTypeDescriptionProvider : TypeDescriptionProvider
+    {
+        public override ICustomTypeDescriptor GetTypeDescriptor(Type objectType, object instance)
+        {
+            var viewRow = instance as DataViewRow;
+            if (viewRow == null)
+            {
+                // Null for non-row instances leaves the default description in place.
+                return null;
+            }
+            // Throws for a row detached by Clear, whose DataView is null.
+            return viewRow.DataView.GetRowDescriptor();
+        }
+    }
+}

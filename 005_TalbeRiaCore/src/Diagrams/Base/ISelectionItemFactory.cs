@@ -1,0 +1,10 @@
+namespace TalbeRia.Core.Diagrams.Base
+{
+  /// <summary>
+  /// Creates the composite that holds the selection.
+  /// </summary>
+  public interface ISelectionItemFactory
+  {
+    ICompositeDiagramItem Create();
+  }
+}

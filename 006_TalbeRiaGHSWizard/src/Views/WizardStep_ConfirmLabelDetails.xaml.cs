@@ -1,0 +1,27 @@
+using System.Windows;
+using System.Windows.Controls;
+using Microsoft.Practices.ObjectBuilder2;
+using Microsoft.Practices.Unity;
+using TalbeRia.GHSWizard.ViewModels;
+
+namespace TalbeRia.GHSWizard.Views
+{
+	public partial class WizardStep_ConfirmLabelDetails
+	{
+
+		/// <summary>
+		/// Unity injects the view model after construction, and it becomes the DataContext for all
+		/// bindings.
+		/// </summary>
+		[Dependency]
+		public WizardStep_ConfirmLabelDetailsModel VM
+		{
+			set { DataContext = value; }
+		}
+
+		public WizardStep_ConfirmLabelDetails()
+		{
+			InitializeComponent();
+		}
+	}
+}

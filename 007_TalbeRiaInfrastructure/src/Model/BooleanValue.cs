@@ -1,0 +1,10 @@
+namespace TalbeRia.Infrastructure.Model
+{
+    /// <summary>
+    /// Holds no state.
+    /// </summary>
+    public class BooleanValue
+    {
+        public BooleanValue() { }
+    }
+}

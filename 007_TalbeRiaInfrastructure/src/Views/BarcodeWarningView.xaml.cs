@@ -1,0 +1,17 @@
+using System.Windows;
+using System.Windows.Controls;
+using Microsoft.Practices.Unity;
+
+namespace TalbeRia.Infrastructure.Views
+{
+    /// <summary>
+    /// Interaction logic for BarcodeWarningView.xaml
+    /// </summary>
+    public partial class BarcodeWarningView : UserControl
+    {
+        public BarcodeWarningView()
+        {
+            InitializeComponent();
+        }
+    }
+}
