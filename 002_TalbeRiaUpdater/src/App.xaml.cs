@@ -25,8 +25,8 @@ namespace TalbeRia.Updater {
         protected override void OnStartup(StartupEventArgs e) {
             base.OnStartup(e);
             this.Options = new Options();
-            if (CommandLine.Parser.Default.ParseArguments(e.Args, this.Options))
-                this.Updater = new Updater(this.Options.UpdateFiles);
+            if (CommandLine.Parser.Default.ParseArguments<Options>(e.Args) is CommandLine.Parsed<Options> parsed)
+                this.Updater = new Updater((this.Options = parsed.Value).UpdateFiles);
         }
 
         private void OnDispatcherUnhandledException(object sender, System.Windows.Threading.DispatcherUnhandledExceptionEventArgs e) {

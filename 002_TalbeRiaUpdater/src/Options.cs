@@ -8,7 +8,7 @@ namespace TalbeRia.Updater {
         #region Variables & Properties
 
         private IList<string> updateFiles;
-        [ValueList(typeof(List<string>))]
+        [Value(0)]
         public IList<string> UpdateFiles {
             get { return this.updateFiles; }
             set { this.updateFiles = value; }
