@@ -16,6 +16,7 @@ namespace TalbeRia.Updater {
 
         static Logger() {
             logFilePath = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.Personal), "TalbeRia", "Logs", "Updater.log");
+            Directory.CreateDirectory(Path.GetDirectoryName(logFilePath));
         }
 
         public static void Log(this Exception e) {

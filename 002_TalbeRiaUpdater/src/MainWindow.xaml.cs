@@ -16,7 +16,7 @@ namespace TalbeRia.Updater {
             // Update the software
             Logger.Log("Running updater after app shutdown.");
             var app = Application.Current as App;
-            app.Updater.InstallUpdates()
+            (app.Updater?.InstallUpdates() ?? Task.FromResult(false))
                 .ContinueWith((antc) => {
 
                     // check for error exception

@@ -51,7 +51,7 @@ namespace TalbeRia.Updater {
 
             var tempDir = Path.GetExtension(updateFile).EndsWith("zip", StringComparison.InvariantCultureIgnoreCase) ? @"%TEMP%\TalbeRia" : @"%TEMP%";
             var startCommand = String.Format(@"--tempdir ""{0}"" --update {1}", tempDir, String.Join(" ", new string[] { String.Format(@"""{0}""", updateFile) }));
-            var psi = new ProcessStartInfo(@"%TEMP%\TalbeRia\TalbeRia.Installer.exe", startCommand) { Verb = "runas", UseShellExecute = true };
+            var psi = new ProcessStartInfo(Environment.ExpandEnvironmentVariables(@"%TEMP%\TalbeRia\TalbeRia.Installer.exe"), startCommand) { Verb = "runas", UseShellExecute = true };
             Logger.Log("Starting installer: " + startCommand);
 
             var exitCode = -1;
@@ -63,16 +63,14 @@ namespace TalbeRia.Updater {
                 return false;
             }
             if (exitCode == 0) {
-                Logger.Log("Installation was successful. Deleting update files.");
+                Logger.Log("Installation was successful. Deleting the update file.");
 
-                // delete all the update files
-                foreach (var filePath in updateFiles) {
-                    try {
-                        File.Delete(filePath);
-                    }
-                    catch (Exception e) {
-                        e.Log();
-                    }
+                // delete the installed update file; the others are still to be installed
+                try {
+                    File.Delete(updateFile);
+                }
+                catch (Exception e) {
+                    e.Log();
                 }
                 return true;
             }
