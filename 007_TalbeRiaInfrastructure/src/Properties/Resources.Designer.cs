@@ -676,6 +676,15 @@ namespace TalbeRia.Infrastructure.Properties {
         }
         
         /// <summary>
+        ///   Looks up a localized string similar to the SQL script that creates the custom supplies database.
+        /// </summary>
+        public static string SQLite_Schema {
+            get {
+                return ResourceManager.GetString("SQLite_Schema", resourceCulture);
+            }
+        }
+        
+        /// <summary>
         ///   Looks up a localized string similar to Color.
         /// </summary>
         public static string SupplyOptionsView_Ribbon_Color {
