@@ -24,6 +24,8 @@ namespace TalbeRia.Shared
 
         public ICommand OkCommand => _okCommand;
 
+        public T Request => request;
+
         public INotification Notification
         {
             get => request;

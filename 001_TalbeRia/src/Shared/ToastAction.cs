@@ -115,15 +115,16 @@ namespace TalbeRia.Shared
             // the content.
             var toastTemplate = ToastNotificationManager.GetTemplateContent(ToastTemplateType.ToastText02);
 
-            var textNodes = toastTemplate.GetElementsByTagName("Text");
+            var textNodes = toastTemplate.GetElementsByTagName("text");
             textNodes[0].AppendChild(toastTemplate.CreateTextNode(context.Title));
             // A null content gives a null text node value rather than throwing.
             textNodes[1].AppendChild(toastTemplate.CreateTextNode(context.Content?.ToString()));
 
-            var toastNode = toastTemplate.CreateAttribute("Name");
+            var toastNode = toastTemplate.CreateAttribute("launch");
             toastNode.Value = toastId;
-            // The ID goes into a Name attribute on the first Tag element of the template.
-            toastTemplate.GetElementsByTagName(nameof(ToastNotification.Tag))[0].Attributes.SetNamedItem(toastNode);
+            // The ID goes into the launch attribute of the toast element, which activation hands
+            // back as its arguments.
+            toastTemplate.GetElementsByTagName("toast")[0].Attributes.SetNamedItem(toastNode);
 
             return new ToastNotification(toastTemplate);
         }
