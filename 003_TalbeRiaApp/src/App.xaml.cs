@@ -1,7 +1,7 @@
 namespace TalbeRia.App
 {
     using TalbeRia.Shared;
-    using Microsoft.Practices.Unity;
+    using Unity;
     using Prism.Logging;
     using System;
     using System.Globalization;

@@ -12,7 +12,8 @@ namespace TalbeRia.App
     using TalbeRia.Infrastructure.Print;
     using TalbeRia.PipeWizard;
     using TalbeRia.Shared;
-    using Microsoft.Practices.Unity;
+    using Unity;
+    using Unity.Lifetime;
     using Prism.Events;
     using Prism.Logging;
     using Prism.Modularity;

@@ -5,7 +5,7 @@ namespace TalbeRia.App
     using TalbeRia.Infrastructure.Model;
     using log4net;
     using log4net.Config;
-    using Microsoft.Practices.Unity;
+    using Unity;
     using Prism.Events;
     using Prism.Logging;
     using System;

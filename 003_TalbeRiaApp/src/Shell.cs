@@ -4,7 +4,7 @@ using TalbeRia.Controls.Utils;
 using TalbeRia.Infrastructure.Events;
 using TalbeRia.Infrastructure.Resources;
 using TalbeRia.Shared;
-using Microsoft.Practices.Unity;
+using Unity;
 using Prism.Events;
 using Prism.Interactivity.InteractionRequest;
 using System;

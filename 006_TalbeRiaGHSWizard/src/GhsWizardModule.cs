@@ -5,7 +5,8 @@ using System.Windows;
 
 using Prism.Regions;
 using Prism.Modularity;
-using Microsoft.Practices.Unity;
+using Unity;
+using Unity.Lifetime;
 using IQToolkit;
 using IQToolkit.Data;
 using IQToolkit.Data.Common;

@@ -8,5 +8,11 @@ namespace TalbeRia.GHSWizard
     public static class ViewNames
     {
         public static readonly Uri GhsWizardView = new Uri("GhsWizardView", UriKind.Relative);
+
+        // The application's views that the wizard navigates to, named as in the shared ViewNames
+        // that this class hides.
+        public static readonly string PrintPreviewView = Shared.ViewNames.PrintPreviewView;
+
+        public static readonly string EditView = Shared.ViewNames.EditView;
     }
 }

@@ -1,7 +1,7 @@
 using TalbeRia.Infrastructure.Events;
 using TalbeRia.Infrastructure.Model;
 
-using Microsoft.Practices.Unity;
+using Unity;
 
 using Prism.Events;
 

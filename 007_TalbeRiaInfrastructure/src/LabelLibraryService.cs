@@ -1,4 +1,4 @@
-using Microsoft.Practices.Unity;
+using Unity;
 using Newtonsoft.Json;
 using Prism.Logging;
 using TalbeRia.Infrastructure.Library;

@@ -4,7 +4,7 @@ using TalbeRia.Core.Diagrams.Serialization;
 using TalbeRia.Core.Diagrams.Shapes;
 using TalbeRia.Infrastructure.Model;
 using TalbeRia.Infrastructure.Utils;
-using Microsoft.Practices.Unity;
+using Unity;
 using Prism.Logging;
 using System;
 using System.Diagnostics;

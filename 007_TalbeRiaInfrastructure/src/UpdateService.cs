@@ -10,7 +10,7 @@ using System.Windows;
 using TalbeRia.Infrastructure.Model;
 using TalbeRia.Infrastructure.Persistance;
 using TalbeRia.Infrastructure.Updates;
-using Microsoft.Practices.Unity;
+using Unity;
 using Prism.Events;
 using Prism.Logging;
 

@@ -2,7 +2,7 @@ using System.Windows;
 using System.Windows.Media;
 using Prism.Modularity;
 using Prism.Regions;
-using Microsoft.Practices.Unity;
+using Unity;
 using TalbeRia.PipeWizard;
 using TalbeRia.Infrastructure;
 using TalbeRia.Shared;

@@ -4,7 +4,7 @@ using System.Windows.Media;
 using Prism.Commands;
 using Prism.Modularity;
 using Prism.Regions;
-using Microsoft.Practices.Unity;
+using Unity;
 using Prism.Events;
 using TalbeRia.PipeWizard;
 using TalbeRia.Infrastructure;

@@ -1,6 +1,7 @@
 using Prism.Modularity;
 using Prism.Regions;
-using Microsoft.Practices.Unity;
+using Unity;
+using Unity.Lifetime;
 using TalbeRia.PipeWizard;
 using TalbeRia.Shared;
 using TalbeRia.PipeWizard.DataAccess;

@@ -8,5 +8,11 @@ namespace TalbeRia.PipeWizard
         public static readonly string PipeWizardView = "PipeWizardView";
 
         public static readonly string AmmoniaWizardView = "AmmoniaWizardView";
+
+        // The application's views that the wizards navigate to, named as in the shared ViewNames
+        // that this class hides.
+        public static readonly string PrintPreviewView = Shared.ViewNames.PrintPreviewView;
+
+        public static readonly string EditView = Shared.ViewNames.EditView;
     }
 }

@@ -1,5 +1,5 @@
 using TalbeRia.Shared;
-using Microsoft.Practices.Unity;
+using Unity;
 using Prism.Modularity;
 using Prism.Regions;
 

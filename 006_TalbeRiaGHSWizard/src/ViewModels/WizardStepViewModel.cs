@@ -1,5 +1,5 @@
 using TalbeRia.GHSWizard.Services;
-using Microsoft.Practices.Unity;
+using Unity;
 using Prism.Mvvm;
 using Prism.Regions;
 

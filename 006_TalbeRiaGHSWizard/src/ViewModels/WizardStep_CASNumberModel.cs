@@ -1,6 +1,6 @@
 using System.Windows.Input;
 using TalbeRia.GHSWizard.Services;
-using Microsoft.Practices.Unity;
+using Unity;
 using Prism.Commands;
 using Prism.Events;
 using Prism.Logging;

@@ -1,6 +1,5 @@
 using System;
-using Microsoft.Practices.ObjectBuilder2;
-using Microsoft.Practices.Unity;
+using Unity;
 using TalbeRia.GHSWizard.ViewModels;
 
 namespace TalbeRia.GHSWizard.Views

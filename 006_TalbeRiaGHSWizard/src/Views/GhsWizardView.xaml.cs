@@ -1,7 +1,6 @@
 using System;
 using System.Windows.Controls;
-using Microsoft.Practices.ObjectBuilder2;
-using Microsoft.Practices.Unity;
+using Unity;
 using TalbeRia.Controls;
 using TalbeRia.GHSWizard.ViewModels;
 

@@ -1,7 +1,6 @@
 using System.Windows;
 using System.Windows.Controls;
-using Microsoft.Practices.ObjectBuilder2;
-using Microsoft.Practices.Unity;
+using Unity;
 using TalbeRia.GHSWizard.ViewModels;
 
 namespace TalbeRia.GHSWizard.Views

@@ -1,5 +1,4 @@
-using Microsoft.Practices.ObjectBuilder2;
-using Microsoft.Practices.Unity;
+using Unity;
 using TalbeRia.GHSWizard.ViewModels;
 
 namespace TalbeRia.GHSWizard.Views

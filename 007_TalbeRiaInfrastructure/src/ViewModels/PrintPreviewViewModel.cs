@@ -17,7 +17,7 @@ using TalbeRia.Infrastructure.Properties;
 using System.Windows.Input;
 using System.Windows.Threading;
 using System.Windows.Controls;
-using Microsoft.Practices.Unity;
+using Unity;
 using System.IO;
 
 namespace TalbeRia.Infrastructure.ViewModels

@@ -20,7 +20,6 @@ using TalbeRia.PipeWizard.DataAccess;
 using TalbeRia.PipeWizard.Models.Pipe;
 using TalbeRia.PipeWizard.Properties;
 using TalbeRia.Shared;
-using Microsoft.Practices.ObjectBuilder2;
 using Prism.Commands;
 using Prism.Events;
 using Prism.Modularity;

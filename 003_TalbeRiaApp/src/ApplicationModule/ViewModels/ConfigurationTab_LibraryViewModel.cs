@@ -101,7 +101,7 @@ namespace TalbeRia.App.ApplicationModule.ViewModels
             // notify interaction
             FileDialogInteractionRequest request = new FileDialogInteractionRequest
             {
-                DialogType = FileDialogInteractionRequest.FileDialogType.SelectFolder,
+                DialogType = FileDialogInteractionRequest.FileDialogType.DirectorySelect,
                 Title = Properties.Resources.ConfigurationTab_LibraryView_SelectNewDirectory
             };
             // The dialog result arrives in the callback; nothing changes if the user cancels.

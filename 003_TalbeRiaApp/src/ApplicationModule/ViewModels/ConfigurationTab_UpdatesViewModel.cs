@@ -5,7 +5,7 @@ using System.Windows.Input;
 using Prism.Mvvm;
 using Prism.Interactivity.InteractionRequest;
 using Prism.Commands;
-using Microsoft.Practices.Unity;
+using Unity;
 using System.Linq;
 using Prism.Events;
 using MSINet;

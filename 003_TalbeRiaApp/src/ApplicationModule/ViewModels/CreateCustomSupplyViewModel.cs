@@ -287,7 +287,7 @@ namespace TalbeRia.App.ApplicationModule.ViewModels
         private void DisplayGraphicBrowser()
         {
             FileDialogInteractionRequest request = FileDialogInteractionRequest.CreateImageFileDialogInteractionRequest();
-            request.DialogType = FileDialogInteractionRequest.FileDialogType.OndemandImage;
+            request.DialogType = FileDialogInteractionRequest.FileDialogType.Open;
             request.Title = Properties.Resources.CreateCustomSupplyView_GraphicFileDialog_Title;
 
             this._fileDialogRequest.Raise(request, response =>

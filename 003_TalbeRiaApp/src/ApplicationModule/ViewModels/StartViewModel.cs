@@ -3,7 +3,7 @@ using TalbeRia.App.Properties;
 using TalbeRia.Infrastructure;
 using TalbeRia.Infrastructure.Events;
 using TalbeRia.PipeWizard;
-using Microsoft.Practices.Unity;
+using Unity;
 using Prism.Commands;
 using Prism.Events;
 using Prism.Interactivity.InteractionRequest;

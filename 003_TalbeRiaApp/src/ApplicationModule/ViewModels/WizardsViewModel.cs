@@ -1,7 +1,7 @@
 using TalbeRia.Infrastructure;
 using TalbeRia.Infrastructure.ViewModels;
 using TalbeRia.PipeWizard;
-using Microsoft.Practices.Unity;
+using Unity;
 using Prism.Commands;
 using Prism.Regions;
 using System.Linq;

@@ -239,7 +239,7 @@ namespace TalbeRia.App.EditModule.ViewModels
         {
             var request = new FileDialogInteractionRequest
             {
-                DialogType = FileDialogInteractionRequest.FileDialogType.OpenFileDialog
+                DialogType = FileDialogInteractionRequest.FileDialogType.Open
             };
             request.Filters.Add(new FileDialogFilter(Resources.CsvDataSourceOptions_CsvFileFilter, "*.csv"));
 

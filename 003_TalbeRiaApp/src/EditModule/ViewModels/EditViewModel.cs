@@ -1333,7 +1333,7 @@ namespace TalbeRia.App.EditModule.ViewModels
                     string.IsNullOrEmpty(applicationDirectories.CustomSaveAsLocation)
                         ? Path.Combine(applicationDirectories.SavedLabels)
                         : applicationDirectories.CustomSaveAsLocation,
-                DialogType = FileDialogInteractionRequest.FileDialogType.SaveFileDialog
+                DialogType = FileDialogInteractionRequest.FileDialogType.Save
             };
             request.Filters.Add(new FileDialogFilter(Resources.EditView_FileDialog_Filters_FilterTalbeRiaFiles,
                 Constants.LabelFileExtension));
@@ -2064,7 +2064,7 @@ namespace TalbeRia.App.EditModule.ViewModels
             var request = new FileDialogInteractionRequest
             {
                 Filename = System.IO.Path.GetFileName(System.IO.Path.ChangeExtension(label.Filename, ".png")),
-                DialogType = FileDialogInteractionRequest.FileDialogType.SaveFileDialog
+                DialogType = FileDialogInteractionRequest.FileDialogType.Save
             };
             request.Filters.Add(new FileDialogFilter(
                 Resources.EditView_FileDialog_Filters_FilterImageFiles,
@@ -2092,7 +2092,7 @@ namespace TalbeRia.App.EditModule.ViewModels
             var request = new FileDialogInteractionRequest
             {
                 Filename = System.IO.Path.GetFileName(System.IO.Path.ChangeExtension(label.Filename, ".pdf")),
-                DialogType = FileDialogInteractionRequest.FileDialogType.SaveFileDialog
+                DialogType = FileDialogInteractionRequest.FileDialogType.Save
             };
             request.Filters.Add(new FileDialogFilter(Resources.EditView_FileDialog_Filters_FilterPdfFiles, "pdf"));
 
@@ -2300,7 +2300,7 @@ namespace TalbeRia.App.EditModule.ViewModels
                 {
                     request.Filters.Add(filter);
                 }
-                request.DialogType = FileDialogInteractionRequest.FileDialogType.OpenFileDialog;
+                request.DialogType = FileDialogInteractionRequest.FileDialogType.Open;
                 request.Title = title;
                 return request;
             }

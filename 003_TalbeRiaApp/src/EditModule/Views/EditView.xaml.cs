@@ -10,7 +10,7 @@ using TalbeRia.Controls.Diagrams;
 using TalbeRia.Infrastructure;
 using TalbeRia.Shared;
 using log4net;
-using Microsoft.Practices.Unity;
+using Unity;
 using System.Diagnostics.CodeAnalysis;
 using System.Windows.Interactivity;
 using TalbeRia.Infrastructure.Commands;

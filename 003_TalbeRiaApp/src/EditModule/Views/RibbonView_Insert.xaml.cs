@@ -6,7 +6,7 @@ using TalbeRia.Core.Diagrams.Data;
 using System.Windows.Controls.Primitives;
 using Prism.Regions;
 using Prism.Logging;
-using Microsoft.Practices.Unity;
+using Unity;
 using log4net;
 using System.Windows.Interop;
 using System.Windows.Media.Animation;

@@ -5,7 +5,7 @@ using TalbeRia.Controls.Diagrams;
 using System.Windows.Controls.Primitives;
 using Prism.Regions;
 using Prism.Logging;
-using Microsoft.Practices.Unity;
+using Unity;
 using log4net;
 using System.Windows.Interop;
 using System.Windows.Media.Animation;

@@ -3,7 +3,7 @@ using System.Windows.Controls;
 using TalbeRia.Controls;
 using Prism.Common;
 using Prism.Regions;
-using Microsoft.Practices.Unity;
+using Unity;
 using Prism.Logging;
 
 namespace TalbeRia.App.EditModule.Views
