@@ -19,8 +19,6 @@ namespace Prism
 
         public IModuleCatalog ModuleCatalog { get; protected set; }
 
-        public DependencyObject Shell { get; protected set; }
-
         public void Run()
         {
             Run(true);
@@ -33,20 +31,11 @@ namespace Prism
 
         protected abstract ILoggerFacade CreateLogger();
 
-        protected virtual IModuleCatalog CreateModuleCatalog()
-        {
-            return new ModuleCatalog();
-        }
-
         protected virtual void ConfigureModuleCatalog()
         {
         }
 
         protected abstract DependencyObject CreateShell();
-
-        protected virtual void InitializeShell()
-        {
-        }
 
         protected abstract void InitializeModules();
     }
@@ -58,38 +47,19 @@ namespace Prism.Unity
     {
         public IUnityContainer Container { get; protected set; }
 
+        /// <summary>
+        /// The logger and the filled module catalog are registered in a new container, with one
+        /// module manager, region manager and event aggregator for the whole application when
+        /// the default configuration is asked for. The shell gets the region manager, so the
+        /// regions declared in it are made, and then the modules are initialised.
+        /// </summary>
         public override void Run(bool runWithDefaultConfiguration)
         {
             Logger = CreateLogger() ?? throw new InvalidOperationException("CreateLogger returned no logger.");
-            ModuleCatalog = CreateModuleCatalog();
+            ModuleCatalog = new ModuleCatalog();
             ConfigureModuleCatalog();
-            Container = CreateContainer();
-            ConfigureContainer(runWithDefaultConfiguration);
-            Shell = CreateShell();
-            if (Shell != null)
-            {
-                RegionManager.SetRegionManager(Shell, Container.Resolve<IRegionManager>());
-                RegionManager.UpdateRegions();
-                InitializeShell();
-            }
 
-            if (Container.IsRegistered<IModuleManager>())
-            {
-                InitializeModules();
-            }
-        }
-
-        protected virtual IUnityContainer CreateContainer()
-        {
-            return new UnityContainer();
-        }
-
-        /// <summary>
-        /// Registers the logger, the module catalog and, with the default configuration, one
-        /// module manager, region manager and event aggregator for the whole application.
-        /// </summary>
-        protected virtual void ConfigureContainer(bool runWithDefaultConfiguration)
-        {
+            Container = new UnityContainer();
             Container.RegisterInstance(Logger);
             Container.RegisterInstance(ModuleCatalog);
             if (runWithDefaultConfiguration)
@@ -97,6 +67,18 @@ namespace Prism.Unity
                 Container.RegisterType<IModuleManager, ModuleManager>(new ContainerControlledLifetimeManager());
                 Container.RegisterType<IRegionManager, RegionManager>(new ContainerControlledLifetimeManager());
                 Container.RegisterType<IEventAggregator, EventAggregator>(new ContainerControlledLifetimeManager());
+            }
+
+            var shell = CreateShell();
+            if (shell != null)
+            {
+                RegionManager.SetRegionManager(shell, Container.Resolve<IRegionManager>());
+                RegionManager.UpdateRegions();
+            }
+
+            if (Container.IsRegistered<IModuleManager>())
+            {
+                InitializeModules();
             }
         }
 

@@ -46,8 +46,6 @@ namespace Prism.Modularity
     public interface IModuleCatalog
     {
         IEnumerable<ModuleInfo> Modules { get; }
-
-        void AddModule(ModuleInfo moduleInfo);
     }
 
     public class ModuleCatalog : IModuleCatalog
@@ -56,7 +54,7 @@ namespace Prism.Modularity
 
         public IEnumerable<ModuleInfo> Modules => modules;
 
-        public void AddModule(ModuleInfo moduleInfo)
+        private void AddModule(ModuleInfo moduleInfo)
         {
             if (modules.Any(m => m.ModuleName == moduleInfo.ModuleName))
             {

@@ -312,15 +312,6 @@ namespace System.Windows.Interactivity
         public static readonly DependencyProperty EventNameProperty = DependencyProperty.Register(
             "EventName", typeof(string), typeof(EventTrigger), new PropertyMetadata("Loaded", OnEventNameChanged));
 
-        public EventTrigger()
-        {
-        }
-
-        public EventTrigger(string eventName)
-        {
-            EventName = eventName;
-        }
-
         public string EventName
         {
             get => (string)GetValue(EventNameProperty);

@@ -115,14 +115,9 @@ namespace Windows.Data.Xml.Dom
     {
         private readonly System.Xml.XmlDocument document = new System.Xml.XmlDocument();
 
-        public void LoadXml(string xml)
+        internal void LoadXml(string xml)
         {
             document.LoadXml(xml);
-        }
-
-        public string GetXml()
-        {
-            return document.OuterXml;
         }
 
         /// <summary>
@@ -154,7 +149,7 @@ namespace Windows.UI.Notifications
 
     public sealed class ToastActivatedEventArgs
     {
-        public string Arguments { get; internal set; }
+        public string Arguments { get; }
     }
 
     public sealed class ToastDismissedEventArgs
@@ -193,12 +188,9 @@ namespace Windows.UI.Notifications
 
     public sealed class ToastNotifier
     {
-        internal ToastNotifier(string applicationId)
+        internal ToastNotifier()
         {
-            ApplicationId = applicationId;
         }
-
-        internal string ApplicationId { get; }
 
         /// <summary>
         /// There is no notification host to show the toast: it fails at once.
@@ -228,7 +220,7 @@ namespace Windows.UI.Notifications
                 throw new ArgumentException("An application ID is needed to show toasts.", nameof(applicationId));
             }
 
-            return new ToastNotifier(applicationId);
+            return new ToastNotifier();
         }
     }
 }
