@@ -150,6 +150,14 @@ public class FilteredCollectionView<T, TSorkKey> : IEnumerable<T>, INotifyCollec
         } else if (oldIdx != -1 && newIdx == -1) {
             yield return new NotifyCollectionChangedEventArgs(
                 NotifyCollectionChangedAction.Remove, changedItem, oldIdx);
+
+            // Likewise, taking one item out of an index-based filter can let the next one in;
+            // after the Remove, its index in the new view is where listeners insert it.
+            var changeEntered = newView.Except(oldView).SingleOrDefault();
+            if (changeEntered is not null) {
+                yield return new NotifyCollectionChangedEventArgs(
+                    NotifyCollectionChangedAction.Add, changeEntered, newView.IndexOf(changeEntered));
+            }
         } else if (oldIdx != -1 && newIdx != -1) {
             // Move carries the new index first and the old index second.
             yield return new NotifyCollectionChangedEventArgs(

@@ -1,0 +1,37 @@
+using System;
+using System.Drawing.Imaging;
+using System.Linq;
+using TalbeRia.Shared;
+using Xunit;
+
+namespace TalbeRia.Tests.Shared
+{
+    public class FileDialogRequestTests
+    {
+        [Fact]
+        public void TheImageRequestOffersTheExtensionsOfEveryInstalledImageEncoder()
+        {
+            var request = FileDialogInteractionRequest.CreateImageFileDialogInteractionRequest();
+
+            var encoders = ImageCodecInfo.GetImageEncoders().Select(c => c.FilenameExtension).ToArray();
+            Assert.NotEmpty(encoders);
+            Assert.Equal(2, request.Filters.Count);
+            Assert.Equal(encoders, request.Filters[0].Extensions);
+        }
+
+        [Fact]
+        public void RaisingWithoutArgumentsHandsListenersEmptyArgs()
+        {
+            var notification = new ViewNotification();
+            var received = new System.Collections.Generic.List<EventArgs>();
+            notification.Notify += (s, e) => received.Add(e);
+            var args = new EventArgs();
+
+            notification.Raise();
+            notification.Raise(args);
+
+            Assert.Same(EventArgs.Empty, received[0]);
+            Assert.Same(args, received[1]);
+        }
+    }
+}

@@ -1,0 +1,89 @@
+using System.Collections.Generic;
+using System.Windows.Input;
+using Prism.Interactivity.InteractionRequest;
+using TalbeRia.Shared;
+using Xunit;
+
+namespace TalbeRia.Tests.Shared
+{
+    /// <summary>
+    /// The OK and Cancel of the popup view models (NotificationViewModelBase and
+    /// CancellableNotificationViewModelBase), as a popup action drives them.
+    /// </summary>
+    public class PopupViewModelTests
+    {
+        private class PopupViewModel : CancellableNotificationViewModelBase<CancelableConfirmation>
+        {
+            public bool AllowFinish = true;
+            public readonly List<string> Steps = new List<string>();
+
+            protected override bool CanFinishInteraction(CancelableConfirmation request) => AllowFinish;
+
+            protected override void BeforeFinishInteraction(CancelableConfirmation request) => Steps.Add("before");
+
+            protected override void OnRequestChanged(CancelableConfirmation newNotification) => Steps.Add("request");
+        }
+
+        private static (PopupViewModel, CancelableConfirmation, List<string>) Open()
+        {
+            var viewModel = new PopupViewModel();
+            var changed = new List<string>();
+            viewModel.PropertyChanged += (s, e) => changed.Add(e.PropertyName);
+            viewModel.FinishInteraction = () => viewModel.Steps.Add("closed");
+            var request = new CancelableConfirmation();
+            ((IInteractionRequestAware)viewModel).Notification = request;
+            return (viewModel, request, changed);
+        }
+
+        [Fact]
+        public void OkConfirmsTheRequestAndClosesThePopup()
+        {
+            var (viewModel, request, changed) = Open();
+            Assert.Same(request, viewModel.Request);
+            Assert.Contains("Request", changed);
+
+            viewModel.OkCommand.Execute(null);
+
+            Assert.True(request.Confirmed);
+            Assert.Equal(new[] { "request", "before", "closed" }, viewModel.Steps);
+        }
+
+        [Fact]
+        public void CancelUnconfirmsTheRequestAndClosesThePopup()
+        {
+            var (viewModel, request, _) = Open();
+            request.Confirmed = true;
+
+            viewModel.CancelCommand.Execute(null);
+
+            Assert.False(request.Confirmed);
+            Assert.Equal(new[] { "request", "before", "closed" }, viewModel.Steps);
+        }
+
+        [Fact]
+        public void ARefusedFinishKeepsThePopupOpenWithTheAnswerAlreadySet()
+        {
+            var (viewModel, request, _) = Open();
+            viewModel.AllowFinish = false;
+
+            viewModel.OkCommand.Execute(null);
+            Assert.True(request.Confirmed);
+
+            viewModel.CancelCommand.Execute(null);
+            Assert.False(request.Confirmed);
+
+            Assert.Equal(new[] { "request" }, viewModel.Steps);
+        }
+
+        [Fact]
+        public void ANotificationOfAnotherTypeLeavesTheRequestAsItWas()
+        {
+            var (viewModel, request, _) = Open();
+
+            ((IInteractionRequestAware)viewModel).Notification = new Confirmation();
+
+            Assert.Same(request, viewModel.Request);
+            Assert.Equal(new[] { "request" }, viewModel.Steps);
+        }
+    }
+}
