@@ -131,6 +131,9 @@ namespace Prism.Interactivity
             var window = CreateWindow();
             window.Title = args.Context.Title;
             window.Content = (object)WindowContent ?? args.Context.Content;
+            // The regions inside the content are made now, from the region manager the window
+            // may have been given, so that they exist when the content gets the notification.
+            Prism.Regions.RegionManager.UpdateRegions();
             var aware = WindowContent as IInteractionRequestAware ?? WindowContent?.DataContext as IInteractionRequestAware;
             if (aware != null)
             {
