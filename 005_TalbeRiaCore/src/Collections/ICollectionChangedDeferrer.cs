@@ -6,7 +6,7 @@ namespace TalbeRia.Core.Collections
   /// <summary>
   /// Holds back collection-changed notifications.
   /// </summary>
-  internal interface ICollectionChangedDeferrer
+  internal interface ICollectionDeferrable
   {
     /// <summary>
     /// Disposing the handle ends the deferral.

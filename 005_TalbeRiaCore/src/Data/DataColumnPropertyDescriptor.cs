@@ -1,6 +1,5 @@
 using System;
 using System.ComponentModel;
-using TalbeRia.Core.Base;
 
 namespace TalbeRia.Core.Data
 {

@@ -1,6 +1,5 @@
 using System.Collections;
 using System.ComponentModel;
-using TalbeRia.Core.Base;
 
 namespace TalbeRia.Core.Data
 {

@@ -1,5 +1,4 @@
 using System.ComponentModel;
-using TalbeRia.Core.Base;
 
 namespace TalbeRia.Core.Data
 {

@@ -16,7 +16,7 @@ namespace TalbeRia.Core.Diagrams
             return System.Math.Abs(value1 - value2) < delta;
         }
 
-        public static bool AreClose(float value1, float value2)
+        public static bool AreClose(this float value1, float value2)
         {
             // Single.Epsilon is the smallest positive float, so in practice this overload holds
             // only for values that are exactly equal.

@@ -90,7 +90,7 @@ namespace TalbeRia.Core.Media
         {
             bool parsed = false;
 
-            var tokens = new RegexTokens(culture);
+            var tokens = new ParsingContext(culture);
 
             // Captures the leading "M" together with every character that follows it up to the
             // first letter. The group therefore includes the "M" itself.
@@ -153,12 +153,12 @@ namespace TalbeRia.Core.Media
             }
         }
 
-        internal class RegexTokens
+        internal class ParsingContext
         {
             private CultureInfo _culture;
             private string _OuterBracket;
             private Dictionary<string, Regex> _AllRegexs;
-            public RegexTokens(CultureInfo culture)
+            public ParsingContext(CultureInfo culture)
             {
                 _culture = culture;
                 // Only the {0} and {1} arguments are passed to the format; the pattern uses
@@ -167,6 +167,12 @@ namespace TalbeRia.Core.Media
                 _AllRegexs = new Dictionary<string, Regex>();
             }
             public CultureInfo Culture { get { return _culture; } }
+            public CultureInfo GetCulture() { return _culture; }
+            /// <summary>
+            /// What may follow a point: white space, the list separator, the next command letter
+            /// or the end of the figure.
+            /// </summary>
+            public string GetSeparatorRegex() { return @"(?:\s+|" + Regex.Escape(_culture.TextInfo.ListSeparator) + @"|(?=[a-zA-Z])|$)"; }
             public string OuterBracket { get { return _OuterBracket; } }
             public void AddRegex(string segType,Regex reg)
             {

@@ -5,7 +5,7 @@ using TalbeRia.Core.Diagrams.Base;
 
 namespace TalbeRia.Core.Diagrams.Collections
 {
-	public class DiagramLayerCollection : BinarySortedList<IDiagramLayer>, IReadOnlyDiagramLayerCollection
+	public class DiagramLayerCollection : BinarySortedList<IDiagramLayer>, IReadOnlyDiagramLayerCollection, IEnumerable<ILogicalItem>
 	{
 		/// <summary>
 		/// Forwards subscriptions to the inner list. If it does not implement

@@ -84,11 +84,13 @@ namespace TalbeRia.Core.Diagrams.Commands
           { this._ss(this._t,this._v);  }
      }
 	/// <summary>
-	/// It has no constructor of its own, and its base has no parameterless one, so it needs one
-	/// that passes SApplyState as the setter.
+	/// Applies the new state of an item on Execute and its old state on Undo, with SApplyState as
+	/// the setter.
 	/// </summary>
 	public class UndoableStateCommand : UndoableValueDelegateCommand<IDiagramItem, DiagramItemState>
 	{
+		 public UndoableStateCommand(string name, IDiagramItem item, DiagramItemState old, DiagramItemState @new)
+		 : base(name, item, SApplyState, old, @new) { }
 		 private static void SApplyState(IDiagramItem a, DiagramItemState b)
 		 { a.ApplyState(b); }
      }

@@ -22,10 +22,12 @@ namespace TalbeRia.Core.Diagrams.Commands
           { this._ss(this._t,this._v);  }
      }
 	/// <summary>
-	/// As with UndoableStateCommand, SApplyState is the setter meant for the base constructor.
+	/// As with UndoableStateCommand, SApplyState is the setter given to the base constructor.
 	/// </summary>
 	public class ApplyStateCommand : ValueDelegateCommand<IDiagramItem,DiagramItemState>
 	{
+		public ApplyStateCommand(string name, IDiagramItem item, DiagramItemState state)
+		: base(name, item, SApplyState, state) { }
 		private static void SApplyState(IDiagramItem a,DiagramItemState b)
 		{ a.ApplyState(b); }
 	}

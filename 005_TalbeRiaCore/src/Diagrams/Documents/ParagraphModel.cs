@@ -5,9 +5,7 @@ namespace TalbeRia.Core.Diagrams.Documents
     using System.ComponentModel;
     using System.Linq;
     using Base;
-    using TalbeRia.Core.Serialization;
     using Serialization;
-    using Utils;
 
     /// <summary>
     /// Represents the base model for paragraphs.

@@ -1,8 +1,6 @@
 namespace TalbeRia.Core.Diagrams.Documents
 {
-    using TalbeRia.Core.Serialization;
     using Serialization;
-    using Utils;
 
     /// <summary>
     /// Represents the base model for text runs.

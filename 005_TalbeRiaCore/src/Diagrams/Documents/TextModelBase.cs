@@ -2,11 +2,7 @@ namespace TalbeRia.Core.Diagrams.Documents
 {
     using System.Drawing;
 
-    using TalbeRia.Core.Serialization;
-
     using Serialization;
-
-    using Utils;
 
     /// <summary>
     /// Represents the base for text models.

@@ -264,7 +264,7 @@ namespace TalbeRia.Core.Diagrams.Items
                     // cleared so the item stops pointing at it.
                     if (data.Data.Action == CollectionChangeAction.Remove && data.Data.Element.Equals(dataViewSource.DataSource.Source))
                     {
-                        dataViewSource.ClearDataSource();
+                        dataViewSource.UnregisterDataSource();
                     }
                 }
             }

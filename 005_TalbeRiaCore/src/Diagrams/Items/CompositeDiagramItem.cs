@@ -10,6 +10,7 @@ using System.Runtime.CompilerServices;
 
 using KBCsv;
 
+using TalbeRia.Core.Collections;
 using TalbeRia.Core.Diagrams.Base;
 using TalbeRia.Core.Diagrams.Collections;
 using TalbeRia.Core.Diagrams.Messaging;

@@ -225,7 +225,7 @@ namespace TalbeRia.Core.Diagrams.Items
 		{
 			// This is 1e-30, a floor just above zero that rejects degenerate width or height in
 			// UpdateBounds.
-			MinimumSize = Convert.ToSingle(Math.Pow(10.0, -30.0));
+			MinimumSize = Convert.ToSingle(System.Math.Pow(10.0, -30.0));
 		}
 
 		/// <summary>

@@ -5,8 +5,6 @@ namespace TalbeRia.Core.Diagrams.Items
     using System.ComponentModel;
     using System.Drawing;
     using System.Linq;
-    using System.Windows;
-    using System.Windows.Documents;
     using Commands;
     using Data;
     using Diagrams.Data;

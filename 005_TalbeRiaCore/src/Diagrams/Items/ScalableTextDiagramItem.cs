@@ -14,7 +14,7 @@ namespace TalbeRia.Core.Diagrams.Items
     /// <summary>
     /// An abstract class representing a scalable diagram item with text.
     /// </summary>
-    public abstract class ScalableTextDiagramItem : DiagramItemAdapter, IScalableTextDiagramItem
+    public abstract class ScalableTextDiagramItem : DiagramItemAdapter, IScalableTextDiagramItem, INextRecordTarget
     {
         protected const string DefaultFontFamily = "Arial";
         protected const float DefaultLineSpacing = 1f;

@@ -79,7 +79,7 @@ namespace TalbeRia.Core.Diagrams.Items
 
             // The color is written only when set; an unset color is left out so the style color
             // applies on load.
-            SerializeProperty(StringConstants.ForegroundColor, info, ForegroundColor.HasValue, () => ForegroundColor);
+            SerializeProperty(StringConstants.ForegroundColor, info, ForegroundColor.HasValue, () => ForegroundColor.Value);
         }
 
         /// <summary>

@@ -56,7 +56,7 @@ namespace TalbeRia.Core.Diagrams.Services
                 var args = new System.Collections.Specialized.NotifyCollectionChangedEventArgs(System.Collections.Specialized.NotifyCollectionChangedAction.Replace,
                                                                                                items as System.Collections.IList, (System.Collections.IList)withoutSelection);
 
-                disposable = (_selection as Wireless.SelectionItem).DeferCollectionChanged(args);
+                disposable = ((TalbeRia.Core.Collections.ICollectionDeferrable)_selection).DeferCollectionChanged(args);
             }
 
             using (disposable)

@@ -7,6 +7,7 @@ namespace TalbeRia.Core.Diagrams.Data.Csv
   {
     None,
     Partial,
-    Full
+    Full,
+    Reference
   }
 }

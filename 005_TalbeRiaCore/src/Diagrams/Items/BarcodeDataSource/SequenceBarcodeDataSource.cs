@@ -37,6 +37,13 @@ namespace TalbeRia.Core.Diagrams.Items.BarcodeDataSource
         }
 
         /// <summary>
+        /// Initializes a sequence that starts at 1, steps by 1 and ends after one label.
+        /// </summary>
+        public SequenceBarcodeDataSource() : this(1, 1, new NumberOfLabelsSequenceEndCondition(1))
+        {
+        }
+
+        /// <summary>
         /// Initializes a new instance of the <see cref="SequenceBarcodeDataSource"/> class.
         /// </summary>
         /// <param name="start">The value to start the sequence at.</param>

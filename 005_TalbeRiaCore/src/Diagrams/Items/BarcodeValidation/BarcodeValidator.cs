@@ -113,7 +113,7 @@ namespace TalbeRia.Core.Diagrams.Items.BarcodeValidation
                 return new ValidationResult(this, false, Enumerable.Empty<int>());
             }
 
-            var sources = barcode.Source;
+            IEnumerable<string> sources = barcode.Source;
             if (pageFrom != null)
             {
                 // Pages are 1-based, so pageFrom 3 skips the first two entries.
