@@ -42,7 +42,7 @@ namespace TalbeRia.Core.Diagrams
                 .EnumerateItems()
                 .OfType<IBarcodeDiagramItem>()
                 .Select(c => c.Validate(pageFrom, pageTo))
-                .Where(c => !c.IsValid)
+                .Where(c => c?.IsValid == false)
                 .ToArray();
         }
     }

@@ -67,10 +67,8 @@ namespace TalbeRia.Core.Media
             Regex regex;
             if (!parsingContext.TryGetRegex(@"BezierSegment", out regex))
             {
-                // The pattern is cached in the parsing context so it is built once per context. It
-                // accepts only integer coordinates, and the list separator goes into the pattern
-                // unescaped.
-                regex = new Regex(string.Format(@"^(\d+,\d+){1}(?:{0})(\d+,\d+){1}(?:{0})(\d+,\d+){1}", parsingContext.GetSeparatorRegex(), parsingContext.GetCulture().TextInfo.ListSeparator));
+                // The pattern is cached in the parsing context so it is built once per context.
+                regex = new Regex(string.Format(@"^(\d+(?:[.,]\d+)?,\d+(?:[.,]\d+)?){{1}}(?:{0})(\d+(?:[.,]\d+)?,\d+(?:[.,]\d+)?){{1}}(?:{0})(\d+(?:[.,]\d+)?,\d+(?:[.,]\d+)?){{1}}", parsingContext.GetSeparatorRegex(), parsingContext.GetCulture().TextInfo.ListSeparator));
                 parsingContext.AddRegex(@"BezierSegment", regex);
             }
 

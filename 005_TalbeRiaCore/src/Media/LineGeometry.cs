@@ -29,9 +29,8 @@ namespace TalbeRia.Core.Media
 
         public override string ToString(System.Globalization.CultureInfo culture)
         {
-            // Writes the points separated by a comma, while Parse expects whitespace between them,
-            // so the output does not round-trip through Parse.
-            return string.Format("L{0},{1}", 
+            // Writes the points separated by a space, as Parse expects.
+            return string.Format("L{0} {1}", 
                 StringUtils.ToString(StartPoint, culture), 
                 StringUtils.ToString(EndPoint, culture));
         }
@@ -40,7 +39,7 @@ namespace TalbeRia.Core.Media
         {
             // Needs two points separated by whitespace; a trailing F with an optional digit is
             // accepted but ignored.
-            var match = Regex.Match(geomString, @"^L(?:(\d+(?:[.,]\d+)?,\d+(?:[.,]\d+)?)\s+(\d+(?:[.,]\d+)?,\d+(?:[.,]\d+)?)(?:\s+F(\d)?)?");
+            var match = Regex.Match(geomString, @"^L(\d+(?:[.,]\d+)?,\d+(?:[.,]\d+)?)\s+(\d+(?:[.,]\d+)?,\d+(?:[.,]\d+)?)(?:\s+F(\d)?)?");
 
             if (!match.Success)
                 return null;

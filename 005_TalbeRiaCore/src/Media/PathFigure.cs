@@ -92,8 +92,8 @@ namespace TalbeRia.Core.Media
 
             var tokens = new ParsingContext(culture);
 
-            // Captures the leading "M" together with every character that follows it up to the
-            // first letter. The group therefore includes the "M" itself.
+            // Captures every character that follows the leading "M" up to the first letter: the
+            // start point.
             var startPointMatch = new Regex(tokens.OuterBracket).Match(figureString);
             if (!startPointMatch.Success)
             {
@@ -163,7 +163,7 @@ namespace TalbeRia.Core.Media
                 _culture = culture;
                 // Only the {0} and {1} arguments are passed to the format; the pattern uses
                 // neither, so the culture has no effect on it.
-                _OuterBracket = string.Format(@"^(M[^a-zA-Z]+)", culture.NumberFormat.NumberDecimalSeparator, culture.TextInfo.ListSeparator);
+                _OuterBracket = string.Format(@"^M([^a-zA-Z]+)", culture.NumberFormat.NumberDecimalSeparator, culture.TextInfo.ListSeparator);
                 _AllRegexs = new Dictionary<string, Regex>();
             }
             public CultureInfo Culture { get { return _culture; } }

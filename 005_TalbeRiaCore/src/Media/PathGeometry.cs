@@ -51,11 +51,11 @@ namespace TalbeRia.Core.Media
         {
             PathGeometry geometry = new PathGeometry();
 
-            // Separate figures.
+            // Separate figures; each figure is parsed with its own leading M.
             foreach (string figureString in geomString.Split(new char[] { 'M', 'm' },
                 StringSplitOptions.RemoveEmptyEntries))
             {
-                geometry.Figures.Add(PathFigure.Parse(figureString, culture));
+                geometry.Figures.Add(PathFigure.Parse("M" + figureString.Trim(), culture));
             }
             return geometry;
         }

@@ -36,18 +36,17 @@ namespace TalbeRia.Core.Media
 
         public override string ToString(CultureInfo culture)
         {
-            // The rectangle fields are joined by the list separator; the two radii follow after
-            // spaces.
-            return string.Format("{0} {1} {2}", StringUtils.ToString(this.Rect, culture),
+            // An R, then the rectangle fields joined by the list separator; the two radii follow
+            // after spaces.
+            return string.Format("R{0} {1} {2}", StringUtils.ToString(this.Rect, culture),
                                                             this.RadiusX.ToString(culture),
                                                             this.RadiusY.ToString(culture));
         }
 
         public static RectangleGeometry Parse(string geomString, CultureInfo culture)
         {
-            // The pattern matches a leading run of characters that are not digits, '.' or '-'.
-            // Groups 2 and 3 do not exist, so their values are empty.
-            var rectMatch = Regex.Match(geomString, @"^([^.-0-9]+)");
+            // Group 1 is the rectangle after the R, groups 2 and 3 the radii.
+            var rectMatch = Regex.Match(geomString, @"^R(\S+)\s+(\S+)\s+(\S+)");
             if (!rectMatch.Success)
             {
                 return null;

@@ -51,9 +51,9 @@ namespace TalbeRia.Core.Diagrams.Documents
         /// </returns>
         public static LineSpacing Parse(string text)
         {
-            // Group 1 is the optional leading number. When the whole text does not match, the
-            // group value is empty and float.Parse throws a FormatException.
-            var valueText = Regex.Match(text, @"^(-?[\d.]+)?$").Groups[1].Value;
+            // Group 1 is the number before the optional "p". When the whole text does not match,
+            // the group value is empty and float.Parse throws a FormatException.
+            var valueText = Regex.Match(text, @"^(-?[\d.]+)p?$").Groups[1].Value;
             // A trailing "p" marks an absolute spacing value, matching the suffix written by
             // ToString.
             var absolute = text.EndsWith("p");

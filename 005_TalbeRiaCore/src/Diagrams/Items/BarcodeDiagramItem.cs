@@ -323,8 +323,8 @@ namespace TalbeRia.Core.Diagrams.Items
         private void OnSetType(string old, string newValue)
         {
             // The validator is looked up by the new type code before subclasses react to the
-            // change.
-            m_Validator = BarcodeValidator.BuildInValidators[newValue];
+            // change; a type with no built-in validator gets none.
+            BarcodeValidator.BuildInValidators.TryGetValue(newValue, out m_Validator);
             OnTypeChanged(old, newValue);
         }
 

@@ -66,8 +66,7 @@ namespace TalbeRia.Core.Diagrams.Items
 
             // Load properties
             DeserializeProperty("BorderColor", info, name => BorderColor = info.ReadColorProperty(name));
-            // The stored value is read as an int and widened to float.
-            DeserializeProperty("BorderThickness", info, name => BorderThickness = info.ReadIntProperty(name));
+            DeserializeProperty("BorderThickness", info, name => BorderThickness = info.ReadFloatProperty(name));
             DeserializeProperty("Background", info, name => Background = info.ReadColorProperty(name));
         }
 

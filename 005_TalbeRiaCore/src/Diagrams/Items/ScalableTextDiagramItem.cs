@@ -387,9 +387,7 @@ namespace TalbeRia.Core.Diagrams.Items
             this.DeserializeProperty(nameof(TextWidth), info, name => this.TextWidth = info.ReadFloatProperty(name));
             this.DeserializeProperty(nameof(LineSpacing), info, name => this.LineSpacing = info.ReadFloatProperty(name));
             this.DeserializeProperty(nameof(BorderColor), info, name => this.BorderColor = info.ReadColorProperty(name));
-            // The thickness is read as an int, so fractional thicknesses are restored as whole
-            // numbers.
-            this.DeserializeProperty(nameof(BorderThickness), info, name => this.BorderThickness = info.ReadIntProperty(name));
+            this.DeserializeProperty(nameof(BorderThickness), info, name => this.BorderThickness = info.ReadFloatProperty(name));
             this.DeserializeProperty(nameof(TextDuplicateCount), info, name => this.TextDuplicateCount = info.ReadIntProperty(name));
 
             // Deserialize next record optin

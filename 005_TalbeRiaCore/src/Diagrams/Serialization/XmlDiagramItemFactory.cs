@@ -35,32 +35,32 @@ namespace TalbeRia.Core.Diagrams.Serialization
             // name returns null, and loading skips it.
             switch (elementName)
             {
-                case "Geometry":
+                case "Data":
                     result = mFactory.CreateGeometryDiagramItem();
                     break;
                 case "Image":
                     result = mFactory.CreateImageDiagramItem();
                     break;
-                case "Barcode":
+                case "barcodeDiagramItem":
                     result = mFactory.CreateBarcodeDiagramItem();
                     break;
                 case "Symbol":
                     result = mFactory.CreateSymbolDiagramItem();
                     break;
-                case "Paragraph":
+                case "paragraph":
                     result = mFactory.CreateParagraphDiagramItem();
                     break;
-                case "Text":
+                case "scalableText":
                     result = mFactory.CreateScalableTextDiagramItem();
                     break;
-                case "CurvedText":
+                case "text":
                     result = mFactory.CreateScalableCurvedTextDiagramItem();
                     break;
-                case "Group":
-                    // "Item" and "Group" are different kinds: composite and group items.
+                case "group":
+                    // "CompositeElement" and "group" are different kinds: composite and group items.
                     result = mFactory.CreatGroupDiagramItem();
                     break;
-                case "Item":
+                case "CompositeElement":
                     result = mFactory.CreateCompositeDiagramItem();
                     break;
             }

@@ -219,8 +219,9 @@ namespace TalbeRia.Core.Diagrams.Data.Csv
             info.AddProperty("id", this.ID);
             info.AddProperty("name", this.Name);
             info.AddProperty("separator", this.ValueSeparator);
-            // The key spelling must match Deserialize, or saved documents will not load.
-            info.AddProperty("has-headders", this.HasHeaders);
+            // The key spelling must match Deserialize, or saved documents will not load. Reduced
+            // (partial) content always starts with a header row.
+            info.AddProperty("has-headders", this.HasHeaders || this.EmbedMode == CsvEmbedMode.Partial);
             info.AddProperty("embed-mode", this.EmbedMode.ToString());
 
             // content (text or reference)
@@ -344,7 +345,7 @@ namespace TalbeRia.Core.Diagrams.Data.Csv
             }
 
             // content
-            if (this.EmbedMode == CsvEmbedMode.Reference)
+            if (this.EmbedMode == CsvEmbedMode.None)
             {
                 // save as path
                 if (this.DataProvider is FileCsvDataProvider fileDataProvider)
@@ -379,9 +380,8 @@ namespace TalbeRia.Core.Diagrams.Data.Csv
 
                     // save the header
                     var header = new KBCsv.HeaderRecord(columnNames);
-                    // The reduced text always carries a header row, but HasHeaders is saved as its
-                    // current value, so reloading reduced content reads the header as data unless
-                    // HasHeaders was true.
+                    // The reduced text always carries a header row, so it is saved with HasHeaders
+                    // set.
                     writer.WriteRecord(header);
 
                     // save the rows

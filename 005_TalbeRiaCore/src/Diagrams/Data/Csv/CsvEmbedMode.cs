@@ -7,7 +7,6 @@ namespace TalbeRia.Core.Diagrams.Data.Csv
   {
     None,
     Partial,
-    Full,
-    Reference
+    Full
   }
 }

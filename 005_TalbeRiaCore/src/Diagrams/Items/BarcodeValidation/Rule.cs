@@ -78,7 +78,7 @@ namespace TalbeRia.Core.Diagrams.Items.BarcodeValidation
 
             if (_type == BarcodeCodeType.ASCII)
             {
-                pattern.Append(@"[\x00 -\x7F]");
+                pattern.Append(@"[\x00-\x7F]");
             }
             else
             {

@@ -1,0 +1,86 @@
+using System.Drawing;
+using System.Drawing.Imaging;
+using System.IO;
+using System.Linq;
+using System.Xml.Linq;
+using Splat;
+using TalbeRia.Core;
+using TalbeRia.Core.Diagrams;
+using TalbeRia.Core.Diagrams.Base;
+using TalbeRia.Core.Diagrams.Items;
+using TalbeRia.Core.Diagrams.Items.BarcodeDataSource;
+using TalbeRia.Core.Diagrams.Serialization;
+using TalbeRia.Core.Media;
+using Xunit;
+using static TalbeRia.Tests.Core.TestFactories;
+
+namespace TalbeRia.Tests.Core
+{
+    public class SerializationTests
+    {
+        static IBitmap Picture()
+        {
+            using (var bitmap = new Bitmap(3, 2))
+            using (var stream = new MemoryStream())
+            {
+                bitmap.SetPixel(1, 1, Color.Red);
+                bitmap.Save(stream, ImageFormat.Png);
+                stream.Position = 0;
+                return BitmapLoader.Current.Load(stream, null, null).Result;
+            }
+        }
+
+        static string Save(GraphController graph)
+        {
+            var f = new TestFactories();
+            var context = new XmlSerializationContext(f, f);
+            graph.SerializationService.Serialize(context);
+            return context.Root.ToString();
+        }
+
+        // The loader reads the layer element and its attributes under hidden names, which the
+        // stand-in answers with tokens; the saved layer is renamed to them so the rest loads.
+        static GraphController Load(string xml)
+        {
+            var document = XDocument.Parse(xml);
+            foreach (var layer in document.Root.Elements("StudioLayer"))
+            {
+                layer.Name = CoreSettings.TqY6QFTyYc(1656);
+                layer.Add(new XAttribute(CoreSettings.TqY6QFTyYc(1670), layer.Attribute("name").Value));
+            }
+
+            var f = new TestFactories();
+            var graph = new GraphController(f, f, f, f, f);
+            graph.SerializationService.Deserialize(XmlDeserializationContext.CreateFromDocument(f, f, document));
+            return graph;
+        }
+
+        [Fact]
+        public void GraphOfEveryItemKindSavedToXmlLoadsBack()
+        {
+            var graph = NewGraph();
+            var shape = Place(new TestGeometry { Data = new RectangleGeometry(new RectangleF(0, 0, 10, 5)), BorderThickness = 0.5f }, 1, 2);
+            var image = Place(new TestImage { Source = Picture() }, 20, 0);
+            var symbol = Place(new TestSymbolItem { SvgSymbol = TestSymbol.Named("flame"), ForegroundColor = Color.Red }, 40, 0);
+            var barcode = Place(new TestBarcode { Type = BarcodeDiagramItem.Barcode_128, Source = new SequenceBarcodeDataSource(5, 5, new NumberOfLabelsSequenceEndCondition(3)) }, 60, 0);
+            var text = Place(new TestText { Text = "Hello" }, 80, 0);
+            foreach (var item in new IDiagramItem[] { shape, image, symbol, barcode, text })
+                graph.AddItem(item);
+
+            var loaded = Load(Save(graph)).Layers.Single().LogicalItems.ToArray();
+
+            Assert.Equal(new[] { typeof(TestGeometry), typeof(TestImage), typeof(TestSymbolItem), typeof(TestBarcode), typeof(TestText) },
+                loaded.Select(c => c.GetType()));
+            Assert.Equal(shape.Bounds, loaded[0].Bounds);
+            var rect = Assert.IsType<RectangleGeometry>(((TestGeometry)loaded[0]).Data);
+            Assert.Equal(new RectangleF(0, 0, 10, 5), rect.Rect);
+            Assert.Equal(0.5f, ((TestGeometry)loaded[0]).BorderThickness);
+            Assert.Equal(new SizeF(3, 2), new SizeF(((TestImage)loaded[1]).Source.Width, ((TestImage)loaded[1]).Source.Height));
+            Assert.Equal("flame", ((TestSymbolItem)loaded[2]).SvgSymbol.Identifier);
+            Assert.Equal(Color.Red.ToArgb(), ((TestSymbolItem)loaded[2]).ForegroundColor.Value.ToArgb());
+            Assert.Equal(BarcodeDiagramItem.Barcode_128, ((TestBarcode)loaded[3]).Type);
+            Assert.Equal(new[] { "5", "10", "15" }, ((TestBarcode)loaded[3]).Source.ToArray());
+            Assert.Equal("Hello", ((TestText)loaded[4]).Text);
+        }
+    }
+}
