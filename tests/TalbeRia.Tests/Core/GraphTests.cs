@@ -3,6 +3,7 @@ using System.Linq;
 using TalbeRia.Core.Diagrams;
 using TalbeRia.Core.Diagrams.Base;
 using TalbeRia.Core.Diagrams.Commands;
+using TalbeRia.Core.Diagrams.Services;
 using Xunit;
 using static TalbeRia.Tests.Core.TestFactories;
 
@@ -44,6 +45,93 @@ namespace TalbeRia.Tests.Core
             Assert.Equal(new RectangleF(20, 30, 10, 10), a.Bounds);
             Assert.Same(g, layer.LogicalItems.Single());
             Assert.Equal(2, layer.Items.Count);
+        }
+
+        [Fact]
+        public void SelectingAnotherItemReplacesTheSelection()
+        {
+            var graph = NewGraph();
+            var a = Place(new TestGeometry(), 0, 0);
+            var b = Place(new TestGeometry(), 50, 0);
+            graph.AddItem(a);
+            graph.AddItem(b);
+
+            graph.SelectionService.Select(a);
+            graph.SelectionService.Select(b);
+
+            Assert.Same(b, graph.SelectionService.Selection.Single());
+            Assert.False(a.IsSelected);
+            Assert.True(b.IsSelected);
+            Assert.Equal(b.Bounds, graph.SelectionService.Selection.Bounds);
+
+            graph.RemoveItem(b);
+            Assert.Empty(graph.SelectionService.Selection);
+            Assert.Same(a, graph.Layers.TopLayer.Items.Single());
+        }
+
+        [Fact]
+        public void RotatingAGroupTwiceThenUndoingRestoresTheFirstAngle()
+        {
+            var graph = NewGraph();
+            var a = Place(new TestGeometry(), 0, 0);
+            var b = Place(new TestGeometry(), 20, 0);
+            graph.AddItem(a);
+            graph.AddItem(b);
+            graph.Group(new IDiagramItem[] { a, b });
+            var group = (IGroupDiagramItem)graph.Layers.TopLayer.LogicalItems.Single();
+
+            var undo = graph.UndoRedoService;
+            undo.Execute((IUndoableCommand)graph.ManipulationService.CreateRotateCommand(group, 30, true));
+            undo.Execute((IUndoableCommand)graph.ManipulationService.CreateRotateCommand(group, 60, true));
+            undo.Undo();
+
+            Assert.Equal(30f, group.RotationAngle);
+            Assert.Equal(30f, a.RotationAngle);
+            undo.Execute((IUndoableCommand)graph.ManipulationService.CreateRotateCommand(group, 90, true));
+            Assert.Equal(90f, a.RotationAngle);
+        }
+
+        [Fact]
+        public void ZOrderAndLayersKeepTheirOrder()
+        {
+            var graph = NewGraph();
+            var items = Enumerable.Range(0, 3).Select(i => Place(new TestGeometry(), i * 20, 0)).ToArray();
+            foreach (var item in items)
+                graph.AddItem(item);
+            var layer = graph.Layers.TopLayer;
+
+            var command = layer.BringToTop(items[0]);
+            Assert.Equal(new[] { 2, 0, 1 }, items.Select(c => c.ZIndex));
+            Assert.False(layer.CanBringUp(items[0]));
+            command.Undo();
+            Assert.Equal(new[] { 0, 1, 2 }, items.Select(c => c.ZIndex));
+
+            graph.RemoveItem(items[1]);
+            Assert.Equal(new[] { 0, 1 }, new[] { items[0].ZIndex, items[2].ZIndex });
+
+            var top = graph.AddNewLayer();
+            Assert.Equal(new[] { 0, 1 }, graph.Layers.Select(c => c.ID));
+            Assert.Same(top, graph.Layers.TopLayer);
+            top.IsEnabled = false;
+            Assert.Same(layer, graph.Layers.TopLayer);
+            graph.AddLayer(new TalbeRia.Core.Diagrams.Items.DiagramLayer(-1));
+            Assert.Equal(new[] { -1, 0, 1 }, graph.Layers.Select(c => c.ID));
+        }
+
+        [Fact]
+        public void AligningItemsToTheSelectionIsOneUndoStep()
+        {
+            var graph = NewGraph();
+            var a = Place(new TestGeometry(), 0, 0);
+            var b = Place(new TestGeometry(), 40, 20, 20, 20);
+            graph.AddItem(a);
+            graph.AddItem(b);
+            graph.SelectionService.SelectMany(new IDiagramItem[] { a, b });
+
+            graph.UndoRedoService.Execute(graph.ManipulationService.CreateAlignCommand(new IDiagramItem[] { a, b }, ItemAlignment.HorizontalRight, ItemAlignmentTo.Selection));
+            Assert.Equal(new[] { 50f, 40f }, new[] { a.Bounds.X, b.Bounds.X });
+            graph.UndoRedoService.Undo();
+            Assert.Equal(new[] { 0f, 40f }, new[] { a.Bounds.X, b.Bounds.X });
         }
     }
 }

@@ -30,7 +30,7 @@ namespace TalbeRia.Tests.Core
             }
         }
 
-        static string Save(GraphController graph)
+        internal static string Save(GraphController graph)
         {
             var f = new TestFactories();
             var context = new XmlSerializationContext(f, f);
@@ -40,7 +40,7 @@ namespace TalbeRia.Tests.Core
 
         // The loader reads the layer element and its attributes under hidden names, which the
         // stand-in answers with tokens; the saved layer is renamed to them so the rest loads.
-        static GraphController Load(string xml)
+        internal static GraphController Load(string xml)
         {
             var document = XDocument.Parse(xml);
             foreach (var layer in document.Root.Elements("StudioLayer"))

@@ -803,7 +803,7 @@ namespace TalbeRia.Core.Diagrams.Items
 			}
 			// Child states are captured recursively, so applying this state restores every
 			// descendant, not just the group rectangle.
-			return new DiagramItemState(this, bounds, position, size, 0, childState?.ToArray());
+			return new DiagramItemState(this, bounds, position, size, angle, childState?.ToArray());
 		}
 
 		/// <summary>

@@ -1,0 +1,87 @@
+using System.IO;
+using System.Linq;
+using System.Threading;
+using TalbeRia.Core.Diagrams.Data.Csv;
+using Xunit;
+using static TalbeRia.Tests.Core.TestFactories;
+
+namespace TalbeRia.Tests.Core
+{
+    public class CsvTests
+    {
+        const string Csv = "code,name\r\n1,\"Smith, J\"\r\n2,Doe\r\n3\r\n";
+
+        [Fact]
+        public void CsvFileWithHeadersIsReadIntoADataView()
+        {
+            var path = Path.GetTempFileName();
+            var context = SynchronizationContext.Current;
+            try
+            {
+                File.WriteAllText(path, Csv);
+                var csv = new CsvDataSource { HasHeaders = true, DataProvider = new CsvDataSource.FileCsvDataProvider(path) };
+
+                Assert.Equal(new[] { "code", "name" }, csv.GetColumns().Result);
+                Assert.Equal(2, csv.GetLength().Result);
+
+                // The preview adds its rows on the caller's synchronization context, as on the UI thread.
+                SynchronizationContext.SetSynchronizationContext(new SynchronizationContext());
+                var view = csv.GeneratePreview().Result.DataView;
+                var name = view.Columns[1];
+                Assert.Equal("name", name.Name);
+                Assert.Equal(new[] { "Smith, J", "Doe" }, view.Rows.Select(r => r[name]));
+                Assert.Equal("Doe", view.GetRowDescriptor().GetProperties()["name"].GetValue(view.Rows[1]));
+            }
+            finally
+            {
+                SynchronizationContext.SetSynchronizationContext(context);
+                File.Delete(path);
+            }
+        }
+
+        [Fact]
+        public void ViewsSelectAColumnAndARangeOfRows()
+        {
+            var csv = new CsvDataSource { HasHeaders = true, DataProvider = new CsvDataSource.TextCsvDataProvider(Csv) };
+
+            Assert.Equal(new[] { "Smith, J", "Doe" }, csv.CreateViewBuilder().SelectColumn("name").Build());
+            var range = csv.CreateViewBuilder().SelectColumn("code").Filter(1, 1).Build();
+            Assert.Equal(new[] { "2" }, range);
+            Assert.Equal(1, range.GetLength().Result);
+            Assert.Equal(new[] { "2" }, range.Query.CreateDataView(GraphWith(csv)));
+        }
+
+        static TalbeRia.Core.Diagrams.GraphController GraphWith(CsvDataSource csv)
+        {
+            var graph = NewGraph();
+            graph.AddDataSource(csv);
+            return graph;
+        }
+
+        [Theory]
+        [InlineData(CsvEmbedMode.Full, true)]
+        [InlineData(CsvEmbedMode.Partial, false)]
+        [InlineData(CsvEmbedMode.None, false)]
+        public void SavedLabelKeepsItsCsvData(CsvEmbedMode mode, bool hasHeaders)
+        {
+            var path = Path.GetTempFileName();
+            try
+            {
+                File.WriteAllText(path, hasHeaders ? "a,b,c\n1,x,y\n2,z,w\n" : "1,x,y\n2,z,w\n");
+                var csv = new CsvDataSource { Name = "data", HasHeaders = hasHeaders, EmbedMode = mode, DataProvider = new CsvDataSource.FileCsvDataProvider(path) };
+                var column = csv.GetColumns().Result[1];
+                csv.CreateViewBuilder().SelectColumn(column).Build().Register();
+
+                var loaded = (CsvDataSource)SerializationTests.Load(SerializationTests.Save(GraphWith(csv))).DataSources.Single();
+
+                Assert.Equal(csv.ID, loaded.ID);
+                Assert.Equal(mode == CsvEmbedMode.None, loaded.DataProvider is CsvDataSource.FileCsvDataProvider);
+                Assert.Equal(new[] { "x", "z" }, loaded.CreateViewBuilder().SelectColumn(column).Build());
+            }
+            finally
+            {
+                File.Delete(path);
+            }
+        }
+    }
+}
