@@ -10,6 +10,7 @@ using TalbeRia.Core.Diagrams.Base;
 using TalbeRia.Core.Diagrams.Items;
 using TalbeRia.Core.Diagrams.Items.BarcodeDataSource;
 using TalbeRia.Core.Diagrams.Serialization;
+using TalbeRia.Core.Diagrams.Services;
 using TalbeRia.Core.Media;
 using Xunit;
 using static TalbeRia.Tests.Core.TestFactories;
@@ -61,15 +62,18 @@ namespace TalbeRia.Tests.Core
             var graph = NewGraph();
             var shape = Place(new TestGeometry { Data = new RectangleGeometry(new RectangleF(0, 0, 10, 5)), BorderThickness = 0.5f }, 1, 2);
             var image = Place(new TestImage { Source = Picture() }, 20, 0);
+            var sameImage = Place(new TestImage { Source = Picture() }, 20, 20);
             var symbol = Place(new TestSymbolItem { SvgSymbol = TestSymbol.Named("flame"), ForegroundColor = Color.Red }, 40, 0);
             var barcode = Place(new TestBarcode { Type = BarcodeDiagramItem.Barcode_128, Source = new SequenceBarcodeDataSource(5, 5, new NumberOfLabelsSequenceEndCondition(3)) }, 60, 0);
             var text = Place(new TestText { Text = "Hello" }, 80, 0);
-            foreach (var item in new IDiagramItem[] { shape, image, symbol, barcode, text })
+            foreach (var item in new IDiagramItem[] { shape, image, symbol, barcode, text, sameImage })
                 graph.AddItem(item);
 
-            var loaded = Load(Save(graph)).Layers.Single().LogicalItems.ToArray();
+            var xml = Save(graph);
+            Assert.Single(XDocument.Parse(xml).Root.Element(ImageCache.XmlElementName).Elements());
+            var loaded = Load(xml).Layers.Single().LogicalItems.ToArray();
 
-            Assert.Equal(new[] { typeof(TestGeometry), typeof(TestImage), typeof(TestSymbolItem), typeof(TestBarcode), typeof(TestText) },
+            Assert.Equal(new[] { typeof(TestGeometry), typeof(TestImage), typeof(TestSymbolItem), typeof(TestBarcode), typeof(TestText), typeof(TestImage) },
                 loaded.Select(c => c.GetType()));
             Assert.Equal(shape.Bounds, loaded[0].Bounds);
             var rect = Assert.IsType<RectangleGeometry>(((TestGeometry)loaded[0]).Data);
@@ -81,6 +85,36 @@ namespace TalbeRia.Tests.Core
             Assert.Equal(BarcodeDiagramItem.Barcode_128, ((TestBarcode)loaded[3]).Type);
             Assert.Equal(new[] { "5", "10", "15" }, ((TestBarcode)loaded[3]).Source.ToArray());
             Assert.Equal("Hello", ((TestText)loaded[4]).Text);
+        }
+
+        [Fact]
+        public void InvertedColoursFollowTheLabelFieldsAndStayBoundAfterLoading()
+        {
+            var graph = NewGraph();
+            var ribbon = graph.GetOrCreateField(CommonFields.RibbonField, f => { f.Value = Color.Black; f.ShouldSerialize = true; });
+            graph.GetOrCreateField(CommonFields.SupplyBackgroundField, f => { f.Value = Color.White; f.ShouldSerialize = true; });
+            var shape = Place(new TestGeometry { Data = new EllipseGeometry(new PointF(5, 5), 5, 5), BorderColor = Color.Black, BorderThickness = 1 }, 0, 0);
+            graph.AddItem(shape);
+
+            var invert = new UndoableCommandAggregator("Invert", graph.UndoRedoService);
+            shape.InvertColors(invert);
+            invert.Execute();
+            Assert.Equal(Color.Black, shape.Background);
+            Assert.Equal(Color.White, shape.BorderColor);
+            ribbon.Value = Color.Green;
+            Assert.Equal(Color.Green, shape.Background);
+
+            var loadedGraph = Load(Save(graph));
+            var loaded = (TestGeometry)loadedGraph.Layers.Single().LogicalItems.Single();
+            Assert.IsType<EllipseGeometry>(loaded.Data);
+            loadedGraph.GetField(CommonFields.RibbonField).Value = Color.Blue;
+            Assert.Equal(Color.Blue, loaded.Background);
+
+            graph.UndoRedoService.Undo();
+            Assert.Null(shape.Background);
+            Assert.Equal(Color.Black, shape.BorderColor);
+            ribbon.Value = Color.Red;
+            Assert.Null(shape.Background);
         }
     }
 }

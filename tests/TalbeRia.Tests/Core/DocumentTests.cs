@@ -1,0 +1,66 @@
+using System.Drawing;
+using System.Linq;
+using System.Xml.Linq;
+using TalbeRia.Core.Diagrams;
+using TalbeRia.Core.Diagrams.Base;
+using TalbeRia.Core.Diagrams.Documents;
+using TalbeRia.Core.Diagrams.Fields;
+using TalbeRia.Core.Diagrams.Serialization;
+using Xunit;
+
+namespace TalbeRia.Tests.Core
+{
+    public class DocumentTests
+    {
+        // The rich-text model as Controls implements it, without the editor behind it.
+        class Doc : DocumentModel
+        {
+            public override ParagraphModel CreateParagraph() => new Para(this);
+            protected override IItemFactory<ParagraphModel> CreateParagraphModelFactory() => new SimpleItemFactory<ParagraphModel>("Paragraph", CreateParagraph);
+        }
+
+        class Para : ParagraphModel
+        {
+            public Para(DocumentModel document) : base(document) { }
+            public override LineBreakModel CreateLineBreak() => throw new System.NotSupportedException();
+            public override RunModel CreateRun() => new Run(this);
+            protected override IItemFactory<IInlineModel> CreateInlineModelFactory() => new SimpleItemFactory<IInlineModel>("Run", CreateRun);
+        }
+
+        class Run : RunModel
+        {
+            public Run(ParagraphModel parent) : base(parent) { }
+        }
+
+        [Fact]
+        public void DocumentWithMarkupSpacingAndABoundColourSavesAndLoads()
+        {
+            var ribbon = new Field(CommonFields.RibbonField, Color.Red) { ShouldSerialize = true };
+            var document = new Doc();
+            var paragraph = document.CreateParagraph();
+            paragraph.LineSpacing = new LineSpacing(1.5f, true);
+            paragraph.TextAlignment = TextAlignment.Center;
+            foreach (var run in ParagraphModel.CreateRuns("a<b>B</b>c", new SimpleItemFactory<IInlineModel>("Run", paragraph.CreateRun)))
+                paragraph.AddInline(run);
+            paragraph.BindPropertyToField(PropertyNames.Foreground, ribbon);
+            document.AddParagraph(paragraph);
+            Assert.Equal(Color.Red, paragraph.TextColor);
+
+            var info = new XmlSerializationInfo(null, null, new XElement(document.ElementName));
+            document.Serialize(info);
+            var loaded = new Doc();
+            loaded.Deserialize(new XmlSerializationInfo(null, null, XElement.Parse(info.Element.ToString())));
+
+            var back = loaded.Paragraphs.Single();
+            Assert.Equal("1.5p", back.LineSpacing.ToString());
+            Assert.True(back.LineSpacing.IsAbsolute);
+            Assert.Equal(TextAlignment.Center, back.TextAlignment);
+            Assert.Equal(new[] { "a", "B", "c" }, back.Inlines.Cast<RunModel>().Select(r => r.Text));
+            Assert.Equal(new[] { false, true, false }, back.Inlines.Cast<RunModel>().Select(r => r.IsBold));
+            var binding = back.GetPropertyBinding(PropertyNames.Foreground);
+            Assert.Equal(CommonFields.RibbonField, binding.Field.Name);
+            binding.Field.Value = Color.Blue;
+            Assert.Equal(Color.Blue, back.TextColor);
+        }
+    }
+}
