@@ -67,7 +67,7 @@ namespace TalbeRia.Tests.Core
             var path = Path.GetTempFileName();
             try
             {
-                File.WriteAllText(path, hasHeaders ? "a,b,c\n1,x,y\n2,z,w\n" : "1,x,y\n2,z,w\n");
+                File.WriteAllText(path, (hasHeaders ? "a,b,c\n" : "") + "1,\"x, \"\"q\"\"\",y\n2,z,w\n");
                 var csv = new CsvDataSource { Name = "data", HasHeaders = hasHeaders, EmbedMode = mode, DataProvider = new CsvDataSource.FileCsvDataProvider(path) };
                 var column = csv.GetColumns().Result[1];
                 csv.CreateViewBuilder().SelectColumn(column).Build().Register();
@@ -76,7 +76,7 @@ namespace TalbeRia.Tests.Core
 
                 Assert.Equal(csv.ID, loaded.ID);
                 Assert.Equal(mode == CsvEmbedMode.None, loaded.DataProvider is CsvDataSource.FileCsvDataProvider);
-                Assert.Equal(new[] { "x", "z" }, loaded.CreateViewBuilder().SelectColumn(column).Build());
+                Assert.Equal(new[] { "x, \"q\"", "z" }, loaded.CreateViewBuilder().SelectColumn(column).Build());
             }
             finally
             {
