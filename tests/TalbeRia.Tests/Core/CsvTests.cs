@@ -2,6 +2,7 @@ using System.IO;
 using System.Linq;
 using System.Threading;
 using TalbeRia.Core.Diagrams.Data.Csv;
+using TalbeRia.Core.Diagrams.Messaging;
 using Xunit;
 using static TalbeRia.Tests.Core.TestFactories;
 
@@ -82,6 +83,33 @@ namespace TalbeRia.Tests.Core
             {
                 File.Delete(path);
             }
+        }
+
+        [Fact]
+        public void TextItemsTakeTheNextRecordsOfEachLabel()
+        {
+            var csv = new CsvDataSource { Name = "d", HasHeaders = true, DataProvider = new CsvDataSource.TextCsvDataProvider("v\na\nb\nc\nd\ne\nf\n") };
+            var graph = GraphWith(csv);
+            var texts = Enumerable.Range(0, 3).Select(i => Place(new TestText(), i * 20, 0)).ToArray();
+            foreach (var text in texts)
+            {
+                graph.AddItem(text);
+                text.ChangeDataSource(csv.CreateViewBuilder().SelectColumn("v").Build());
+                // The first item shows the label's own record, the others the records after it.
+                text.IsNextRecordEnable = text != texts[0];
+            }
+
+            string[] Page(long page)
+            {
+                graph.DispatchMessage(new PayloadMessage<long>(DiagramMessage.PageChangedMessageId, "page", page));
+                return texts.Select(t => t.Text).ToArray();
+            }
+            Assert.Equal(new[] { "a", "b", "c" }, Page(0));
+            Assert.Equal(new[] { "d", "e", "f" }, Page(1));
+
+            graph.RemoveItem(texts[1]);
+            Assert.Equal(1, texts[2].NextRecordNo);
+            Assert.Equal(new[] { "c", "d" }, new[] { Page(1)[0], texts[2].Text });
         }
     }
 }

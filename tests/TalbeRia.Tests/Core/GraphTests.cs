@@ -3,6 +3,7 @@ using System.Linq;
 using TalbeRia.Core.Diagrams;
 using TalbeRia.Core.Diagrams.Base;
 using TalbeRia.Core.Diagrams.Commands;
+using TalbeRia.Core.Diagrams.Fields;
 using TalbeRia.Core.Diagrams.Services;
 using Xunit;
 using static TalbeRia.Tests.Core.TestFactories;
@@ -45,6 +46,30 @@ namespace TalbeRia.Tests.Core
             Assert.Equal(new RectangleF(20, 30, 10, 10), a.Bounds);
             Assert.Same(g, layer.LogicalItems.Single());
             Assert.Equal(2, layer.Items.Count);
+            Assert.Equal(new IDiagramItem[] { a, b }, graph.EnumerateItems());
+
+            var ungroup = graph.Ungroup(g);
+            Assert.Equal(new IDiagramItem[] { a, b }, layer.LogicalItems.OrderBy(c => c.ZIndex));
+            Assert.Equal(2, graph.SelectionService.Selection.Count);
+            ungroup.Undo();
+            Assert.Same(g, layer.LogicalItems.Single());
+        }
+
+        [Fact]
+        public void GraphRefusesWhatItCannotHold()
+        {
+            var graph = NewGraph();
+            var locked = Place(new TestGeometry(), 0, 0);
+            ((IDiagramItem)locked).ToggleLock(true);
+            graph.AddItem(locked);
+
+            graph.SelectionService.Select(locked);
+            Assert.Empty(graph.SelectionService.Selection);
+            Assert.False(graph.RemoveItem(new TestGeometry()));
+            Assert.Throws<System.ArgumentNullException>(() => graph.Group(new IDiagramItem[] { locked, null }));
+            Assert.Throws<System.InvalidOperationException>(() => graph.Ungroup(new TestGroup(null)));
+            Assert.True(graph.RegisterField(new Field("F")));
+            Assert.False(graph.RegisterField(new Field("F")));
         }
 
         [Fact]
@@ -132,6 +157,23 @@ namespace TalbeRia.Tests.Core
             Assert.Equal(new[] { 50f, 40f }, new[] { a.Bounds.X, b.Bounds.X });
             graph.UndoRedoService.Undo();
             Assert.Equal(new[] { 0f, 40f }, new[] { a.Bounds.X, b.Bounds.X });
+        }
+
+        [Fact]
+        public void SelectionShowsTheValueItsItemsShare()
+        {
+            var graph = NewGraph();
+            var a = Place(new TestText { FontFamily = "Arial", IsBold = true }, 0, 0);
+            var b = Place(new TestText { FontFamily = "Arial" }, 20, 0);
+            graph.AddItem(a);
+            graph.AddItem(b);
+            graph.SelectionService.SelectMany(new IDiagramItem[] { a, b });
+            var selection = graph.SelectionService.Selection;
+
+            Assert.Contains("FontFamily", selection.AvailableProperties);
+            Assert.Equal("Arial", selection.GetPropertyValue("FontFamily"));
+            Assert.Null(selection.GetPropertyValue("IsBold"));
+            Assert.Equal(new RectangleF(0, 0, 30, 10), selection.Bounds);
         }
     }
 }

@@ -66,14 +66,15 @@ namespace TalbeRia.Tests.Core
             var symbol = Place(new TestSymbolItem { SvgSymbol = TestSymbol.Named("flame"), ForegroundColor = Color.Red }, 40, 0);
             var barcode = Place(new TestBarcode { Type = BarcodeDiagramItem.Barcode_128, Source = new SequenceBarcodeDataSource(5, 5, new NumberOfLabelsSequenceEndCondition(3)) }, 60, 0);
             var text = Place(new TestText { Text = "Hello" }, 80, 0);
-            foreach (var item in new IDiagramItem[] { shape, image, symbol, barcode, text, sameImage })
+            var list = Place(new TestBarcode { Type = BarcodeDiagramItem.Barcode_39, Source = new CollectionBarcodeDataSource(new[] { "A 1", "B 2" }) }, 0, 40);
+            foreach (var item in new IDiagramItem[] { shape, image, symbol, barcode, text, sameImage, list })
                 graph.AddItem(item);
 
             var xml = Save(graph);
             Assert.Single(XDocument.Parse(xml).Root.Element(ImageCache.XmlElementName).Elements());
             var loaded = Load(xml).Layers.Single().LogicalItems.ToArray();
 
-            Assert.Equal(new[] { typeof(TestGeometry), typeof(TestImage), typeof(TestSymbolItem), typeof(TestBarcode), typeof(TestText), typeof(TestImage) },
+            Assert.Equal(new[] { typeof(TestGeometry), typeof(TestImage), typeof(TestSymbolItem), typeof(TestBarcode), typeof(TestText), typeof(TestImage), typeof(TestBarcode) },
                 loaded.Select(c => c.GetType()));
             Assert.Equal(shape.Bounds, loaded[0].Bounds);
             var rect = Assert.IsType<RectangleGeometry>(((TestGeometry)loaded[0]).Data);
@@ -85,6 +86,7 @@ namespace TalbeRia.Tests.Core
             Assert.Equal(BarcodeDiagramItem.Barcode_128, ((TestBarcode)loaded[3]).Type);
             Assert.Equal(new[] { "5", "10", "15" }, ((TestBarcode)loaded[3]).Source.ToArray());
             Assert.Equal("Hello", ((TestText)loaded[4]).Text);
+            Assert.Equal(new[] { "A 1", "B 2" }, ((TestBarcode)loaded[6]).Source);
         }
 
         [Fact]
