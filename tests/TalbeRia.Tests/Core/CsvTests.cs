@@ -71,9 +71,14 @@ namespace TalbeRia.Tests.Core
                 File.WriteAllText(path, (hasHeaders ? "a,b,c\n" : "") + "1,\"x, \"\"q\"\"\",y\n2,z,w\n");
                 var csv = new CsvDataSource { Name = "data", HasHeaders = hasHeaders, EmbedMode = mode, DataProvider = new CsvDataSource.FileCsvDataProvider(path) };
                 var column = csv.GetColumns().Result[1];
-                csv.CreateViewBuilder().SelectColumn(column).Build().Register();
+                var graph = GraphWith(csv);
+                var text = Place(new TestText(), 0, 0);
+                graph.AddItem(text);
+                text.ChangeDataSource(csv.CreateViewBuilder().SelectColumn(column).Build());
 
-                var loaded = (CsvDataSource)SerializationTests.Load(SerializationTests.Save(GraphWith(csv))).DataSources.Single();
+                var loadedGraph = SerializationTests.Load(SerializationTests.Save(graph));
+                var loaded = (CsvDataSource)loadedGraph.DataSources.Single();
+                Assert.Equal("x, \"q\"", ((TestText)loadedGraph.Layers.Single().LogicalItems.Single()).Text);
 
                 Assert.Equal(csv.ID, loaded.ID);
                 Assert.Equal(mode == CsvEmbedMode.None, loaded.DataProvider is CsvDataSource.FileCsvDataProvider);
