@@ -1,7 +1,10 @@
+using System.Drawing;
 using System.IO;
 using System.Linq;
 using System.Threading;
+using TalbeRia.Core.Diagrams;
 using TalbeRia.Core.Diagrams.Data.Csv;
+using TalbeRia.Core.Diagrams.Documents;
 using TalbeRia.Core.Diagrams.Messaging;
 using Xunit;
 using static TalbeRia.Tests.Core.TestFactories;
@@ -115,6 +118,27 @@ namespace TalbeRia.Tests.Core
             graph.RemoveItem(texts[1]);
             Assert.Equal(1, texts[2].NextRecordNo);
             Assert.Equal(new[] { "c", "d" }, new[] { Page(1)[0], texts[2].Text });
+        }
+
+        [Fact]
+        public void DataDrivenParagraphShowsEachPagesRecordInTheRibbonColour()
+        {
+            var csv = new CsvDataSource { Name = "d", HasHeaders = true, DataProvider = new CsvDataSource.TextCsvDataProvider("v\na\nb\n") };
+            var graph = GraphWith(csv);
+            var ribbon = graph.GetOrCreateField(CommonFields.RibbonField, f => f.Value = Color.Red);
+            var paragraph = Place(new TestParagraph(), 0, 0);
+            graph.AddItem(paragraph);
+
+            paragraph.ChangeDataSource(csv.CreateViewBuilder().SelectColumn("v").Build());
+            var model = paragraph.DocumentSource.Paragraphs.Single();
+            var run = (RunModel)model.Inlines.Single();
+            Assert.Equal("a", run.Text);
+            Assert.Equal(Color.Red, model.TextColor);
+
+            graph.DispatchMessage(new PayloadMessage<long>(DiagramMessage.PageChangedMessageId, "page", 1));
+            Assert.Equal("b", run.Text);
+            ribbon.Value = Color.Blue;
+            Assert.Equal(Color.Blue, model.TextColor);
         }
     }
 }

@@ -12,31 +12,11 @@ namespace TalbeRia.Tests.Core
 {
     public class DocumentTests
     {
-        // The rich-text model as Controls implements it, without the editor behind it.
-        class Doc : DocumentModel
-        {
-            public override ParagraphModel CreateParagraph() => new Para(this);
-            protected override IItemFactory<ParagraphModel> CreateParagraphModelFactory() => new SimpleItemFactory<ParagraphModel>("Paragraph", CreateParagraph);
-        }
-
-        class Para : ParagraphModel
-        {
-            public Para(DocumentModel document) : base(document) { }
-            public override LineBreakModel CreateLineBreak() => throw new System.NotSupportedException();
-            public override RunModel CreateRun() => new Run(this);
-            protected override IItemFactory<IInlineModel> CreateInlineModelFactory() => new SimpleItemFactory<IInlineModel>("Run", CreateRun);
-        }
-
-        class Run : RunModel
-        {
-            public Run(ParagraphModel parent) : base(parent) { }
-        }
-
         [Fact]
         public void DocumentWithMarkupSpacingAndABoundColourSavesAndLoads()
         {
             var ribbon = new Field(CommonFields.RibbonField, Color.Red) { ShouldSerialize = true };
-            var document = new Doc();
+            var document = new TestDocument();
             var paragraph = document.CreateParagraph();
             paragraph.LineSpacing = new LineSpacing(1.5f, true);
             paragraph.TextAlignment = TextAlignment.Center;
@@ -48,7 +28,7 @@ namespace TalbeRia.Tests.Core
 
             var info = new XmlSerializationInfo(null, null, new XElement(document.ElementName));
             document.Serialize(info);
-            var loaded = new Doc();
+            var loaded = new TestDocument();
             loaded.Deserialize(new XmlSerializationInfo(null, null, XElement.Parse(info.Element.ToString())));
 
             var back = loaded.Paragraphs.Single();

@@ -4,6 +4,7 @@ using System.Drawing;
 using System.Threading.Tasks;
 using TalbeRia.Core.Diagrams;
 using TalbeRia.Core.Diagrams.Base;
+using TalbeRia.Core.Diagrams.Documents;
 using TalbeRia.Core.Diagrams.Items;
 using TalbeRia.Core.Diagrams.Serialization;
 
@@ -27,6 +28,38 @@ namespace TalbeRia.Tests.Core
     {
         public override IParagraphDiagramItem ConvertToParagraph() => throw new NotSupportedException();
         protected override float CalculateLineSpacing() => 1;
+    }
+
+    class TestParagraph : ParagraphDiagramItem
+    {
+        protected override DocumentModel CreateDocumentModel() => new TestDocument();
+        public override IScalableTextDiagramItem ConvertToScalableText() => throw new NotSupportedException();
+        public override void SetText(string text, bool isBold = false, bool isItalic = false, bool isUnderline = false, Color textColor = default, string fontFamily = "", double fontSize = double.NaN, TextAlignment textAlignment = TextAlignment.Left) => throw new NotSupportedException();
+        protected override string GetDocumentAsRtf() => "";
+        protected override void SetDocumentAsRtf(string rtfText) { }
+        protected override void SetDocumentAsXaml(string xamlText) { }
+        public override void UpdateTextDataDrivenNextRecord(string text) { }
+        protected override void SetDocumentFromModel(DocumentModel model, bool keepModel) { }
+    }
+
+    // The rich-text model as Controls implements it, without the editor behind it.
+    class TestDocument : DocumentModel
+    {
+        public override ParagraphModel CreateParagraph() => new TestParagraphModel(this);
+        protected override IItemFactory<ParagraphModel> CreateParagraphModelFactory() => new SimpleItemFactory<ParagraphModel>("Paragraph", CreateParagraph);
+    }
+
+    class TestParagraphModel : ParagraphModel
+    {
+        public TestParagraphModel(DocumentModel document) : base(document) { }
+        public override LineBreakModel CreateLineBreak() => throw new NotSupportedException();
+        public override RunModel CreateRun() => new TestRun(this);
+        protected override IItemFactory<IInlineModel> CreateInlineModelFactory() => new SimpleItemFactory<IInlineModel>("Run", CreateRun);
+    }
+
+    class TestRun : RunModel
+    {
+        public TestRun(ParagraphModel parent) : base(parent) { }
     }
 
     class TestGroup : CompositeDiagramItem, IGroupDiagramItem
@@ -58,7 +91,7 @@ namespace TalbeRia.Tests.Core
         public IImageDiagramItem CreateImageDiagramItem() => new TestImage();
         public ISymbolDiagramItem CreateSymbolDiagramItem() => new TestSymbolItem();
         public IBarcodeDiagramItem CreateBarcodeDiagramItem() => new TestBarcode();
-        public IParagraphDiagramItem CreateParagraphDiagramItem() => throw new NotSupportedException();
+        public IParagraphDiagramItem CreateParagraphDiagramItem() => new TestParagraph();
         public IScalableTextDiagramItem CreateScalableTextDiagramItem() => new TestText();
         public ICompositeDiagramItem CreateCompositeDiagramItem() => new CompositeDiagramItem();
         public IGroupDiagramItem CreatGroupDiagramItem() => new TestGroup(null);
