@@ -67,14 +67,17 @@ namespace TalbeRia.Tests.Core
             var barcode = Place(new TestBarcode { Type = BarcodeDiagramItem.Barcode_128, Source = new SequenceBarcodeDataSource(5, 5, new NumberOfLabelsSequenceEndCondition(3)) }, 60, 0);
             var text = Place(new TestText { Text = "Hello" }, 80, 0);
             var list = Place(new TestBarcode { Type = BarcodeDiagramItem.Barcode_39, Source = new CollectionBarcodeDataSource(new[] { "A 1", "B 2" }) }, 0, 40);
-            foreach (var item in new IDiagramItem[] { shape, image, symbol, barcode, text, sameImage, list })
+            var paragraph = Place(new TestParagraph(), 0, 60);
+            var grouped = new[] { Place(new TestGeometry(), 0, 80), Place(new TestGeometry(), 20, 80) };
+            foreach (var item in new IDiagramItem[] { shape, image, symbol, barcode, text, sameImage, list, paragraph }.Concat(grouped))
                 graph.AddItem(item);
+            graph.Group(grouped);
 
             var xml = Save(graph);
             Assert.Single(XDocument.Parse(xml).Root.Element(ImageCache.XmlElementName).Elements());
             var loaded = Load(xml).Layers.Single().LogicalItems.ToArray();
 
-            Assert.Equal(new[] { typeof(TestGeometry), typeof(TestImage), typeof(TestSymbolItem), typeof(TestBarcode), typeof(TestText), typeof(TestImage), typeof(TestBarcode) },
+            Assert.Equal(new[] { typeof(TestGeometry), typeof(TestImage), typeof(TestSymbolItem), typeof(TestBarcode), typeof(TestText), typeof(TestImage), typeof(TestBarcode), typeof(TestParagraph), typeof(TestGroup) },
                 loaded.Select(c => c.GetType()));
             Assert.Equal(shape.Bounds, loaded[0].Bounds);
             var rect = Assert.IsType<RectangleGeometry>(((TestGeometry)loaded[0]).Data);
@@ -87,6 +90,7 @@ namespace TalbeRia.Tests.Core
             Assert.Equal(new[] { "5", "10", "15" }, ((TestBarcode)loaded[3]).Source.ToArray());
             Assert.Equal("Hello", ((TestText)loaded[4]).Text);
             Assert.Equal(new[] { "A 1", "B 2" }, ((TestBarcode)loaded[6]).Source);
+            Assert.Equal(grouped.Select(c => c.Bounds), ((TestGroup)loaded[8]).Select(c => c.Bounds));
         }
 
         [Fact]
