@@ -90,10 +90,10 @@ namespace TalbeRia.Core.Media
         {
             bool parsed = false;
 
-            var tokens = new RegexTokens(culture);
+            var tokens = new ParsingContext(culture);
 
-            // Captures the leading "M" together with every character that follows it up to the
-            // first letter. The group therefore includes the "M" itself.
+            // Captures every character that follows the leading "M" up to the first letter: the
+            // start point.
             var startPointMatch = new Regex(tokens.OuterBracket).Match(figureString);
             if (!startPointMatch.Success)
             {
@@ -153,20 +153,26 @@ namespace TalbeRia.Core.Media
             }
         }
 
-        internal class RegexTokens
+        internal class ParsingContext
         {
             private CultureInfo _culture;
             private string _OuterBracket;
             private Dictionary<string, Regex> _AllRegexs;
-            public RegexTokens(CultureInfo culture)
+            public ParsingContext(CultureInfo culture)
             {
                 _culture = culture;
                 // Only the {0} and {1} arguments are passed to the format; the pattern uses
                 // neither, so the culture has no effect on it.
-                _OuterBracket = string.Format(@"^(M[^a-zA-Z]+)", culture.NumberFormat.NumberDecimalSeparator, culture.TextInfo.ListSeparator);
+                _OuterBracket = string.Format(@"^M([^a-zA-Z]+)", culture.NumberFormat.NumberDecimalSeparator, culture.TextInfo.ListSeparator);
                 _AllRegexs = new Dictionary<string, Regex>();
             }
             public CultureInfo Culture { get { return _culture; } }
+            public CultureInfo GetCulture() { return _culture; }
+            /// <summary>
+            /// What may follow a point: white space, the list separator, the next command letter
+            /// or the end of the figure.
+            /// </summary>
+            public string GetSeparatorRegex() { return @"(?:\s+|" + Regex.Escape(_culture.TextInfo.ListSeparator) + @"|(?=[a-zA-Z])|$)"; }
             public string OuterBracket { get { return _OuterBracket; } }
             public void AddRegex(string segType,Regex reg)
             {

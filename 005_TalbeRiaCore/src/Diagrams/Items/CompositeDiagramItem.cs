@@ -10,6 +10,7 @@ using System.Runtime.CompilerServices;
 
 using KBCsv;
 
+using TalbeRia.Core.Collections;
 using TalbeRia.Core.Diagrams.Base;
 using TalbeRia.Core.Diagrams.Collections;
 using TalbeRia.Core.Diagrams.Messaging;
@@ -802,7 +803,7 @@ namespace TalbeRia.Core.Diagrams.Items
 			}
 			// Child states are captured recursively, so applying this state restores every
 			// descendant, not just the group rectangle.
-			return new DiagramItemState(this, bounds, position, size, 0, childState?.ToArray());
+			return new DiagramItemState(this, bounds, position, size, angle, childState?.ToArray());
 		}
 
 		/// <summary>
