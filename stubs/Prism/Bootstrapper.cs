@@ -62,6 +62,7 @@ namespace Prism.Unity
             Container = new UnityContainer();
             Container.RegisterInstance(Logger);
             Container.RegisterInstance(ModuleCatalog);
+            Prism.Mvvm.ViewModelLocator.ViewModelFactory = type => Container.Resolve(type);
             if (runWithDefaultConfiguration)
             {
                 Container.RegisterType<IModuleManager, ModuleManager>(new ContainerControlledLifetimeManager());
