@@ -29,6 +29,25 @@ namespace TalbeRia.App.EditModule
         public static readonly string ElementViewerRegion = "ElementViewerRegion";
         public static readonly string StaticBarRegion = "StaticBarRegion";
 
+        // Navigation parameters the editor reads when it opens a label.
+        public static readonly string Label = "label";
+        public static readonly string CanExpandLength = "AutoLabelLength";
+        public static readonly string IsProtected = "IsProtected";
+        public static readonly string InitialView = "Source";
+
+        // Navigation parameters the editor hands to print preview, under the names it reads.
+        public static readonly string Copies = "copies";
+        public static readonly string HasUnsavedChanges = "openedFromDesigner";
+        public static readonly string EditViewModel = "forcedAbortRequest";
+
+        /// <summary>
+        /// Screen names the editor reports to the app tracker.
+        /// </summary>
+        public static class FeatureViewNames
+        {
+            public static readonly string Edit = "Edit";
+        }
+
         public EditModule(IRegionManager regionManager, IUnityContainer container)
         {
             _regionManager = regionManager;
@@ -53,6 +72,7 @@ namespace TalbeRia.App.EditModule
             _regionManager.RegisterViewWithRegion(ToolBarRegion, typeof(ToolBarContent));
             _regionManager.RegisterViewWithRegion(StaticBarRegion, typeof(RibbonView_StaticBar));
             // Ribbon tabs are listed in the order they are meant to appear in.
+            _regionManager.RegisterViewWithRegion(RibbonRegion, typeof(RibbonView_Insert));
             _regionManager.RegisterViewWithRegion(RibbonRegion, typeof(RibbonView_Format));
             _regionManager.RegisterViewWithRegion(RibbonRegion, typeof(RibbonView_Layout));
             _regionManager.RegisterViewWithRegion(RibbonRegion, typeof(RibbonView_View));
@@ -60,7 +80,7 @@ namespace TalbeRia.App.EditModule
             _regionManager.RegisterViewWithRegion(RibbonRegion, typeof(RibbonView_Print));
             _regionManager.RegisterViewWithRegion(DataSourceManagementRegion, typeof(DataSourceSelectionView));
             _regionManager.RegisterViewWithRegion(DataSourceRegion, typeof(DataSourceManagementView));
-            _regionManager.RegisterViewWithRegion(SupplyOptionsRegion, typeof(SupplyOptionsView));
+            _regionManager.RegisterViewWithRegion(SupplyOptionsRegion, typeof(TalbeRia.Infrastructure.Views.SupplyOptionsView));
             _regionManager.RegisterViewWithRegion(ElementViewerRegion, typeof(ElementViewer));
         }
     }

@@ -51,6 +51,14 @@ namespace TalbeRia.App.Model
         {
         }
 
+        /// <summary>
+        /// A first use of the item, now.
+        /// </summary>
+        public ItemTimestamp(string item, string type)
+            : this(item, type, DateTime.Now, 1u)
+        {
+        }
+
         public ItemTimestamp(string item, string type, DateTime lastOpenTime, uint hitCount)
         {
             m_item = item;

@@ -3,9 +3,8 @@ using System.Drawing;
 using System.Windows;
 using System.Windows.Media;
 using TalbeRia.App.Model;
+using TalbeRia.App.Shared;
 using TalbeRia.Core.Diagrams;
-using TalbeRia.Core.Diagrams.CommonShapes;
-using TalbeRia.Core.Globalization;
 using TalbeRia.Core.Media;
 using Splat;
 using Geometry = System.Windows.Media.Geometry;
@@ -42,6 +41,19 @@ namespace TalbeRia.App.EditModule.Models
             // The conversion runs once and its result is cached, so it is not repeated for each
             // list item that shows the shape.
             _geometry = new Lazy<Geometry>(() => _coreGeometry.ToNative());
+        }
+
+        /// <summary>
+        /// A shape from the application configuration; its geometry is read in the invariant
+        /// culture, a shape with no size gets the default size, and one that does not say it is
+        /// filled is not.
+        /// </summary>
+        public GeometryInfo(GeometryConfigurationElement element)
+            : this(element.Name,
+                   Core.Media.Geometry.CreateGeometryFromString(element.Geometry, System.Globalization.CultureInfo.InvariantCulture),
+                   element.Size.HasValue ? element.Size.Value.FromNative() : _defaultSize,
+                   element.HasFill ?? false)
+        {
         }
 
         public string Name => _name;

@@ -28,6 +28,14 @@ namespace TalbeRia.App.EditModule.Models
             nativeImageState = new Lazy<ImageSource>( () => Image.ToNative() );
         }
 
+        /// <summary>
+        /// A picture opened from a file now, recorded as an image.
+        /// </summary>
+        public ImageInfo( string filename )
+            : this( new ItemTimestamp( filename, LabelConsts.Image ) )
+        {
+        }
+
         #region INotifyPropertyChanged implementation
 
         [SuppressMessage( "ReSharper", "OptionalParameterRefOut" )]

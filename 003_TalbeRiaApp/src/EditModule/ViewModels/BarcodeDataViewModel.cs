@@ -8,6 +8,7 @@ using TalbeRia.Core.Data;
 using TalbeRia.Core.Diagrams.Base;
 using TalbeRia.Core.Diagrams.Items.BarcodeDataSource;
 using TalbeRia.Shared;
+using BindableBase = Prism.Mvvm.BindableBase;
 
 namespace TalbeRia.App.EditModule.ViewModels
 {

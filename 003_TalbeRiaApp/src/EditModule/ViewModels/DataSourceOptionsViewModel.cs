@@ -23,7 +23,7 @@ namespace TalbeRia.App.EditModule.ViewModels
             Tuple.Create('\t', Resources.DataSourceOptionsView_Separators_Tab),
             Tuple.Create('|', Resources.DataSourceOptionsView_Separators_Bar)
         };
-        private readonly CsvEmbedMode[] embedModes = { CsvEmbedMode.Embedded, CsvEmbedMode.External };
+        private readonly CsvEmbedMode[] embedModes = { CsvEmbedMode.Full, CsvEmbedMode.None };
 
         private string dataFile;
         private string title;

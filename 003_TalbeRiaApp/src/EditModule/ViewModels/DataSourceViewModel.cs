@@ -62,7 +62,7 @@ namespace TalbeRia.App.EditModule.ViewModels
 
             // Navigation comes after the editors are notified, so an editor created by it only
             // sees later steps.
-            regionManager.RequestNavigate(EditModule.DataSourceRegion, new Uri("/Controls/EditModule/Views/DataSource/DataEditor.xaml",UriKind.Relative));
+            regionManager.RequestNavigate(EditModule.DataSourceRegion, new Uri(nameof(Views.DataSourceManagementView), UriKind.Relative));
         }
 
         protected override void BeforeFinishInteraction(DataRequest request)

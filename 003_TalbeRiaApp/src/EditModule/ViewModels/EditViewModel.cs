@@ -1,5 +1,4 @@
 using TalbeRia.App.ApplicationModule;
-using TalbeRia.App.Editmodule.Views;
 using TalbeRia.App.EditModule.Commands;
 using TalbeRia.App.EditModule.Events;
 using TalbeRia.App.EditModule.Models;
@@ -29,7 +28,7 @@ using TalbeRia.Infrastructure.Commands;
 using TalbeRia.Infrastructure.Events;
 using TalbeRia.Infrastructure.Help;
 using TalbeRia.Infrastructure.Model;
-using TalbeRia.Infrastructure.Model.ApplicationSettings;
+using static TalbeRia.Infrastructure.Model.ApplicationSettings;
 using TalbeRia.Infrastructure.Utils;
 using TalbeRia.Infrastructure.ViewModels;
 using TalbeRia.Shared;
@@ -67,6 +66,7 @@ using Color = System.Drawing.Color;
 using FontFamily = System.Drawing.FontFamily;
 using Point = System.Windows.Point;
 using Size = System.Windows.Size;
+using SymbolInfo = TalbeRia.App.EditModule.Models.SymbolInfo;
 
 namespace TalbeRia.App.EditModule.ViewModels
 {
@@ -1549,7 +1549,7 @@ namespace TalbeRia.App.EditModule.ViewModels
 
             if (ribbonField != null)
             {
-                item.BindPropertyToField(nameof(IScalableTextDiagramItem.FontName), ribbonField);
+                item.BindPropertyToField(nameof(IScalableTextDiagramItem.TextColor), ribbonField);
                 item.BindPropertyToField(nameof(IGeometryDiagramItem.BorderColor), ribbonField);
             }
 
@@ -1568,7 +1568,7 @@ namespace TalbeRia.App.EditModule.ViewModels
 
             if (ribbonField != null)
             {
-                item.BindPropertyToField(nameof(IScalableTextDiagramItem.FontName), ribbonField);
+                item.BindPropertyToField(nameof(IScalableTextDiagramItem.TextColor), ribbonField);
                 item.BindPropertyToField(nameof(IGeometryDiagramItem.BorderColor), ribbonField);
             }
 
@@ -1994,7 +1994,7 @@ namespace TalbeRia.App.EditModule.ViewModels
         private void PrinterSendJob()
         {
             var printTicket = SelectedPrinter.CreatePrintTicket(label, this.Copies);
-            appTracker.TrackEvent(TrackingActions.Print, TrackingCategories.Print, EditModule.FeatureViewNames.Edit, new[] { new KeyValuePair<int, string>(1, initialView) });
+            appTracker.TrackEvent(TrackingCategories.Print, TrackingActions.Print, EditModule.FeatureViewNames.Edit, new[] { new KeyValuePair<int, string>(1, initialView) });
 
             printNotification.Raise(new PrintEventArgs(printTicket, SelectedPrinter, label.Title, NextPrintOptionAction, UserPageRange));
         }
@@ -2125,8 +2125,8 @@ namespace TalbeRia.App.EditModule.ViewModels
             }
             else
             {
-                title.AppendFormat("{0} {1}x{2} " + Resources.General_UnitCentimenter_Lower, template.Title, template.ActualWidth.ToCentimeters(),
-                    template.ActualLength.ToCentimeters());
+                title.AppendFormat("{0} {1}x{2} " + Resources.General_UnitCentimenter_Lower, template.Title, UnitConvert.ToCentimeters(template.ActualWidth),
+                    UnitConvert.ToCentimeters(template.ActualLength));
             }
 
             title.Append(" - ");

@@ -20,6 +20,7 @@ using Prism.Regions;
 using Prism.Unity;
 using Telerik.Windows;
 using Telerik.Windows.Controls;
+using EditingCommands = System.Windows.Documents.EditingCommands;
 
 namespace TalbeRia.App.EditModule.Views
 {
@@ -43,12 +44,12 @@ namespace TalbeRia.App.EditModule.Views
             bindings.Add(new KeyBinding(EditingCommands.DecreaseFontSize, Key.Oem4, ModifierKeys.Control) { CommandTarget = diagram });
             registerKeys.InputBindings = bindings;
 
-            // The toast trigger is added only from Windows 8 on; on older systems table events
-            // raise no toast.
+            // The toast trigger is added only from Windows 8 on; on older systems a sent print job
+            // raises no toast.
             if (Environment.OSVersion.Version >= Bootstrapper.Windows8Version)
             {
                 var tableEventTrigger = new InteractionRequestTrigger();
-                BindingOperations.SetBinding(tableEventTrigger, EventTriggerBase.SourceObjectProperty, new Binding(@"PublishTableEvent"));
+                BindingOperations.SetBinding(tableEventTrigger, EventTriggerBase.SourceObjectProperty, new Binding(@"PrintJobSentNotification"));
                 tableEventTrigger.Actions.Add(new ToastAction { DisplayTime = TimeSpan.FromSeconds(10) });
                 Interaction.GetTriggers(this).Add(tableEventTrigger);
             }

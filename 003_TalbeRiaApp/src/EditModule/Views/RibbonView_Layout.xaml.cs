@@ -28,7 +28,7 @@ namespace TalbeRia.App.EditModule.Views
 
             // The alignment choices are fixed here in code, so the combo always offers exactly
             // these two targets.
-            alignmentCombo.ItemsSource = new [] {ItemAlignmentTo.Diagram, ItemAlignmentTo.Selection};
+            alignmentCombo.ItemsSource = new [] {ItemAlignmentTo.Surface, ItemAlignmentTo.Selection};
         }
 
         private void OnHorizontalOriginBoxLostFocus(object sender, KeyboardFocusChangedEventArgs e)
