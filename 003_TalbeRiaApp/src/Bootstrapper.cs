@@ -12,6 +12,7 @@ namespace TalbeRia.App
     using TalbeRia.Infrastructure.Print;
     using TalbeRia.PipeWizard;
     using TalbeRia.Shared;
+    using ViewNames = TalbeRia.Shared.ViewNames;
     using Unity;
     using Unity.Lifetime;
     using Prism.Events;
@@ -134,6 +135,8 @@ namespace TalbeRia.App
 
             this.Container.RegisterType<IDiagramItemFactory, TelerikVisualsDiagramItemFactory>(new ContainerControlledLifetimeManager());
             this.Container.RegisterType<ISymbolFactory, SymbolFactory>(new ContainerControlledLifetimeManager());
+            // One context for the shell, built before ApplicationModule loads, and for every view.
+            this.Container.RegisterType<ApplicationContext>(new ContainerControlledLifetimeManager());
 
             // Built up after modules are initialised so the settings and event services it needs
             // can be resolved.

@@ -1,3 +1,4 @@
+using TalbeRia.App.ApplicationModule.Views;
 using TalbeRia.App.ViewModels;
 using TalbeRia.Controls.Diagrams.Visuals.Telerik;
 using TalbeRia.Controls.Utils;
@@ -58,6 +59,15 @@ namespace TalbeRia.App
 			{
 				this.MainGrid.Children.Remove(nonVisibleRichTextBox);
 			});
+		}
+
+		/// <summary>
+		/// The settings dialog shown when the view model raises its settings request.
+		/// </summary>
+		[Dependency]
+		public ApplicationConfigurationView ConfigurationView
+		{
+			set { this.settingsPopup.WindowContent = value; }
 		}
 
 		protected override void OnClosing(System.ComponentModel.CancelEventArgs e)

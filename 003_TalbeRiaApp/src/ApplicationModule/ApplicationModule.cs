@@ -5,6 +5,7 @@ using TalbeRia.GenericLabelWizard;
 using TalbeRia.GHSWizard;
 using TalbeRia.PipeWizard;
 using TalbeRia.Shared;
+using ViewNames = TalbeRia.Shared.ViewNames;
 using TalbeRia.Infrastructure.Views;
 using Unity;
 using Unity.Lifetime;

@@ -50,6 +50,15 @@ namespace TalbeRia.App.Properties {
         }
         
         /// <summary>
+        ///   Looks up a localized string similar to Error.
+        /// </summary>
+        public static string AppErrorDialog_Title {
+            get {
+                return ResourceManager.GetString("AppErrorDialog_Title", resourceCulture);
+            }
+        }
+        
+        /// <summary>
         ///   Looks up a localized string similar to Done.
         /// </summary>
         public static string ApplicationConfigurationView_Done {
@@ -73,6 +82,15 @@ namespace TalbeRia.App.Properties {
         public static string AppRestartDialog_Title {
             get {
                 return ResourceManager.GetString("AppRestartDialog_Title", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to What's New.
+        /// </summary>
+        public static string AppUpdate_Title {
+            get {
+                return ResourceManager.GetString("AppUpdate_Title", resourceCulture);
             }
         }
         
@@ -199,6 +217,78 @@ namespace TalbeRia.App.Properties {
         public static string BarcodeDataView_SingleValue_Data {
             get {
                 return ResourceManager.GetString("BarcodeDataView_SingleValue_Data", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Code39ExtMod43.
+        /// </summary>
+        public static string Common_Barcode_Code39ExtendedMod43_SampleValue {
+            get {
+                return ResourceManager.GetString("Common_Barcode_Code39ExtendedMod43_SampleValue", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Code39Ext.
+        /// </summary>
+        public static string Common_Barcode_Code39Extended_SampleValue {
+            get {
+                return ResourceManager.GetString("Common_Barcode_Code39Extended_SampleValue", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to CODE39MOD43.
+        /// </summary>
+        public static string Common_Barcode_Code39Mod43_SampleValue {
+            get {
+                return ResourceManager.GetString("Common_Barcode_Code39Mod43_SampleValue", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to CODE39.
+        /// </summary>
+        public static string Common_Barcode_Code39_SampleValue {
+            get {
+                return ResourceManager.GetString("Common_Barcode_Code39_SampleValue", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to 1234567890.
+        /// </summary>
+        public static string Common_Barcode_InterleavedTwoOfFable_SampleValue {
+            get {
+                return ResourceManager.GetString("Common_Barcode_InterleavedTwoOfFable_SampleValue", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to TalbeRia.
+        /// </summary>
+        public static string Common_Barcode_QRCode_SampleValue {
+            get {
+                return ResourceManager.GetString("Common_Barcode_QRCode_SampleValue", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Convert Label.
+        /// </summary>
+        public static string Common_LabelConversion_Title {
+            get {
+                return ResourceManager.GetString("Common_LabelConversion_Title", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Please Check This Value.
+        /// </summary>
+        public static string Common_RequestError_FormTitle {
+            get {
+                return ResourceManager.GetString("Common_RequestError_FormTitle", resourceCulture);
             }
         }
         
@@ -880,11 +970,29 @@ namespace TalbeRia.App.Properties {
         }
         
         /// <summary>
+        ///   Looks up a localized string similar to CSV files.
+        /// </summary>
+        public static string CsvDataSourceOptions_CsvFileFilter {
+            get {
+                return ResourceManager.GetString("CsvDataSourceOptions_CsvFileFilter", resourceCulture);
+            }
+        }
+        
+        /// <summary>
         ///   Looks up a localized string similar to Load.
         /// </summary>
         public static string DataSourceManagementView_Button_Load {
             get {
                 return ResourceManager.GetString("DataSourceManagementView_Button_Load", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Data Source Options.
+        /// </summary>
+        public static string DataSourceManagementView_Configuration_Title {
+            get {
+                return ResourceManager.GetString("DataSourceManagementView_Configuration_Title", resourceCulture);
             }
         }
         
@@ -903,6 +1011,24 @@ namespace TalbeRia.App.Properties {
         public static string DataSourceManagementView_Delete_Title {
             get {
                 return ResourceManager.GetString("DataSourceManagementView_Delete_Title", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to This data source is already linked to the label..
+        /// </summary>
+        public static string DataSourceManagementView_DuplicateDataSourceError_Message {
+            get {
+                return ResourceManager.GetString("DataSourceManagementView_DuplicateDataSourceError_Message", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Duplicate Data Source.
+        /// </summary>
+        public static string DataSourceManagementView_DuplicateDataSourceError_Title {
+            get {
+                return ResourceManager.GetString("DataSourceManagementView_DuplicateDataSourceError_Title", resourceCulture);
             }
         }
         
@@ -1233,6 +1359,24 @@ namespace TalbeRia.App.Properties {
         }
         
         /// <summary>
+        ///   Looks up a localized string similar to Access Denied.
+        /// </summary>
+        public static string EditView_AccessDeniedSaving_Title {
+            get {
+                return ResourceManager.GetString("EditView_AccessDeniedSaving_Title", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Admin Mode.
+        /// </summary>
+        public static string EditView_AdminMode {
+            get {
+                return ResourceManager.GetString("EditView_AdminMode", resourceCulture);
+            }
+        }
+        
+        /// <summary>
         ///   Looks up a localized string similar to 1D.
         /// </summary>
         public static string EditView_Barcodes_1D {
@@ -1251,6 +1395,33 @@ namespace TalbeRia.App.Properties {
         }
         
         /// <summary>
+        ///   Looks up a localized string similar to Multiple Types.
+        /// </summary>
+        public static string EditView_Barcodes_MultipleTypes {
+            get {
+                return ResourceManager.GetString("EditView_Barcodes_MultipleTypes", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Barcode Warning.
+        /// </summary>
+        public static string EditView_BarcodeWarning_Title {
+            get {
+                return ResourceManager.GetString("EditView_BarcodeWarning_Title", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Change Supply.
+        /// </summary>
+        public static string EditView_ChangeSupplyOptions_Title {
+            get {
+                return ResourceManager.GetString("EditView_ChangeSupplyOptions_Title", resourceCulture);
+            }
+        }
+        
+        /// <summary>
         ///   Looks up a localized string similar to The selected file could not be opened. It may not be a compatible image file..
         /// </summary>
         public static string EditView_ErrorLoadingImage_Message {
@@ -1265,6 +1436,150 @@ namespace TalbeRia.App.Properties {
         public static string EditView_ErrorLoadingImage_Title {
             get {
                 return ResourceManager.GetString("EditView_ErrorLoadingImage_Title", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Select Data Source File.
+        /// </summary>
+        public static string EditView_ExportData_Title {
+            get {
+                return ResourceManager.GetString("EditView_ExportData_Title", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Failed to save the label: .
+        /// </summary>
+        public static string EditView_FailedToSave {
+            get {
+                return ResourceManager.GetString("EditView_FailedToSave", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to The label could not be saved. Check that the folder exists and that the file is not open in another program..
+        /// </summary>
+        public static string EditView_FailedToSaveNotification {
+            get {
+                return ResourceManager.GetString("EditView_FailedToSaveNotification", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Save Failed.
+        /// </summary>
+        public static string EditView_FailedToSaveTitle {
+            get {
+                return ResourceManager.GetString("EditView_FailedToSaveTitle", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Add Picture.
+        /// </summary>
+        public static string EditView_FileDialog_AddImage {
+            get {
+                return ResourceManager.GetString("EditView_FileDialog_AddImage", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to PNG images.
+        /// </summary>
+        public static string EditView_FileDialog_Filters_FilterImageFiles {
+            get {
+                return ResourceManager.GetString("EditView_FileDialog_Filters_FilterImageFiles", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to PDF documents.
+        /// </summary>
+        public static string EditView_FileDialog_Filters_FilterPdfFiles {
+            get {
+                return ResourceManager.GetString("EditView_FileDialog_Filters_FilterPdfFiles", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to All supported files.
+        /// </summary>
+        public static string EditView_FileDialog_Filters_FilterSupportedFiles {
+            get {
+                return ResourceManager.GetString("EditView_FileDialog_Filters_FilterSupportedFiles", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to SVG symbols.
+        /// </summary>
+        public static string EditView_FileDialog_Filters_FilterSymbolFiles {
+            get {
+                return ResourceManager.GetString("EditView_FileDialog_Filters_FilterSymbolFiles", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to TalbeRia labels.
+        /// </summary>
+        public static string EditView_FileDialog_Filters_FilterTalbeRiaFiles {
+            get {
+                return ResourceManager.GetString("EditView_FileDialog_Filters_FilterTalbeRiaFiles", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Insert Symbol.
+        /// </summary>
+        public static string EditView_ImportGraphics_Title {
+            get {
+                return ResourceManager.GetString("EditView_ImportGraphics_Title", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to No Printers Available.
+        /// </summary>
+        public static string EditView_NoPrintersAvailable_Title {
+            get {
+                return ResourceManager.GetString("EditView_NoPrintersAvailable_Title", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Label Does Not Fit the Printer.
+        /// </summary>
+        public static string EditView_PrinterCannotHandlePage_Title {
+            get {
+                return ResourceManager.GetString("EditView_PrinterCannotHandlePage_Title", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Curved Text.
+        /// </summary>
+        public static string EditView_ScalableCurvedText_Text {
+            get {
+                return ResourceManager.GetString("EditView_ScalableCurvedText_Text", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Text.
+        /// </summary>
+        public static string EditView_ScalableText_Text {
+            get {
+                return ResourceManager.GetString("EditView_ScalableText_Text", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Select Printer.
+        /// </summary>
+        public static string EditView_SelectPrinter_Title {
+            get {
+                return ResourceManager.GetString("EditView_SelectPrinter_Title", resourceCulture);
             }
         }
         
@@ -1315,6 +1630,69 @@ namespace TalbeRia.App.Properties {
         public static string ElementViewer_Title {
             get {
                 return ResourceManager.GetString("ElementViewer_Title", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Error.
+        /// </summary>
+        public static string Exception_ErrorTitle {
+            get {
+                return ResourceManager.GetString("Exception_ErrorTitle", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Access Denied.
+        /// </summary>
+        public static string File_AccessDeniedNotificationTitle {
+            get {
+                return ResourceManager.GetString("File_AccessDeniedNotificationTitle", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to 012345678905.
+        /// </summary>
+        public static string File_NewItemThumbnail_BarcodeType {
+            get {
+                return ResourceManager.GetString("File_NewItemThumbnail_BarcodeType", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Printing.
+        /// </summary>
+        public static string File_PrintingMessage {
+            get {
+                return ResourceManager.GetString("File_PrintingMessage", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to The label library folder cannot be reached. Choose another folder to save the label in..
+        /// </summary>
+        public static string General_AccessDeniedNotificationContent {
+            get {
+                return ResourceManager.GetString("General_AccessDeniedNotificationContent", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to cm.
+        /// </summary>
+        public static string General_UnitCentimenter_Lower {
+            get {
+                return ResourceManager.GetString("General_UnitCentimenter_Lower", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to mm.
+        /// </summary>
+        public static string General_UnitMilimeter_Lower {
+            get {
+                return ResourceManager.GetString("General_UnitMilimeter_Lower", resourceCulture);
             }
         }
         
@@ -1405,6 +1783,15 @@ namespace TalbeRia.App.Properties {
         public static string GettingStartedView_WelcomeTitle {
             get {
                 return ResourceManager.GetString("GettingStartedView_WelcomeTitle", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to A new version is available. Download and install it now?.
+        /// </summary>
+        public static string InstallConfirmation {
+            get {
+                return ResourceManager.GetString("InstallConfirmation", resourceCulture);
             }
         }
         
@@ -1684,6 +2071,51 @@ namespace TalbeRia.App.Properties {
         public static string NountProjectSymbolView_Title {
             get {
                 return ResourceManager.GetString("NountProjectSymbolView_Title", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to No Printer Found.
+        /// </summary>
+        public static string PrinterErrorDialog_Title {
+            get {
+                return ResourceManager.GetString("PrinterErrorDialog_Title", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to The page range goes past the last page of the label..
+        /// </summary>
+        public static string PrintPreviewView_Error_RangeExceedsAvailablePages {
+            get {
+                return ResourceManager.GetString("PrintPreviewView_Error_RangeExceedsAvailablePages", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Page numbers start at 1..
+        /// </summary>
+        public static string PrintPreviewView_Error_RangeMustBeGreaterThanZero {
+            get {
+                return ResourceManager.GetString("PrintPreviewView_Error_RangeMustBeGreaterThanZero", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to The first page of the range must not come after the last page..
+        /// </summary>
+        public static string PrintPreviewView_Error_RangeMustBeOrdered {
+            get {
+                return ResourceManager.GetString("PrintPreviewView_Error_RangeMustBeOrdered", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to The update has been downloaded. Restart now to install it?.
+        /// </summary>
+        public static string RestartConfirmation {
+            get {
+                return ResourceManager.GetString("RestartConfirmation", resourceCulture);
             }
         }
         
@@ -2818,6 +3250,33 @@ namespace TalbeRia.App.Properties {
         public static string SymbolView_Title {
             get {
                 return ResourceManager.GetString("SymbolView_Title", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to A new version is available. Open the update settings?.
+        /// </summary>
+        public static string ToastNotificationInstallConfirmation {
+            get {
+                return ResourceManager.GetString("ToastNotificationInstallConfirmation", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to An update is ready to install. Open the update settings?.
+        /// </summary>
+        public static string ToastNotificationRestartConfirmation {
+            get {
+                return ResourceManager.GetString("ToastNotificationRestartConfirmation", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Software Update.
+        /// </summary>
+        public static string WhatsNewDialog_Title {
+            get {
+                return ResourceManager.GetString("WhatsNewDialog_Title", resourceCulture);
             }
         }
         

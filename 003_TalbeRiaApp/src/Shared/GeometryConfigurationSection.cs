@@ -11,6 +11,11 @@ namespace TalbeRia.App.Shared
     public class GeometryConfigurationSection : ConfigurationSection
     {
         /// <summary>
+        /// The name of the section in the application configuration file.
+        /// </summary>
+        public static readonly string SectionName = "geometries";
+
+        /// <summary>
         /// The empty name makes this the default collection; IsRequired means a section with no
         /// collection fails to load.
         /// </summary>

@@ -1,6 +1,7 @@
 using Unity;
 using Prism.Events;
 using TalbeRia.Shared;
+using TalbeRia.App.Infrastructure;
 using MSINet;
 using System;
 using System.IO;

@@ -368,10 +368,10 @@ namespace TalbeRia.App.ApplicationModule.ViewModels
 
             // LabelWidth.Value is safe because IsValidWidthSpecified rejected null. Length stays
             // null when not entered, which only continuous supplies allow; for example width 50
-            // with no length gives SupplyDimension(50m, null).
+            // with no length gives SupplyDimension(50m, null, null, null).
             var sizeInfo = new SupplyDimension(
                     Convert.ToDecimal(this.LabelWidth.Value),
-                    this.LabelLength != null ? Convert.ToDecimal(this.LabelLength.Value) : (decimal?)null
+                    this.LabelLength != null ? Convert.ToDecimal(this.LabelLength.Value) : (decimal?)null, null, null
                 );
 
             var result = await this._printerManagementService.StoreSupply(
@@ -385,7 +385,7 @@ namespace TalbeRia.App.ApplicationModule.ViewModels
                         null,
                         null,
                         sizeInfo,
-                        this.IsLabelContinues ? SupplyType.Continuous : SupplyType.Die,
+                        this.IsLabelContinues ? SupplyType.Continuous : SupplyType.Gap,
                         orientations[0],
                         orientations.Length > 1 ? orientations[1] : (PageOrientation?)null,
                         this.IsLT9Supply,

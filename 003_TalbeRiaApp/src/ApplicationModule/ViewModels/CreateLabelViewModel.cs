@@ -124,7 +124,7 @@ namespace TalbeRia.App.ApplicationModule.ViewModels
                 : (decimal?) null;
             var label = _labelService.CreateNew(_supplyBrowser.SelectedSupply, _supplyBrowser.SelectedRibbon, length, _supplyBrowser.SelectedOrientation);
             var parameters = new NavigationParameters();
-            parameters.Add("label", label);
+            parameters.Add(NavPayload.LabelTemplate, label);
             // The AutoLabelLength key is added only when it is true, so the editor gets no such
             // key when auto length is off.
             if (AutoLabelLength)
@@ -132,7 +132,7 @@ namespace TalbeRia.App.ApplicationModule.ViewModels
                 parameters.Add("AutoLabelLength", AutoLabelLength);
             }
             // Tells the editor that navigation came from this screen.
-            parameters.Add("Source", "CreateLabelView");
+            parameters.Add(NavPayload.LabelTemplateSource, "CreateLabelView");
             RegionManager.RequestNavigate(RegionNames.MainRegion, ViewNames.EditView, parameters);
         }
 

@@ -1,4 +1,3 @@
-using TalbeRia.App.ApplicationModule.Models;
 namespace TalbeRia.App.ApplicationModule.ViewModels
 {
 	/// <summary>

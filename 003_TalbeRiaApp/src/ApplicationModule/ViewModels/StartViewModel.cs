@@ -230,7 +230,7 @@ namespace TalbeRia.App.ApplicationModule.ViewModels
 
             // Any exception passed as a navigation parameter is shown as an error dialog; a
             // missing or non-exception value is ignored.
-            var e = navigationContext.Parameters[Exception] as System.Exception;
+            var e = navigationContext.Parameters[NavPayload.NotificationException] as System.Exception;
             if (e != null)
             {
                 _errorNotificationRequest.Raise(new Notification

@@ -471,7 +471,7 @@ namespace TalbeRia.App.GenericLabelAssistantModule.ViewModels
             // next view.
             Document = null;
             var navigationParameters = new NavigationParameters();
-            navigationParameters.Add("Label", _labelTemplate);
+            navigationParameters.Add(NavPayload.LabelTemplate, _labelTemplate);
             navigationParameters.Add("PreviousView", "CreateLabelView");
             _regionManager.RequestNavigate(RegionNames.MainRegion, ViewNames.PrintPreviewView, navigationParameters);
         }
@@ -485,7 +485,7 @@ namespace TalbeRia.App.GenericLabelAssistantModule.ViewModels
             _moduleManager.LoadModule(ModuleNames.EditModule);
             Document = null;
             var navigationParameters = new NavigationParameters();
-            navigationParameters.Add("Label", _labelTemplate);
+            navigationParameters.Add(NavPayload.LabelTemplate, _labelTemplate);
             navigationParameters.Add("PreviousView", "CreateLabelView");
             _regionManager.RequestNavigate(RegionNames.MainRegion, ViewNames.EditView, navigationParameters);
         }

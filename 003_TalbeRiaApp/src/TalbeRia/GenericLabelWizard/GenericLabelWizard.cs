@@ -1,5 +1,6 @@
 namespace TalbeRia.GenericLabelWizard
 {
+    using TalbeRia.App;
     using TalbeRia.Infrastructure;
     using TalbeRia.Shared;
     using Prism.Modularity;

@@ -1,0 +1,10 @@
+namespace TalbeRia.App
+{
+    /// <summary>
+    /// Where a label that the editor opens came from.
+    /// </summary>
+    public enum OpenLabelSource
+    {
+        CommandLine
+    }
+}
