@@ -85,10 +85,10 @@ namespace TalbeRia.PipeWizard.DataAccess
                 {
                     var physicalState = (PhysicalState)Enum.Parse(typeof(PhysicalState), dto.PhysicalState);
                     var pressureLevel = (PressureLevel)Enum.Parse(typeof(PressureLevel), dto.Pressure);
-                    // The display text comes from the string resource named "AmmoniaComponent_"
+                    // The display text comes from the string resource named "AmmoniaComponents_"
                     // plus the abbreviation, so an abbreviation of "HSD" is looked up as
-                    // "AmmoniaComponent_HSD".
-                    var description = Properties.Resources.ResourceManager.GetString("AmmoniaComponent_" + dto.Abbreviation);
+                    // "AmmoniaComponents_HSD".
+                    var description = Properties.Resources.ResourceManager.GetString("AmmoniaComponents_" + dto.Abbreviation);
                     ammoniaComponents.Add(new AmmoniaComponent(
                         description,
                         dto.Abbreviation,

@@ -107,9 +107,9 @@ namespace TalbeRia.PipeWizard.DataAccess
                     arrow = arrowsById[dtoArrowOption.ArrowID.Value];
                 }
 
-                // Display names come from resources keyed by prefix plus Key, e.g. Key "Left"
-                // looks up "PipeWizard_Arrow_Left"; a missing resource yields a null name.
-                var name = Resources.ResourceManager.GetString("PipeWizard_Arrow_" + dtoArrowOption.Key);
+                // Display names come from resources keyed by prefix plus Key, e.g. Key "2R"
+                // looks up "ArrowOptions_2R"; a missing resource yields a null name.
+                var name = Resources.ResourceManager.GetString("ArrowOptions_" + dtoArrowOption.Key);
                 arrowOptions.Add(new ArrowOption(
                     name,
                     arrow?.GeometryCache,
@@ -142,7 +142,7 @@ namespace TalbeRia.PipeWizard.DataAccess
                 // per material.
                 var foreColor = await _printerManagementService.GetColorById(dtoMaterialColor.ForeColorID);
                 var backColor = await _printerManagementService.GetColorById(dtoMaterialColor.BackColorID);
-                var name = Resources.ResourceManager.GetString("PipeWizard_Material_" + dtoMaterialColor.Key);
+                var name = Resources.ResourceManager.GetString("MaterialColor_" + dtoMaterialColor.Key);
                 result.Add(new MaterialColor(name, foreColor, backColor));
             }
 

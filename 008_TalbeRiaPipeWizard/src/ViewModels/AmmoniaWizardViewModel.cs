@@ -10,8 +10,6 @@ using TalbeRia.Infrastructure.Model;
 using TalbeRia.Infrastructure.ViewModels;
 using TalbeRia.PipeWizard.DataAccess;
 using TalbeRia.PipeWizard.Models.Ammonia;
-using TalbeRia.Shared.Regions;
-using TalbeRia.Shared.Views;
 using Prism.Commands;
 using Prism.Modularity;
 using Prism.Regions;
@@ -253,7 +251,7 @@ namespace TalbeRia.PipeWizard.ViewModels
 
             var navigationParameters = new NavigationParameters();
             navigationParameters.Add(Constants.TemplateParameterName, _labelTemplate);
-            navigationParameters.Add(Constants.SourceRegionParameterName, ViewNames.Ammonia_WizardView);
+            navigationParameters.Add(Constants.SourceRegionParameterName, ViewNames.AmmoniaWizardView);
 
             RegionManager.RequestNavigate(RegionNames.MainRegion, ViewNames.PrintPreviewView, navigationParameters);
         }
@@ -269,7 +267,7 @@ namespace TalbeRia.PipeWizard.ViewModels
 
             NavigationParameters navigationParameters = new NavigationParameters();
             navigationParameters.Add(Constants.TemplateParameterName, _labelTemplate);
-            navigationParameters.Add(Constants.SourceRegionParameterName, ViewNames.Ammonia_WizardView);
+            navigationParameters.Add(Constants.SourceRegionParameterName, ViewNames.AmmoniaWizardView);
 
             RegionManager.RequestNavigate(RegionNames.MainRegion, ViewNames.EditView, navigationParameters);
         }
@@ -327,10 +325,11 @@ namespace TalbeRia.PipeWizard.ViewModels
 
         private void TimerOnTick(object sender, EventArgs eventArgs)
         {
-            // The tick keeps firing until the label spec, the arrow option and the ribbon info
-            // have all arrived from their async loads. Only then is the template built and the
+            // The tick keeps firing until the label spec, the component, the arrow option and the
+            // ribbon info have all arrived. Only then is the template built and the
             // timer switched off, so early selections are never lost.
             if (SelectedLabelSpecification == null ||
+                _selectedComponent == null ||
                 _selectedArrowOption == null ||
                 _ribbonInfo == null)
                 return;
@@ -444,8 +443,8 @@ namespace TalbeRia.PipeWizard.ViewModels
                     triangleItem.Rotate(Convert.ToSingle(_selectedArrowOption.RotationAngle)));
             }
 
-            // Binds the geometry to the ribbon field, as the boxes and the text are bound too.
-            triangleItem.BindPropertyToField(nameof(triangleItem.Data),
+            // Binds the fill to the ribbon field, as the boxes and the text are bound too.
+            triangleItem.BindPropertyToField(nameof(triangleItem.Background),
                 _labelTemplate.RibbonField);
 
             doc.Graph.AddItem(triangleItem);
@@ -464,7 +463,7 @@ namespace TalbeRia.PipeWizard.ViewModels
                 var item = d.ItemFactory.CreateGeometryDiagramItem();
                 item.ApplyState(item.UpdateBounds(new RectangleF(location, s)));
                 item.Data = _gaugeGeo;
-                item.BindPropertyToField(nameof(item.Data), _labelTemplate.RibbonField);
+                item.BindPropertyToField(nameof(item.Background), _labelTemplate.RibbonField);
                 d.Graph.AddItem(item);
             }
 
@@ -494,7 +493,7 @@ namespace TalbeRia.PipeWizard.ViewModels
             textItem.FontFamily = _fontFamily.Source;
             textItem.LineSpacing = 1;
             textItem.KeepTextAspectRatio = true;
-            textItem.BindPropertyToField(nameof(textItem.Text), _labelTemplate.RibbonField);
+            textItem.BindPropertyToField(nameof(textItem.TextColor), _labelTemplate.RibbonField);
             doc.Graph.AddItem(textItem);
         }
 

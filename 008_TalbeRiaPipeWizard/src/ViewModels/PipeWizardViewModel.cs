@@ -20,7 +20,6 @@ using TalbeRia.PipeWizard.DataAccess;
 using TalbeRia.PipeWizard.Models.Pipe;
 using TalbeRia.PipeWizard.Properties;
 using TalbeRia.Shared;
-using Microsoft.Practices.ObjectBuilder2;
 using Prism.Commands;
 using Prism.Events;
 using Prism.Modularity;
@@ -291,13 +290,13 @@ namespace TalbeRia.PipeWizard.ViewModels
             _labelManagementService = labelManagementService;
             _appTracker = appTracker;
 
-            // Runs off the UI thread; Single throws if there is not exactly one category named
-            // "Pipe". UpdateSupply does nothing until _category is set.
+            // Single throws if there is not exactly one category named "Pipe". UpdateSupply does
+            // nothing until _category is set, so it runs again on the UI context once each loads.
             printerManagementService.GetAvailableSupplyCategories()
-                                    .ContinueWith(t => _category = t.Result.Single(c => c.Name == @"Pipe"));
+                                    .ContinueWith(t => { _category = t.Result.Single(c => c.Name == @"Pipe"); UpdateSupply(); }, TaskScheduler.FromCurrentSynchronizationContext());
 
             printerManagementService.GetAvailableRibbons()
-                                    .ContinueWith(t => _availableRibbons = t.Result);
+                                    .ContinueWith(t => { _availableRibbons = t.Result; UpdateSupply(); }, TaskScheduler.FromCurrentSynchronizationContext());
 
             DisplayUnit = settingsService.GetSettings().DisplayUnit;
 
@@ -310,13 +309,13 @@ namespace TalbeRia.PipeWizard.ViewModels
             repo.GetMaterialColors().ContinueWith(OnMaterialColorsInitialized, TaskScheduler.FromCurrentSynchronizationContext());
         }
         /// <summary>
-        /// Orders options by the entries of _helpTopicBases, matched by Name. First throws if any
-        /// entry has no matching option, and options not listed are left out.
+        /// Keeps the options in the order of the repository's data, the order the view lists them
+        /// in.
         /// </summary>
         private IReadOnlyCollection<ArrowOption> SortArrowOptions(IReadOnlyCollection<ArrowOption> c)
         {
             var result = new List<ArrowOption>();
-            _helpTopicBases.ForEach(currentItem => result.Add((c.First(item => item.Name.Equals(currentItem)))));
+            result.AddRange(c);
 
             return result.AsReadOnly();
         }
@@ -553,7 +552,7 @@ namespace TalbeRia.PipeWizard.ViewModels
             textItem.KeepTextAspectRatio = _isLengthAuto;
             // Text and arrow fill are bound to the ribbon field so they follow the ribbon selected
             // for the template.
-            textItem.BindPropertyToField(@"Text", _brarelioLabelTemplate.RibbonField);
+            textItem.BindPropertyToField(@"TextColor", _brarelioLabelTemplate.RibbonField);
             _brarelioLabelTemplate.DiagramDocument.Graph.AddItem(textItem);
 
             CreateArrowDiagramItems(_brarelioLabelTemplate.DiagramDocument);
@@ -647,7 +646,7 @@ namespace TalbeRia.PipeWizard.ViewModels
                 arrow.Data = _selectedArrowOption.ArrowGeometry;
                 arrow.ApplyState(arrow.UpdateBounds(arrowBounds));
                 arrow.ApplyState(arrow.Rotate((float)_selectedArrowOption.RotationAngle));
-                arrow.BindPropertyToField(@"Fill", _brarelioLabelTemplate.RibbonField);
+                arrow.BindPropertyToField(@"Background", _brarelioLabelTemplate.RibbonField);
 
                 diagramDocument.Graph.AddItem(arrow);
             }
@@ -660,7 +659,7 @@ namespace TalbeRia.PipeWizard.ViewModels
                 arrow.Data = _selectedArrowOption.ArrowGeometry;
                 arrow.ApplyState(arrow.UpdateBounds(arrowBounds));
                 arrow.ApplyState(arrow.Rotate((float)_selectedArrowOption.RotationAngle));
-                arrow.BindPropertyToField(@"Fill", _brarelioLabelTemplate.RibbonField);
+                arrow.BindPropertyToField(@"Background", _brarelioLabelTemplate.RibbonField);
 
                 diagramDocument.Graph.AddItem(arrow);
             }
@@ -708,12 +707,16 @@ namespace TalbeRia.PipeWizard.ViewModels
 
         private IReadOnlyCollection<LabelSpecification> OnLabelSpecificationsInitialized(Task<IReadOnlyCollection<LabelSpecification>> task)
         {
-            return LabelSpecifications = task.Result;
+            LabelSpecifications = task.Result;
+            SelectedLabelSpecification = task.Result.FirstOrDefault();
+            return LabelSpecifications;
         }
 
         private IReadOnlyCollection<MaterialColor> OnMaterialColorsInitialized(Task<IReadOnlyCollection<MaterialColor>> task)
         {
-            return MaterialColors = task.Result;
+            MaterialColors = task.Result;
+            SelectedMaterialColor = task.Result.FirstOrDefault();
+            return MaterialColors;
         }
     }
 }

@@ -1,4 +1,6 @@
 using TalbeRia.Controls;
+using TalbeRia.PipeWizard.ViewModels;
+using Unity;
 using System.Windows;
 
 namespace TalbeRia.PipeWizard.Views
@@ -8,6 +10,16 @@ namespace TalbeRia.PipeWizard.Views
     /// </summary>
     public partial class AmmoniaWizardView : HeaderedView
     {
+        /// <summary>
+        /// Unity injects the view model after construction, and it becomes the DataContext for all
+        /// bindings.
+        /// </summary>
+        [Dependency]
+        public AmmoniaWizardViewModel VM
+        {
+            set { DataContext = value; }
+        }
+
         /// <summary>
         /// Resolved through the container by its module, then added to the main region.
         /// </summary>

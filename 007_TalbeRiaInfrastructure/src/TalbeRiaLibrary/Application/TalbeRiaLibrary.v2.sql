@@ -168,6 +168,11 @@ INSERT INTO Supply (SKU, BaseSKU, CategoryID, BackgroundColorID, LabelWidth, Lab
     ('P-2000-BR', 'P-2000-BR', 3, 8, 2.0, NULL),
     ('P-4000-BR', 'P-4000-BR', 3, 8, 4.0, NULL);
 
+-- Ammonia pipe markers: die-cut yellow labels whose length the ammonia pipe wizard lays out.
+INSERT INTO Supply (SKU, BaseSKU, CategoryID, BackgroundColorID, LabelWidth, LabelLength) VALUES
+    ('A-2080-YL', 'A-2080-YL', 2, 5, 2.0, 8.0),
+    ('A-4160-YL', 'A-4160-YL', 2, 5, 4.0, 16.0);
+
 -- 12001 is the ribbon the ammonia pipe wizard asks for by SKU.
 INSERT INTO Ribbon (SKU, ColorID, Width) VALUES
     ('12001', 2, 4.33),
