@@ -43,6 +43,7 @@ namespace TalbeRia.App.ApplicationModule
 
             // PIPE wizard
             container.RegisterType<IxtaVexWizard, PipeWizard.PipeWizard>("pipe_wizard_name", new ContainerControlledLifetimeManager());
+            container.RegisterType<IxtaVexWizard, PipeWizard.AmmoniaWizard>("ammonia_wizard_name", new ContainerControlledLifetimeManager());
 
             // GenericLabel wizard
             container.RegisterType<IxtaVexWizard, GenericLabelWizard.GenericLabelWizard>("generic_label_wizard_name", new ContainerControlledLifetimeManager());
