@@ -102,12 +102,12 @@ namespace TalbeRia.Controls
         /// </summary>
         private static readonly IDictionary<ICommand, ItemAlignment> commandAlignments =
             new Dictionary<ICommand, ItemAlignment> {
-                { DiagramCommands.AlignHorizontalLeftCommand, ItemAlignment.Left },
-                { DiagramCommands.AlignHorizontalCenterCommand, ItemAlignment.Horizontal },
-                { DiagramCommands.AlignHorizontalRightCommand, ItemAlignment.Right },
-                { DiagramCommands.AlignVerticalBottomCommand, ItemAlignment.Bottom },
-                { DiagramCommands.AlignVerticalCenterCommand, ItemAlignment.Vertical },
-                { DiagramCommands.AlignVerticalTopCommand, ItemAlignment.Top }
+                { DiagramCommands.AlignHorizontalLeftCommand, ItemAlignment.HorizontalLeft },
+                { DiagramCommands.AlignHorizontalCenterCommand, ItemAlignment.HorizontalCenter },
+                { DiagramCommands.AlignHorizontalRightCommand, ItemAlignment.HorizontalRight },
+                { DiagramCommands.AlignVerticalBottomCommand, ItemAlignment.VerticalBottom },
+                { DiagramCommands.AlignVerticalCenterCommand, ItemAlignment.VerticalCenter },
+                { DiagramCommands.AlignVerticalTopCommand, ItemAlignment.VerticalTop }
             };
 
         #endregion
@@ -521,7 +521,7 @@ namespace TalbeRia.Controls
             var layers = items.Select(diagram.Graph.LayerForItem).ToArray();
             diagram.Graph.UndoRedoService.Execute(
                 new UndoableDelegateCommand<IDiagramItem[], IDiagramLayer[]>(
-                    Resources.DeleteItem,
+                    Properties.Resources.DeleteItem,
                     items,
                     layers,
                     (it, lr) => diagram.Graph.RemoveItems(it),
@@ -570,7 +570,7 @@ namespace TalbeRia.Controls
 
             ItemAlignmentTo to;
             // A missing or unparsable parameter aligns relative to the diagram.
-            if (!Enum.TryParse(Convert.ToString(e.Parameter), out to)) to = ItemAlignmentTo.Diagram;
+            if (!Enum.TryParse(Convert.ToString(e.Parameter), out to)) to = ItemAlignmentTo.Surface;
 
             var command = diagram.Graph.ManipulationService.CreateAlignCommand(
                 diagram.Selection.ToArray(),
@@ -662,7 +662,7 @@ namespace TalbeRia.Controls
                 .ToArray();
             // Items that cannot move produce null commands and are dropped, so the chain can be
             // empty. Add records the commands; it does not execute them here.
-            diagram.Graph.UndoRedoService.Add(new UndoableCommandsChain(Resources.PresentationBroughtUpCommand, commands));
+            diagram.Graph.UndoRedoService.Add(new UndoableCommandsChain(Properties.Resources.PresentationBroughtUpCommand, commands));
 
         }
 
@@ -680,7 +680,7 @@ namespace TalbeRia.Controls
                 .Where(command => command != null)
                 .ToArray();
 
-            diagram.Graph.UndoRedoService.Add(new UndoableCommandsChain(Resources.PresentationBroughtDownCommand, commands));
+            diagram.Graph.UndoRedoService.Add(new UndoableCommandsChain(Properties.Resources.PresentationBroughtDownCommand, commands));
 
         }
 
@@ -695,7 +695,7 @@ namespace TalbeRia.Controls
             var topLayer = diagram.Layers.TopLayer;
             var commands = diagram.Selection.Select(item => topLayer.BringToTop(item)).Where(command => command != null).ToArray();
 
-            diagram.Graph.UndoRedoService.Add(new UndoableCommandsChain(Resources.PresentationBroughtToTopCommand, commands));
+            diagram.Graph.UndoRedoService.Add(new UndoableCommandsChain(Properties.Resources.PresentationBroughtToTopCommand, commands));
 
         }
 
@@ -710,7 +710,7 @@ namespace TalbeRia.Controls
             var topLayer = diagram.Layers.TopLayer;
             var commands = diagram.Selection.Select(item => topLayer.BringToBack(item)).Where(command => command != null).ToArray();
 
-            diagram.Graph.UndoRedoService.Add(new UndoableCommandsChain(Resources.PresentationBroughtToBackCommand, commands));
+            diagram.Graph.UndoRedoService.Add(new UndoableCommandsChain(Properties.Resources.PresentationBroughtToBackCommand, commands));
 
         }
 
@@ -724,7 +724,7 @@ namespace TalbeRia.Controls
             if (diagram?.Graph == null) return;
 
             var invertableItems = from item in diagram.Selection.OfType<IInvertableDiagramItem>() select item;
-            var aggregator = new UndoableCommandAggregator(Resources.ChangeColors, diagram.Graph.UndoRedoService);
+            var aggregator = new UndoableCommandAggregator(Properties.Resources.ChangeColors, diagram.Graph.UndoRedoService);
             foreach (IInvertableDiagramItem item in invertableItems) item.InvertColors(aggregator);
             aggregator.Execute();
         }
@@ -761,7 +761,7 @@ namespace TalbeRia.Controls
 
             var commands = groups.Select(group => diagram.Graph.Ungroup(group)).ToArray();
             // An undo step is recorded only when at least one group was selected.
-            if (commands.Any()) diagram.Graph.UndoRedoService.Add(new UndoableCommandsChain(Resources.UngroupItems, commands));
+            if (commands.Any()) diagram.Graph.UndoRedoService.Add(new UndoableCommandsChain(Properties.Resources.UngroupItems, commands));
 
         }
 
@@ -968,7 +968,7 @@ namespace TalbeRia.Controls
             // Redo swaps the scalable item for the new paragraph and selects it; undo reverses the
             // swap and restores the old selection.
             diagram.Graph.UndoRedoService.Execute(
-                new UndoableDelegateCommand<Tuple<IDiagramItem, IDiagramItem>>(Resources.ConvertToParagraph, diagramItems, 
+                new UndoableDelegateCommand<Tuple<IDiagramItem, IDiagramItem>>(Properties.Resources.ConvertToParagraph, diagramItems, 
                 item => {  diagram.Graph.RemoveItem(item.Item1); diagram.Graph.AddItem(item.Item2); diagram.Graph.SelectionService.Select(item.Item2); }, 
                 item => {  diagram.Graph.RemoveItem(item.Item2); diagram.Graph.AddItem(item.Item1); diagram.Graph.SelectionService.Select(item.Item1); } 
             ));
@@ -991,7 +991,7 @@ namespace TalbeRia.Controls
             var diagramItems = paragraphItems.Select(item => Tuple.Create<IDiagramItem, IDiagramItem>(item, item.ConvertToScalableText())).Single();
 
             diagram.Graph.UndoRedoService.Execute(
-                new UndoableDelegateCommand<Tuple<IDiagramItem, IDiagramItem>>(Resources.ConvertToParagraph, diagramItems,
+                new UndoableDelegateCommand<Tuple<IDiagramItem, IDiagramItem>>(Properties.Resources.ConvertToParagraph, diagramItems,
                 item => { diagram.Graph.RemoveItem(item.Item1); diagram.Graph.AddItem(item.Item2); diagram.Graph.SelectionService.Select(item.Item2); },
                 item => { diagram.Graph.RemoveItem(item.Item2); diagram.Graph.AddItem(item.Item1); diagram.Graph.SelectionService.Select(item.Item1); }
             ));
@@ -1110,7 +1110,7 @@ namespace TalbeRia.Controls
                 // selection: 90 degrees when the text is currently horizontal, 0 otherwise. This
                 // rotation goes straight to the undo service as its own step, separate from the
                 // aggregator.
-                if (item is IScalableTextDiagramItem && !(item is IScalableCurvedTextDiagramItem) && e.Command is RoutedUICommand && (e.Command as RoutedUICommand).Name == "ToggleTextDirection") {
+                if (item is IScalableTextDiagramItem && !(item is IScalableCurvedTextDiagramItem) && e.Command is RoutedUICommand && (e.Command as RoutedUICommand).Name == nameof(EditingCommands.ToggleTextDirectionCommand)) {
                     var graphController = diagram.Graph;
                     int rotationAngle = (item as IScalableTextDiagramItem).IsTextHorizontal ? 90 : 0;
                     graphController.UndoRedoService.Execute(graphController.ManipulationService.CreateRotateCommand(diagram.Selection, rotationAngle, true) as IUndoableCommand);

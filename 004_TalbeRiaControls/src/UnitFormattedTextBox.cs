@@ -110,9 +110,9 @@ namespace TalbeRia.Controls
 
             char lastChar = text[text.Length - 1];
 
-            // Single-character unit symbols are checked first; note the plain '"' and "px" written
-            // by UpdateText are not stripped here.
-            if (lastChar == '\u2033' || lastChar == '\u339D')
+            // Single-character unit symbols are checked first, the '"' that UpdateText writes among
+            // them.
+            if (lastChar == '\u2033' || lastChar == '\u339D' || lastChar == '"')
             {
                 text = text.Remove(text.Length - 1, 1);
             }
@@ -123,6 +123,10 @@ namespace TalbeRia.Controls
             else if (text.EndsWith("mil"))
             {
                 text = text.Remove(text.Length - ("mil".Length), ("mil".Length));
+            }
+            else if (text.EndsWith("px"))
+            {
+                text = text.Remove(text.Length - ("px".Length), ("px".Length));
             }
 
             // Trim removes any space left between number and suffix.

@@ -1,7 +1,8 @@
 // Stand-in for Neodynamic Barcode Professional for WPF: the value kinds of its control
 // (Neodynamic.WPF Symbology, Alignment, BarcodeUnit, FontUnit, BearerBarStyle), with the members
-// the program names. The program also uses two symbologies by number only, (Symbology)36 and
-// (Symbology)76; they have no name here.
+// the program names; the symbologies the app offers are named as the app names them. The program
+// also uses two symbologies by number only, (Symbology)36 and (Symbology)76; they have no name
+// here.
 namespace Neodynamic.WPF
 {
 	public enum Symbology
@@ -16,6 +17,13 @@ namespace Neodynamic.WPF
 		QRCode,
 		MicroQRCode,
 		DataMatrix,
+		UpcEanExtensions,
+		InterleavedTwoOfFive,
+		Code39Extended,
+		Code39Mod43,
+		Code39ExtendedMod43,
+		Code93,
+		MicroPdf417,
 	}
 
 	/// <summary>

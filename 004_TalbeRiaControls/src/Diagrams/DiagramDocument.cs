@@ -3,15 +3,11 @@ using System.Threading.Tasks;
 using TalbeRia.Core.Diagrams;
 using TalbeRia.Core.Diagrams.Base;
 using TalbeRia.Core.Diagrams.Commands;
-using TalbeRia.Core.Diagrams.Elements;
 using TalbeRia.Core.Diagrams.Messaging;
 using TalbeRia.Core.Diagrams.Serialization;
-using TalbeRia.Core.Symbols;
 using TalbeRia.Shared;
-using TalbeRia.Shared.Extensions;
 using Prism.Logging;
 using System.ComponentModel;
-using TalbeRia.Core.DataSources;
 using TalbeRia.Core.Diagrams.Services;
 
 namespace TalbeRia.Controls.Diagrams

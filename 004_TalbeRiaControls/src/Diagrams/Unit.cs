@@ -8,6 +8,8 @@ namespace TalbeRia.Controls.Diagrams
         Pixels,
         Inches,
         Mils,
-        Centimeters
+        Centimeters,
+        Imperial,
+        Millimeter
     }
 }

@@ -54,5 +54,93 @@ namespace TalbeRia.Controls.Properties
                 resourceCulture = value;
             }
         }
+
+        /// <summary>
+        ///   Looks up a localized string similar to Change colors.
+        /// </summary>
+        internal static string ChangeColors
+        {
+            get
+            {
+                return ResourceManager.GetString("ChangeColors", resourceCulture);
+            }
+        }
+
+        /// <summary>
+        ///   Looks up a localized string similar to Convert text.
+        /// </summary>
+        internal static string ConvertToParagraph
+        {
+            get
+            {
+                return ResourceManager.GetString("ConvertToParagraph", resourceCulture);
+            }
+        }
+
+        /// <summary>
+        ///   Looks up a localized string similar to Delete.
+        /// </summary>
+        internal static string DeleteItem
+        {
+            get
+            {
+                return ResourceManager.GetString("DeleteItem", resourceCulture);
+            }
+        }
+
+        /// <summary>
+        ///   Looks up a localized string similar to Bring down.
+        /// </summary>
+        internal static string PresentationBroughtDownCommand
+        {
+            get
+            {
+                return ResourceManager.GetString("PresentationBroughtDownCommand", resourceCulture);
+            }
+        }
+
+        /// <summary>
+        ///   Looks up a localized string similar to Send to back.
+        /// </summary>
+        internal static string PresentationBroughtToBackCommand
+        {
+            get
+            {
+                return ResourceManager.GetString("PresentationBroughtToBackCommand", resourceCulture);
+            }
+        }
+
+        /// <summary>
+        ///   Looks up a localized string similar to Bring to top.
+        /// </summary>
+        internal static string PresentationBroughtToTopCommand
+        {
+            get
+            {
+                return ResourceManager.GetString("PresentationBroughtToTopCommand", resourceCulture);
+            }
+        }
+
+        /// <summary>
+        ///   Looks up a localized string similar to Bring up.
+        /// </summary>
+        internal static string PresentationBroughtUpCommand
+        {
+            get
+            {
+                return ResourceManager.GetString("PresentationBroughtUpCommand", resourceCulture);
+            }
+        }
+
+        /// <summary>
+        ///   Looks up a localized string similar to Ungroup items.
+        /// </summary>
+        internal static string UngroupItems
+        {
+            get
+            {
+                return ResourceManager.GetString("UngroupItems", resourceCulture);
+            }
+        }
     }
 }

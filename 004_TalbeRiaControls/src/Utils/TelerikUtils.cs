@@ -38,5 +38,13 @@ namespace TalbeRia.Controls.Utils
                     return RadTextAlignment.Left;
             }
         }
+
+        /// <summary>
+        /// The same mapping for the label model's alignment, whose values match the WPF enum's.
+        /// </summary>
+        public static RadTextAlignment FromNative(this TalbeRia.Core.Diagrams.TextAlignment alignment)
+        {
+            return ((TextAlignment)alignment).FromNative();
+        }
     }
 }

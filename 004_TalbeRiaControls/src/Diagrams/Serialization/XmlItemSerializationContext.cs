@@ -1,5 +1,6 @@
 using System;
 using System.Diagnostics.CodeAnalysis;
+using JetBrains.Annotations;
 using System.Windows;
 using System.Xml.Linq;
 using TalbeRia.Core.Diagrams.Base;

@@ -30,7 +30,7 @@ namespace TalbeRia.Controls.Diagrams.Tools
                 // Remembered so that edit mode can be switched off later, when the selection
                 // changes.
                 _set = ItemDirectlyUnderMouse as IEditableItem;
-                _set.ExecuteCommand(ShapeCommands.ToggleEditModeCommand, true);
+                _set.ExecuteCommand(ShapeCommands.ToggleEditModeCommand, true, null);
                 e.Handled = true;
             }
         }
@@ -71,7 +71,7 @@ namespace TalbeRia.Controls.Diagrams.Tools
             // selection keep it active.
             if (_set != null && !_selection.Contains((IDiagramItem)_set))
             {
-                _set.ExecuteCommand(ShapeCommands.ToggleEditModeCommand, false);
+                _set.ExecuteCommand(ShapeCommands.ToggleEditModeCommand, false, null);
                 _set = null;
             }
         }

@@ -8,7 +8,6 @@ using TalbeRia.Core.Diagrams.Base;
 using TalbeRia.Core.Diagrams.Commands;
 using TalbeRia.Core.Diagrams.Services;
 using TalbeRia.Core.Diagrams.Snapping;
-using TalbeRia.Core.Diagrams.Utility;
 using Splat;
 using TalbeRia.Core;
 using Point = System.Windows.Point;

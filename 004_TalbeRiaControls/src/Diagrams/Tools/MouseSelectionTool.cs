@@ -4,7 +4,6 @@ using System.Windows.Input;
 using TalbeRia.Controls.Diagrams.Visuals.Adorners;
 using TalbeRia.Core.Diagrams.Base;
 using TalbeRia.Core.Diagrams.Services;
-using TalbeRia.Core.Diagrams.Utility;
 using TalbeRia.Controls.Utils;
 using Splat;
 using TalbeRia.Core;

@@ -106,7 +106,7 @@ namespace TalbeRia.Controls.Diagrams.Tools
             var rects = new List<RectangleF>();
             if (_diagram.SnappingOptions.SnapToItems)
                 rects.AddRange(
-                    _graph.TopLayer().VisibleItems().Items.Except(_graph.SelectionService.Selection).Select(c => c.Bounds));
+                    DiagramItemFilter.TopLayer(_graph).VisibleItems().Items.Except(_graph.SelectionService.Selection).Select(c => c.Bounds));
 
             if (_diagram.SnappingOptions.SnapToSurface)
                 rects.Add(new RectangleF(PointF.Empty, _graph.SurfaceAreaSize));

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Diagnostics.CodeAnalysis;
+using JetBrains.Annotations;
 using System.Linq;
 using System.Windows.Input;
 using TalbeRia.Controls.Utils;
@@ -115,6 +116,14 @@ namespace TalbeRia.Controls.Diagrams.Tools
         internal void InitializeDefaultTools()
         {
             RegisterDefaultTools();
+        }
+
+        /// <summary>
+        /// Registers the default tools; they attach to the diagram once a document is shown.
+        /// </summary>
+        public void AttachInputManager()
+        {
+            InitializeDefaultTools();
         }
         #endregion
 

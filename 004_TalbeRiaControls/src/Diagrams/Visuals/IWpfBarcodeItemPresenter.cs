@@ -95,6 +95,10 @@ namespace TalbeRia.Controls.Diagrams.Visuals
         /// <summary>
         /// checksum is rendered above the barcode.
         /// </summary>
-        Above
+        Above,
+        /// <summary>
+        /// no checksum position is given; the options leave it out of the saved file.
+        /// </summary>
+        Off
     }
 }

@@ -103,7 +103,7 @@ namespace TalbeRia.Controls.Diagrams.Visuals
         {
             // Selection count is bound alongside the angle so that the frame shows rotation only
             // when exactly one item is selected.
-            var selectionCountBinding = new Binding(nameof(ICompositeDiagramItem.TotalSelectedItems))
+            var selectionCountBinding = new Binding(nameof(ICompositeDiagramItem.Count))
             {
                 Source = c
             };

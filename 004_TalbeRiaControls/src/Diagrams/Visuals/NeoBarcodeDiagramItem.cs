@@ -79,6 +79,17 @@ namespace TalbeRia.Controls.Diagrams.Visuals
                 {"QR Code", Symbology.QRCode },
                 {"MicroQR Code", Symbology.MicroQRCode },
                 {"Data Matrix", Symbology.DataMatrix },
+                // The names the app's barcode list gives the item's Type.
+                {"UpcEanExtensions", Symbology.UpcEanExtensions },
+                {"InterleavedTwoOfFive", Symbology.InterleavedTwoOfFive },
+                {"Code39Extended", Symbology.Code39Extended },
+                {"Code39Mod43", Symbology.Code39Mod43 },
+                {"Code39ExtendedMod43", Symbology.Code39ExtendedMod43 },
+                {"Code93", Symbology.Code93 },
+                {"DataMatrix", Symbology.DataMatrix },
+                {"MicroPdf417", Symbology.MicroPdf417 },
+                {"Pdf417", Symbology.PDF417 },
+                {"QRCode", Symbology.QRCode },
             };
         }
 
@@ -466,10 +477,10 @@ namespace TalbeRia.Controls.Diagrams.Visuals
         #region BarcodeExtensions
         BearerBarStyle IWpfBarcodeItemPresenter.BearerBars 
         { 
-            get => this.barcodeElement.BearerBarStyle; 
+            get => (BearerBarStyle)this.barcodeElement.BearerBarStyle; 
             set
             {
-                this.barcodeElement.BearerBarStyle = value;
+                this.barcodeElement.BearerBarStyle = (Neodynamic.WPF.BearerBarStyle)value;
             }
         }
 

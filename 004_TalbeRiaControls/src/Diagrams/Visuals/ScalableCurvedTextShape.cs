@@ -4,7 +4,6 @@ using System.Windows.Controls;
 using System.Windows.Media;
 using System.Windows.Shapes;
 using static System.Net.Mime.MediaTypeNames;
-using TalbeRia.Core.Diagrams.Model;
 using TalbeRia.Controls.Diagrams.Containers;
 
 

@@ -52,7 +52,7 @@ namespace TalbeRia.Controls.Diagrams.Visuals
             new MenuInformation("Cut", ApplicationCommands.Cut),
             new MenuInformation("Copy", ApplicationCommands.Copy),
             new MenuInformation("Paste", ApplicationCommands.Paste),
-            new MenuInformation("Delete", EditingCommands.Delete)
+            new MenuInformation("Delete", System.Windows.Documents.EditingCommands.Delete)
         };
         private System.Windows.Documents.FlowDocument document;
 
@@ -121,7 +121,7 @@ namespace TalbeRia.Controls.Diagrams.Visuals
             TextAlignment textAlignment = TextAlignment.Left)
         {
             var paragraph = CreateParagraph(text);
-            paragraph.TextAlignment = textAlignment;
+            paragraph.TextAlignment = (System.Windows.TextAlignment)textAlignment;
             if (isBold)
             {
                 paragraph.FontWeight = FontWeights.Bold;
@@ -149,7 +149,7 @@ namespace TalbeRia.Controls.Diagrams.Visuals
 
             if (!Double.IsNaN(fontSize))
             {
-                paragraph.FontSize = Unit.PointToDip(fontSize);
+                paragraph.FontSize = global::Telerik.Windows.Documents.Media.Unit.PointToDip(fontSize);
             }
 
             Document = new System.Windows.Documents.FlowDocument(paragraph);
@@ -165,7 +165,7 @@ namespace TalbeRia.Controls.Diagrams.Visuals
             result.TextColor = range.GetPropertyValue(TextElement.ForegroundProperty).SafeDependencyPropertyCast<SolidColorBrush>()
                 .Color.FromNative();
             result.FontFamily = range.GetPropertyValue(TextElement.FontFamilyProperty).SafeDependencyPropertyCast<FontFamily>().Source;
-            result.TextAlignment = range.GetPropertyValue(Block.TextAlignmentProperty).SafeDependencyPropertyCast(System.Windows.TextAlignment.Left);
+            result.TextAlignment = (TextAlignment)range.GetPropertyValue(Block.TextAlignmentProperty).SafeDependencyPropertyCast(System.Windows.TextAlignment.Left);
             result.IsBold = range.GetPropertyValue(TextElement.FontWeightProperty).SafeDependencyPropertyCast<FontWeight>() ==
                 FontWeights.Bold;
             result.IsUnderline = range.GetPropertyValue(System.Windows.Documents.Paragraph.TextDecorationsProperty) ==
@@ -192,7 +192,7 @@ namespace TalbeRia.Controls.Diagrams.Visuals
 
             var fontFamily = range.GetPropertyValue(TextElement.FontFamilyProperty).SafeDependencyPropertyCast<FontFamily>().Source;
 
-            TextAlignment alignment = range.GetPropertyValue(Block.TextAlignmentProperty).SafeDependencyPropertyCast(System.Windows.TextAlignment.Left);
+            TextAlignment alignment = (TextAlignment)range.GetPropertyValue(Block.TextAlignmentProperty).SafeDependencyPropertyCast(System.Windows.TextAlignment.Left);
 
             var isBold = range.GetPropertyValue(TextElement.FontWeightProperty).SafeDependencyPropertyCast<FontWeight>() ==
                 FontWeights.Bold;

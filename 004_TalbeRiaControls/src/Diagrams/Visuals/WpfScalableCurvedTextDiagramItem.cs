@@ -1,18 +1,14 @@
-using TalbeRia.Core.BarcodeObjects;
 using TalbeRia.Core.Diagrams.Base;
 using TalbeRia.Core.Diagrams.Commands;
-using TalbeRia.Core.Diagrams.General;
 using TalbeRia.Core.Diagrams.Properties;
 using TalbeRia.Core.Diagrams.Serialization;
 using TalbeRia.Core.Diagrams.Services;
-using TalbeRia.Core.ExtensionTypes;
 using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Windows;
 using System.Windows.Input;
 using System.Windows.Media;
-using TalbeRia.Core.BarcodeObjects.BarcodeAdapter;
 using Telerik.Windows.Controls;
 using System.Windows.Media.TextFormatting;
 
@@ -25,7 +21,7 @@ namespace TalbeRia.Controls.Diagrams.Visuals
     /// </summary>
     double _rotation; //Use to set pass the value to arcsegment
     PathGeometry _path = null;
-    double _fontSize;
+    double _fontSize = 12; // set before the base constructor builds the visual with it
     bool _isCurvedText;
     double _moveUpDownLength;
     double _moveLeftRightLength;
@@ -192,7 +188,7 @@ namespace TalbeRia.Controls.Diagrams.Visuals
 
     protected virtual void OnFontSizeChanged(double oldFontSize, double newFontSize)
     {
-      this.Visual.FontSize = newFontSize;
+      this.mVisual.FontSize = newFontSize;
     }
 
     public override void Serialize(XmlSerializationInfo info)
@@ -227,7 +223,7 @@ namespace TalbeRia.Controls.Diagrams.Visuals
     protected override void CreateVisual()
     {
 
-      this.Visual = new ScalableCurvedTextShape(this)
+      this.mVisual = new ScalableCurvedTextShape(this)
       {
         SnapsToDevicePixels = true,
         FontFamily = new System.Windows.Media.FontFamily("Arial"),

@@ -130,7 +130,7 @@ namespace TalbeRia.Controls.Diagrams.Visuals
 
         protected override void OnTextAlignmentChanged(TextAlignment oldTextAlignment, TextAlignment newTextAlignment)
         {
-            mVisual.TextAlignment = newTextAlignment;
+            mVisual.TextAlignment = (System.Windows.TextAlignment)newTextAlignment;
         }
 
         protected override void OnTextWidthChanged(float oldTextWidth, float newTextWidth)

@@ -15,7 +15,7 @@ namespace TalbeRia.Controls.Diagrams.Visuals
     {
         protected override IItemFactory<ParagraphModel> CreateParagraphModelFactory()
         {
-            return new SimpleItemFactory<ParagraphModel>("XamlParagraph", () => new XamlParagraphModel(this));
+            return new SimpleItemFactory<ParagraphModel>("Paragraph", () => new XamlParagraphModel(this));
         }
 
         public override object Build()
@@ -50,13 +50,13 @@ namespace TalbeRia.Controls.Diagrams.Visuals
         protected override IItemFactory<IInlineModel> CreateInlineModelFactory()
         {
             return new DictionaryItemFactory<IInlineModel>()
-                .AddCreateFunction("XamlInline", () => new XamlRunModel(this))
-                .AddCreateFunction("XamlLineBreak", () => new XamlLineBreakModel());
+                .AddCreateFunction("Run", () => new XamlRunModel(this))
+                .AddCreateFunction("lb", () => new XamlLineBreakModel());
         }
 
         protected override void OnTextAlignmentChanged(TalbeRia.Core.Diagrams.TextAlignment oldTextAlignment, TalbeRia.Core.Diagrams.TextAlignment newTextAlignment)
         {
-            PerformParagraphOperation(paragraph => paragraph.TextAlignment = newTextAlignment);
+            PerformParagraphOperation(paragraph => paragraph.TextAlignment = (System.Windows.TextAlignment)newTextAlignment);
         }
 
         protected override void OnLineSpacingChanged(LineSpacing oldLineSpacing, LineSpacing newLineSpacing)
@@ -69,7 +69,7 @@ namespace TalbeRia.Controls.Diagrams.Visuals
                     spacing = newLineSpacing.Value;
                 }
 
-                var nativeLineSpacing = Unit.PointToDip(spacing);
+                var nativeLineSpacing = global::Telerik.Windows.Documents.Media.Unit.PointToDip(spacing);
 
                 TextOperations.SetLineSpacing(paragraph, nativeLineSpacing);
             });
@@ -82,7 +82,7 @@ namespace TalbeRia.Controls.Diagrams.Visuals
 
         protected override void OnFontSizeChanged(float oldFontSize, float newFontSize)
         {
-            PerformParagraphOperation(paragraph => paragraph.FontSize = Unit.PointToDip(newFontSize));
+            PerformParagraphOperation(paragraph => paragraph.FontSize = global::Telerik.Windows.Documents.Media.Unit.PointToDip(newFontSize));
         }
 
         protected override void OnIsBoldChanged(bool old, bool value)
@@ -124,7 +124,7 @@ namespace TalbeRia.Controls.Diagrams.Visuals
 
         public Paragraph Build()
         {
-            paragraph = new Paragraph { TextAlignment = TextAlignment.Left };
+            paragraph = new Paragraph { TextAlignment = System.Windows.TextAlignment.Left };
             foreach (IXamlInlineModel run in Inlines)
             {
                 paragraph.Inlines.Add(run.Build());

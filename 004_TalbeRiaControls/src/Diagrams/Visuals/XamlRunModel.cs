@@ -39,7 +39,7 @@ namespace TalbeRia.Controls.Diagrams.Visuals
         {
             // The model's size is in points and WPF wants device-independent pixels, so it is
             // converted here.
-            ActionToInline(span => { span.FontSize = Unit.PointToDip(newFontSize); });
+            ActionToInline(span => { span.FontSize = global::Telerik.Windows.Documents.Media.Unit.PointToDip(newFontSize); });
         }
 
         protected override void OnIsBoldChanged(bool old, bool value)

@@ -1,4 +1,5 @@
 using System.Windows;
+using System.Windows.Data;
 using System.Windows.Documents;
 using System.Windows.Media;
 
@@ -10,9 +11,20 @@ namespace TalbeRia.Controls.Diagrams.Visuals.Adorners
         /// Zoom starts at 1.0, so coordinates are drawn unscaled until the diagram sets a value.
         /// </summary>
         public static readonly DependencyProperty DiagramZoomProperty =
-            DependencyProperty.Register(nameof(DiagramZoom), typeof(double), typeof(ManipulationAdorner), new PropertyMetadata(1.0, OnDiagramZoomChangedCore));
+            DependencyProperty.Register(nameof(DiagramZoom), typeof(double), typeof(DiagramAdornerBase), new PropertyMetadata(1.0, OnDiagramZoomChangedCore));
 
         protected Diagram diagram;
+
+        /// <summary>
+        /// Adorns the diagram's surface, where the tools register the adorner, and follows the
+        /// diagram's zoom.
+        /// </summary>
+        protected DiagramAdornerBase(Diagram diagram)
+            : base(diagram.Surface)
+        {
+            this.diagram = diagram;
+            SetBinding(DiagramZoomProperty, new Binding(nameof(DiagramViewer.Zoom)) { Source = diagram });
+        }
 
         public double DiagramZoom
         {

@@ -28,7 +28,7 @@ namespace TalbeRia.Controls.Diagrams.Visuals.Adorners
         #region Fields
 
         /// <summary>
-        /// Bounds of the selection in diagram units, bound to the item's BoundsDual. Every change
+        /// Bounds of the selection in diagram units, bound to the item's Bounds. Every change
         /// picks the chrome again and recomputes ActualChromeBounds.
         /// </summary>
         public static readonly DependencyProperty ChromeBoundsProperty = DependencyProperty.Register(
@@ -158,7 +158,7 @@ namespace TalbeRia.Controls.Diagrams.Visuals.Adorners
             _item = item;
 
             SetBinding(VisibilityProperty, Get_ItemVisibilityBinding(item));
-            SetBinding(ChromeBoundsProperty, new Binding(nameof(IDiagramItem.BoundsDual)) { Source = item });
+            SetBinding(ChromeBoundsProperty, new Binding(nameof(IDiagramItem.Bounds)) { Source = item });
 
             _geometryChrome.SetSelectionBinding(item);
             _lineChrome.SetSelectionBinding(item);

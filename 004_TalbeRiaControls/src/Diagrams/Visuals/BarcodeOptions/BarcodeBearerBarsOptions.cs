@@ -4,7 +4,6 @@ using System.Windows;
 using System.Windows.Input;
 using JetBrains.Annotations;
 using TalbeRia.Core.Diagrams.Commands;
-using TalbeRia.Core.Diagrams.Options;
 using TalbeRia.Core.Diagrams.Properties;
 using TalbeRia.Core.Diagrams.Serialization;
 using TalbeRia.Core.Diagrams.Services;

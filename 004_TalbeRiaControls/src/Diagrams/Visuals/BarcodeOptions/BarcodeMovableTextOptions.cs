@@ -26,7 +26,7 @@ namespace TalbeRia.Controls.Diagrams.Visuals.BarcodeOptions
         public BarcodeMovableTextOptions(IWpfBarcodeItemPresenter presenter)
             : base(presenter)
         {
-            _textAlignment = presenter.TextAlignment;
+            _textAlignment = (TextAlignment)presenter.TextAlignment;
             _checksumPosition = presenter.ChecksumPosition;
         }
 
@@ -105,7 +105,7 @@ namespace TalbeRia.Controls.Diagrams.Visuals.BarcodeOptions
         {
             base.AddCommandHandlers(commandHandlers);
 
-            commandHandlers.Add(EditingCommands.AlignLeft,
+            commandHandlers.Add(System.Windows.Documents.EditingCommands.AlignLeft,
                 (c, d) => d.Add(new UndoableValueDelegateCommand<BarcodeMovableTextOptions, TextAlignment>(
                     "Movable text options",
                     this,
@@ -113,7 +113,7 @@ namespace TalbeRia.Controls.Diagrams.Visuals.BarcodeOptions
                     TextAlignment,
                     TextAlignment.Left)));
 
-            commandHandlers.Add(EditingCommands.AlignCenter,
+            commandHandlers.Add(System.Windows.Documents.EditingCommands.AlignCenter,
                 (c, d) => d.Add(new UndoableValueDelegateCommand<BarcodeMovableTextOptions, TextAlignment>(
                     "Movable text options",
                     this,
@@ -121,7 +121,7 @@ namespace TalbeRia.Controls.Diagrams.Visuals.BarcodeOptions
                     TextAlignment,
                     TextAlignment.Center)));
 
-            commandHandlers.Add(EditingCommands.AlignRight,
+            commandHandlers.Add(System.Windows.Documents.EditingCommands.AlignRight,
                 (c, d) => d.Add(new UndoableValueDelegateCommand<BarcodeMovableTextOptions, TextAlignment>(
                     "Movable text options",
                     this,
@@ -149,7 +149,7 @@ namespace TalbeRia.Controls.Diagrams.Visuals.BarcodeOptions
         /// </summary>
         protected virtual void OnTextAlignmentChanged(TextAlignment oldTextAlignment, TextAlignment newTextAlignment)
         {
-            _presenter.TextAlignment = newTextAlignment;
+            _presenter.TextAlignment = (System.Windows.TextAlignment)newTextAlignment;
         }
 
         protected virtual void OnChecksumPositionChanged(BarcodeChecksumPosition old, BarcodeChecksumPosition newValue)

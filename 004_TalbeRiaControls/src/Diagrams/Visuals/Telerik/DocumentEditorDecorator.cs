@@ -1,4 +1,3 @@
-using TalbeRia.Controls.Commands.Undo;
 using TalbeRia.Controls.Diagrams.Visuals.UndoStack;
 using TalbeRia.Core.Diagrams.Commands;
 using System;

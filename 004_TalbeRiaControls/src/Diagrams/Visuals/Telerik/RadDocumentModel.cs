@@ -58,32 +58,32 @@ public class RadDocumentModel : DocumentModel
         {
             // These casts throw if the provider returns a value of another type or null for the
             // value types.
-            paragraphModel.FontFamily = (string) propertyInfoProvider.GetPropertyValue("txtFontFamily");
-            paragraphModel.FontSize = (float) propertyInfoProvider.GetPropertyValue("txtFontSize");
-            paragraphModel.IsBold = (bool) propertyInfoProvider.GetPropertyValue("txtIsBold");
-            paragraphModel.IsItalic = (bool) propertyInfoProvider.GetPropertyValue("txtIsItalic");
-            paragraphModel.IsUnderline = (bool) propertyInfoProvider.GetPropertyValue("txtIsUnderline");
+            paragraphModel.FontFamily = (string) propertyInfoProvider.GetPropertyValue("FontFamily");
+            paragraphModel.FontSize = (float) propertyInfoProvider.GetPropertyValue("FontSize");
+            paragraphModel.IsBold = (bool) propertyInfoProvider.GetPropertyValue("IsBold");
+            paragraphModel.IsItalic = (bool) propertyInfoProvider.GetPropertyValue("IsItalic");
+            paragraphModel.IsUnderline = (bool) propertyInfoProvider.GetPropertyValue("IsUnderline");
             paragraphModel.TextAlignment =
-                (TextAlignment) propertyInfoProvider.GetPropertyValue("txtAlignment");
+                (TextAlignment) propertyInfoProvider.GetPropertyValue("TextAlignment");
 
-            // With absolute spacing the value is kept as is; otherwise it is turned from DIPs to
-            // points and marked as relative.
-            var lineSpacingAbsolute = (float) propertyInfoProvider.GetPropertyValue("txtLineSpacing");
-            var isLineSpacingAbsolute = (bool) propertyInfoProvider.GetPropertyValue("txtIsAbsoluteLineSpacing");
+            // With the editor's default (relative) spacing the value is a multiple and is kept as
+            // is; otherwise it is an exact height, turned from DIPs to points and marked absolute.
+            var lineSpacingAbsolute = (float) propertyInfoProvider.GetPropertyValue("LineSpacing");
+            var isLineSpacingAbsolute = (bool) propertyInfoProvider.GetPropertyValue("LineSpacingIsDefault");
             var lineSpacing = new LineSpacing(
                 isLineSpacingAbsolute 
                     ? lineSpacingAbsolute 
-                    : Convert.ToSingle(Unit.DipToPoint(lineSpacingAbsolute)),
+                    : Convert.ToSingle(global::Telerik.Windows.Documents.Media.Unit.DipToPoint(lineSpacingAbsolute)),
                 !isLineSpacingAbsolute);
             paragraphModel.LineSpacing = lineSpacing;
 
             // The provider must also implement IFieldBindingTarget, or this cast throws.
-            var fieldBinding = ((IFieldBindingTarget) propertyInfoProvider).GetPropertyBinding("txtText");
+            var fieldBinding = ((IFieldBindingTarget) propertyInfoProvider).GetPropertyBinding(PropertyNames.Foreground);
             if (fieldBinding != null)
             {
-                // Only a bound text property is carried over; unbound text stays as set on the
+                // Only a bound text colour is carried over; an unbound one stays as set on the
                 // paragraph.
-                paragraphModel.BindPropertyToField("txtText", fieldBinding.Field);
+                paragraphModel.BindPropertyToField(PropertyNames.Foreground, fieldBinding.Field);
             }
         }
 

@@ -37,7 +37,7 @@ public class RadParagraphModel : ParagraphModel
     {
         return new DictionaryItemFactory<IInlineModel>()
             .AddCreateFunction("Run", () => CreateRun())
-            .AddCreateFunction("LineBreak", () => CreateLineBreak());
+            .AddCreateFunction("lb", () => CreateLineBreak());
     }
 
     protected override void OnTextAlignmentChanged(TextAlignment oldTextAlignment, TextAlignment newTextAlignment)
@@ -56,7 +56,7 @@ public class RadParagraphModel : ParagraphModel
             {
                 // Absolute spacing is stored in points and converted to DIPs as exact spacing;
                 // relative spacing stays a multiplier with Auto type.
-                style.LineSpacing = Unit.PointToDip(newLineSpacing.Value);
+                style.LineSpacing = global::Telerik.Windows.Documents.Media.Unit.PointToDip(newLineSpacing.Value);
                 style.LineSpacingType = LineSpacingType.Exact;
             }
             else
@@ -76,7 +76,7 @@ public class RadParagraphModel : ParagraphModel
     protected override void OnFontSizeChanged(float oldFontSize, float newFontSize)
     {
         // Font size is stored in points; the editor expects DIPs, so 12 pt becomes 16.
-        RunInit(p => p.Style.SpanProperties.FontSize = Unit.PointToDip(newFontSize));
+        RunInit(p => p.Style.SpanProperties.FontSize = global::Telerik.Windows.Documents.Media.Unit.PointToDip(newFontSize));
     }
 
     protected override void OnIsBoldChanged(bool old, bool value)
@@ -125,7 +125,7 @@ public class RadParagraphModel : ParagraphModel
 
         // Left alignment is only a default; queued alignment changes run after it and override it.
         style.ParagraphProperties.TextAlignment = RadTextAlignment.Left;
-        TelerikParagraphDiagramItem.SetParagraphStyle(style);
+        TelerikParagraphDiagramItem.ApplyDefaultStyle(style);
         
         paragraph.Style = style;
 

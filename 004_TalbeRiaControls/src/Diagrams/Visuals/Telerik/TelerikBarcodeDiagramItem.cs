@@ -62,6 +62,14 @@ namespace TalbeRia.Controls.Diagrams.Visuals.Telerik
         }
 
         /// <summary>
+        /// Shows the barcode of the type the item starts with.
+        /// </summary>
+        private void InitializeComponent()
+        {
+            CreateBarcode(Type);
+        }
+
+        /// <summary>
         /// A new barcode starts from its own defaults, so text and foreground set earlier are not
         /// copied onto it.
         /// </summary>

@@ -66,7 +66,7 @@ namespace TalbeRia.Controls.Diagrams.Visuals.Telerik
 
 		static TelerikParagraphDiagramItem()
 		{
-			s__GetProperties = new string[] { "TextColor", "TextAlignment", "FontFamily", "FontSize", "IsBold", "IsItalic", "IsUnderline", "LineSpacing", "IsStrikethrough", "IsSubscript", "IsSuperScript", };
+			s__GetProperties = new string[] { "TextColor", "TextAlignment", "FontFamily", "FontSize", "IsBold", "IsItalic", "IsUnderline", "LineSpacing", "IsStriketrough", "IsSubscript", "IsSuperScript", };
 			s__ContextMenuItems = new[]
 			{
 				new MenuInformation(Resources.CutMenu, ApplicationCommands.Cut),
@@ -167,7 +167,7 @@ namespace TalbeRia.Controls.Diagrams.Visuals.Telerik
 				document.Style.SpanProperties.FontFamily = new FontFamily( fontFamily );
 
 			if (!double.IsNaN(fontSize))
-				document.Style.SpanProperties.FontSize = Unit.PointToDip( fontSize );
+				document.Style.SpanProperties.FontSize = global::Telerik.Windows.Documents.Media.Unit.PointToDip( fontSize );
 
 			document.Style.ParagraphProperties.TextAlignment = textAlignment.FromNative();
 
@@ -241,7 +241,7 @@ namespace TalbeRia.Controls.Diagrams.Visuals.Telerik
 			var fontSize = (float) GetPropertyValue("FontSize");
 			var lineSpacing = (float) GetPropertyValue("LineSpacing");
 			var isSubscript = (bool) GetPropertyValue("IsSubscript");
-			var isStrikethrough = (bool) GetPropertyValue("IsStrikethrough");
+			var isStrikethrough = (bool) GetPropertyValue("IsStriketrough");
 			var isLineSpacingDefault = (bool) GetPropertyValue("LineSpacingIsDefault");
 
 			var document = CreateDocument(text);
@@ -261,7 +261,7 @@ namespace TalbeRia.Controls.Diagrams.Visuals.Telerik
 				document.Style.SpanProperties.FontFamily = new FontFamily( fontFamily );
 
 			if (!double.IsNaN(fontSize))
-				document.Style.SpanProperties.FontSize = Unit.PointToDip( fontSize );
+				document.Style.SpanProperties.FontSize = global::Telerik.Windows.Documents.Media.Unit.PointToDip( fontSize );
 
 			document.Style.ParagraphProperties.TextAlignment = textAlignment.FromNative();
 			document.Style.SpanProperties.Strikethrough = isStrikethrough;
@@ -616,10 +616,10 @@ namespace TalbeRia.Controls.Diagrams.Visuals.Telerik
 					{ "IsBold", () => _styleHelper.GetFontWeightOfSpanStyle() == FontWeights.Bold },
 					{ "IsItalic", () => _styleHelper.GetFontStyleOfSpanStyle() == FontStyles.Italic },
 					{ "IsUnderline", () => _styleHelper.GetUnderline() ?? false },
-					{ "IsStrikethrough", () => _styleHelper.GetStrikeThroughOfSpanStyle() ?? false },
+					{ "IsStriketrough", () => _styleHelper.GetStrikeThroughOfSpanStyle() ?? false },
 					{ "IsSubscript", () => _styleHelper.GetBaselineAlignment() == BaselineAlignment.Subscript },
 					{ "IsSuperScript", () => _styleHelper.GetBaselineAlignment() == BaselineAlignment.Superscript },
-					{ "FontSize", () => Convert.ToSingle( Unit.DipToPoint( _styleHelper.GetFontSizeOfSpanStyle() ?? 0 ) ) },
+					{ "FontSize", () => Convert.ToSingle( global::Telerik.Windows.Documents.Media.Unit.DipToPoint( _styleHelper.GetFontSizeOfSpanStyle() ?? 0 ) ) },
 					{ "FontFamily", () => _styleHelper.GetFontFamilyOfSpanStyle()?.Source },
 					{ "TextAlignment", GetTextAlignment },
 					{ "TextColor", () => _styleHelper.GetForeColorOfSpanStyle()?.FromNative() ?? Color.Black },
@@ -638,7 +638,7 @@ namespace TalbeRia.Controls.Diagrams.Visuals.Telerik
 				if (double.IsNaN(fontSize))
 					return;
 
-				proxy.Editor.ChangeFontSize(Unit.PointToDip(fontSize));
+				proxy.Editor.ChangeFontSize(global::Telerik.Windows.Documents.Media.Unit.PointToDip(fontSize));
 			}
 			private static void ChangeLineSpacing(RadDocumentPropertyProxy proxy, object parameter)
 			{
