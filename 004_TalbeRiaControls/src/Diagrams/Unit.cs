@@ -9,7 +9,11 @@ namespace TalbeRia.Controls.Diagrams
         Inches,
         Mils,
         Centimeters,
-        Imperial,
-        Millimeter
+
+        /// <summary>
+        /// The names the application's settings give the inch and the metric display.
+        /// </summary>
+        Imperial = Inches,
+        Millimeter = Centimeters
     }
 }

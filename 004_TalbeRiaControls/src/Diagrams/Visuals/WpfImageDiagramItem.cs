@@ -28,10 +28,10 @@ namespace TalbeRia.Controls.Diagrams.Visuals
         {
             _contextMenu = new[]
             {
-                new MenuInformation("lblsel_editorCutHeader", ApplicationCommands.Cut),
-                new MenuInformation("lblsel_editorCopyHeader", ApplicationCommands.Copy),
+                new MenuInformation(LocalizationManager.GetString("lblsel_editorCutHeader"), ApplicationCommands.Cut),
+                new MenuInformation(LocalizationManager.GetString("lblsel_editorCopyHeader"), ApplicationCommands.Copy),
                 null,
-                new MenuInformation("lblsel_editorDeleteHeader", ApplicationCommands.Delete)
+                new MenuInformation(LocalizationManager.GetString("lblsel_editorDeleteHeader"), ApplicationCommands.Delete)
             };
         }
 

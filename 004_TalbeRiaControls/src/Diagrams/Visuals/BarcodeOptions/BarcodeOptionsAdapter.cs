@@ -100,7 +100,7 @@ namespace TalbeRia.Controls.Diagrams.Visuals.BarcodeOptions
         }
 
         /// <summary>
-        /// The WriteProperty overload is found by reflection using TValue. If no overload matches,
+        /// The AddProperty overload is found by reflection using TValue. If no overload matches,
         /// the lookup returns null and the call throws. valueSelect runs only when isValueSet is
         /// true.
         /// </summary>
@@ -109,7 +109,7 @@ namespace TalbeRia.Controls.Diagrams.Visuals.BarcodeOptions
             if (isValueSet)
             {
                 info.GetType()
-                    .GetRuntimeMethod("WriteProperty", new Type[] { typeof(string), typeof(TValue) })
+                    .GetRuntimeMethod("AddProperty", new Type[] { typeof(string), typeof(TValue) })
                     .Invoke(info, new object[] { name, valueSelect() });
             }
         }
