@@ -119,15 +119,15 @@ namespace TalbeRia.Controls
                 }
                 else if (child is GeometryDrawing geometry)
                 {
-                    if (IsVisible(geometry.Brush))
+                    if (IsPainted(geometry.Brush))
                         geometry.Brush = brush;
-                    if (geometry.Pen != null && IsVisible(geometry.Pen.Brush))
+                    if (geometry.Pen != null && IsPainted(geometry.Pen.Brush))
                         geometry.Pen = new Pen(brush, geometry.Pen.Thickness);
                 }
             }
         }
 
-        private static bool IsVisible(Brush brush)
+        private static bool IsPainted(Brush brush)
         {
             return brush != null && !(brush is SolidColorBrush solid && solid.Color.A == 0);
         }
