@@ -77,7 +77,17 @@ namespace TalbeRia.Shared
         public static readonly string K3d87 = ObfuscatorRuntime.HiddenString.Token(nameof(Cdy), nameof(K3d87));
         public static readonly string L490e = ObfuscatorRuntime.HiddenString.Token(nameof(Cdy), nameof(L490e));
         public static readonly string P53ec = ObfuscatorRuntime.HiddenString.Token(nameof(Cdy), nameof(P53ec));
+    }
+}
 
+namespace TalbeRia
+{
+    /// <summary>
+    /// The hidden string extension the library service calls on the Cdy constants; it answers an
+    /// opaque token. It sits in the root namespace, which every TalbeRia namespace sees.
+    /// </summary>
+    public static class HiddenStringExtensions
+    {
         public static string T7a(this string value, string argument1, string argument2) => ObfuscatorRuntime.HiddenString.Token(nameof(T7a), value + argument1 + argument2);
     }
 }

@@ -1,7 +1,8 @@
 // Stand-in for Prism's bootstrappers (Prism.Bootstrapper, Prism.Unity.UnityBootstrapper) on
 // Unity 5, written from this project's Bootstrapper: Run creates the logger, the module
-// catalog (then lets it be filled), the container with the Prism services, the shell and its
-// regions, and then initialises the modules.
+// catalog (then lets it be filled), the container with the Prism services (which also makes
+// the view models of ViewModelLocator), the shell and its regions, and then initialises the
+// modules.
 using System;
 using System.Windows;
 using Prism.Events;
@@ -60,6 +61,7 @@ namespace Prism.Unity
             ConfigureModuleCatalog();
 
             Container = new UnityContainer();
+            Prism.Mvvm.ViewModelLocationProvider.SetDefaultViewModelFactory(type => Container.Resolve(type));
             Container.RegisterInstance(Logger);
             Container.RegisterInstance(ModuleCatalog);
             if (runWithDefaultConfiguration)

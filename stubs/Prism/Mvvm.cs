@@ -1,12 +1,17 @@
 // Stand-in for Prism's MVVM helpers (Prism.Mvvm), written from this project's callers:
-// BindableBase raises PropertyChanged when a property really changes, and ErrorsContainer keeps
-// the validation errors of each property for INotifyDataErrorInfo.
+// BindableBase raises PropertyChanged when a property really changes, ErrorsContainer keeps
+// the validation errors of each property for INotifyDataErrorInfo, and ViewModelLocator gives a
+// view the view model named after it.
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
 using System.Linq;
 using System.Linq.Expressions;
 using System.Runtime.CompilerServices;
+using System.Windows;
+using System.Windows.Markup;
+
+[assembly: XmlnsDefinition("http://prismlibrary.com/", "Prism.Mvvm")]
 
 namespace Prism.Mvvm
 {
@@ -92,6 +97,60 @@ namespace Prism.Mvvm
             var body = expression.Body is UnaryExpression unary ? unary.Operand : expression.Body;
             return body as MemberExpression
                 ?? throw new ArgumentException("The expression must read a property.", nameof(expression));
+        }
+    }
+
+    /// <summary>
+    /// Finds the view model of a view by name: the view ...Views.XView (or ...Views.X) gets
+    /// ...ViewModels.XViewModel of the view's assembly, made by the default factory, which the
+    /// bootstrapper sets to resolve it from the container.
+    /// </summary>
+    public static class ViewModelLocationProvider
+    {
+        private static Func<Type, object> defaultViewModelFactory = Activator.CreateInstance;
+
+        public static void SetDefaultViewModelFactory(Func<Type, object> viewModelFactory)
+        {
+            defaultViewModelFactory = viewModelFactory ?? throw new ArgumentNullException(nameof(viewModelFactory));
+        }
+
+        public static void AutoWireViewModelChanged(object view, Action<object, object> setDataContext)
+        {
+            var viewType = view.GetType();
+            var viewModelName = viewType.FullName.Replace(".Views.", ".ViewModels.") + (viewType.Name.EndsWith("View") ? "Model" : "ViewModel");
+            var viewModelType = viewType.Assembly.GetType(viewModelName);
+            if (viewModelType != null)
+            {
+                setDataContext(view, defaultViewModelFactory(viewModelType));
+            }
+        }
+    }
+
+    /// <summary>
+    /// AutoWireViewModel="True" sets the element's DataContext to the view model that
+    /// ViewModelLocationProvider finds for it.
+    /// </summary>
+    public static class ViewModelLocator
+    {
+        public static readonly DependencyProperty AutoWireViewModelProperty = DependencyProperty.RegisterAttached(
+            "AutoWireViewModel", typeof(bool), typeof(ViewModelLocator), new PropertyMetadata(false, OnAutoWireViewModelChanged));
+
+        public static bool GetAutoWireViewModel(DependencyObject obj)
+        {
+            return (bool)obj.GetValue(AutoWireViewModelProperty);
+        }
+
+        public static void SetAutoWireViewModel(DependencyObject obj, bool value)
+        {
+            obj.SetValue(AutoWireViewModelProperty, value);
+        }
+
+        private static void OnAutoWireViewModelChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
+        {
+            if ((bool)e.NewValue && d is FrameworkElement element)
+            {
+                ViewModelLocationProvider.AutoWireViewModelChanged(element, (view, viewModel) => ((FrameworkElement)view).DataContext = viewModel);
+            }
         }
     }
 }

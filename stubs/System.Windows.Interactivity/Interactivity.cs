@@ -149,6 +149,7 @@ namespace System.Windows.Interactivity
     /// <summary>
     /// Runs its actions, in order, when it fires.
     /// </summary>
+    [ContentProperty("Actions")]
     public abstract class TriggerBase : Freezable, IAttachedObject
     {
         private static readonly DependencyPropertyKey ActionsPropertyKey = DependencyProperty.RegisterReadOnly(
