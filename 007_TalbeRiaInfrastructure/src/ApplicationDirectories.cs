@@ -180,5 +180,15 @@ namespace TalbeRia.Infrastructure
         /// Gets or sets a custom save as location while using Save as command.
         /// </summary>
         public string CustomSaveAsLocation { get; set; }
+
+        /// <summary>
+        /// The company and product folder names under the app data roots.
+        /// </summary>
+        private static class Application
+        {
+            public const string Company = "TalbeRia";
+
+            public const string ProductName = "TalbeRia";
+        }
     }
 }

@@ -13,9 +13,11 @@ using TalbeRia.Infrastructure.Model;
 using TalbeRia.Infrastructure.Persistance;
 using TalbeRia.Infrastructure.Updates;
 using Unity;
+using Unity.Injection;
 using Unity.Lifetime;
 using Unity.Resolution;
 using MSINet;
+using Prism.Logging;
 using Prism.Modularity;
 using Prism.Regions;
 
@@ -44,6 +46,8 @@ namespace TalbeRia.Infrastructure
 
         public void Initialize()
         {
+            ComponentInfo.Current.IsInitialized = true;
+
             //to assign a custom connect string
             IEntityProvider provider = GetIEntityProvider();
 
@@ -58,7 +62,9 @@ namespace TalbeRia.Infrastructure
 
             _container.RegisterInstance(dbContext, new ContainerControlledLifetimeManager());
 
-            _container.RegisterType<ICustomSuppliesSQLiteManager, CustomSuppliesSQLiteManager>(new ContainerControlledLifetimeManager());
+            // The custom supplies database is shared by every user of this machine.
+            _container.RegisterType<ICustomSuppliesSQLiteManager, CustomSuppliesSQLiteManager>(new ContainerControlledLifetimeManager(),
+                new InjectionConstructor(typeof(ILoggerFacade), Path.Combine(ApplicationDirectories.AppDataCommon, "CustomSupplies.db")));
 
             _container.RegisterType<IAppSettingsService, AppSettingsService>(new ContainerControlledLifetimeManager());
 
@@ -121,11 +127,11 @@ namespace TalbeRia.Infrastructure
                 _container.RegisterInstance<IPersist<Update>>(new RegistryPersist<Update>("Updates"),
                     new ContainerControlledLifetimeManager());
 
-                // The overrides supply constructor arguments named channel and product that the
+                // The overrides supply constructor arguments named channel and products that the
                 // container cannot resolve itself.
                 var updateService = _container.Resolve<UpdateService>(
                     new ParameterOverride("channel", webUpdateChannel),
-                    new ParameterOverride("product", products));
+                    new ParameterOverride("products", products));
 
                 if (settings.UpdateChecker != null)
                 {

@@ -1,7 +1,6 @@
 using TalbeRia.Controls.Diagrams;
 using TalbeRia.Core.Diagrams.Base;
 using TalbeRia.Core.Diagrams.Serialization;
-using TalbeRia.Core.Diagrams.Shapes;
 using TalbeRia.Infrastructure.Model;
 using TalbeRia.Infrastructure.Utils;
 using Unity;

@@ -13,9 +13,9 @@ namespace TalbeRia.Infrastructure
         public static string GetHumanReadableStatus(FentaVelPrinterStatus printerStatus)
         {
             FentaVelPrinterStatus status = printerStatus;
-            // The key is "STATUS_" plus the enum member name, so renaming a member needs a
+            // The key is "PrinterStatus_" plus the enum member name, so renaming a member needs a
             // matching resource entry; undefined values give a null name.
-            string translationKey = "STATUS_" + System.Enum.GetName(typeof(FentaVelPrinterStatus), status);
+            string translationKey = "PrinterStatus_" + System.Enum.GetName(typeof(FentaVelPrinterStatus), status);
             return Resources.ResourceManager.GetString(translationKey);
         }
 

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Configuration;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
@@ -111,7 +112,8 @@ namespace TalbeRia.Infrastructure
 
         public static WebUpdateChannel GetUpdateChannel(string channelName)
         {
-            var u = "https://updates.example/";
+            // The update server's address is a setting, so that it can point at another server.
+            var u = ConfigurationManager.AppSettings["UpdateAddress"] ?? "https://updates.example/";
 
             if (string.IsNullOrEmpty(u))
                 return null;

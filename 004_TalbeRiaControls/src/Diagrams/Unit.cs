@@ -8,6 +8,11 @@ namespace TalbeRia.Controls.Diagrams
         Pixels,
         Inches,
         Mils,
-        Centimeters
+        Centimeters,
+
+        /// <summary>
+        /// The imperial unit shown to the user: inches.
+        /// </summary>
+        Imperial = Inches
     }
 }

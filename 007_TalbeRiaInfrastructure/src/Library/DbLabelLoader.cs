@@ -75,7 +75,7 @@ namespace TalbeRia.Infrastructure.Library
             using var conn = this.createConnection();
             conn.Open();
             using var cmd = conn.CreateCommand();
-            cmd.CommandText = "select t.id, t.name, t.supply_number, t.supply_id, t.template_width, t.template_height, t.supply_orientation, t.modified, t.image from templates t where t.id = @id";
+            cmd.CommandText = "select t.id, t.name, t.full_path, t.supply_id, t.template_width, t.template_height, t.supply_orientation, t.modified, t.image from templates t where t.id = @id";
             cmd.Parameters.Add(new SQLiteParameter("@id", System.Data.DbType.Int32) { Value = template.Id });
             using var reader = cmd.ExecuteReader();
             // Unlike the other methods, this runs on the caller's context without Task.Run, and
@@ -219,7 +219,7 @@ namespace TalbeRia.Infrastructure.Library
                 int i = 0;
                 var id = reader.GetInt64(i++);
                 var name = reader.GetString(i++);
-                var supplyName = reader.GetString(i++);
+                var fullPath = reader.GetString(i++);
                 var supplyId = DbUtils.GetStringOrDefault(reader, i++);
                 var width = DbUtils.GetDecimalOrDefault(reader, i++);
                 var height = DbUtils.GetDecimalOrDefault(reader, i++);
@@ -257,7 +257,7 @@ namespace TalbeRia.Infrastructure.Library
                     imageSource = bitmap?.ToNative();
                 }
 
-                return new LabelLibraryTemplateEntry(id, name, supplyName, directory, supplyInfo, width, height, orientation.Orientation, imageSource, this.isStock, DateTime.FromFileTime(modified));
+                return new LabelLibraryTemplateEntry(id, name, fullPath, directory, supplyInfo, width, height, orientation.Orientation, imageSource, this.isStock, DateTime.FromFileTime(modified));
             }
             else
             {

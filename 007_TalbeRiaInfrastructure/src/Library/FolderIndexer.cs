@@ -117,6 +117,7 @@ namespace TalbeRia.Infrastructure.Library
         /// <summary>
         /// ParentDirectoryID is NULL for top-level folders and for templates that sit in an
         /// uncollected root. CreationTime stores a Windows file time, as produced by ToFileTime.
+        /// The directories and templates views give the tables the names DbLabelLoader reads.
         /// </summary>
         private static readonly string CREATE_STATEMENT = @"
 
@@ -144,6 +145,13 @@ CREATE TABLE LabelLibraryTemplates
     FOREIGN KEY(ParentDirectoryID) REFERENCES LabelLibraryDirectories(ID)
 );
 CREATE INDEX IX_LL_TEMPLATE_PARENT_DIRECTORY ON LabelLibraryTemplates (ParentDirectoryID);
+
+CREATE VIEW directories AS
+SELECT ID AS id, Name AS name, ParentDirectoryID AS directory FROM LabelLibraryDirectories;
+
+CREATE VIEW templates AS
+SELECT ID AS id, Name AS name, FullPath AS full_path, SupplySKU AS supply_id, SupplyWidth AS template_width, LabelLength AS template_height,
+OrientationID AS supply_orientation, CreationTime AS modified, Thumbnail AS image, ParentDirectoryID AS directory FROM LabelLibraryTemplates;
 
 
 
@@ -205,8 +213,8 @@ VALUES
                 {
                     {"Portrait", 1 },
                     {"Landscape", 2 },
-                    {"UpsideDown", 3 },
-                    {"UpsideDownLandscape", 4 },
+                    {"ReversePortrait", 3 },
+                    {"ReverseLandscape", 4 },
                 };
         }
 

@@ -10,6 +10,8 @@ namespace TalbeRia.Infrastructure.Model
         /// </summary>
         Add = 0,
 
+        Added = Add,
+
         /// <summary>
         /// The entity was updated.
         /// </summary>

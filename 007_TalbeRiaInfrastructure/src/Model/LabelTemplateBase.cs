@@ -4,7 +4,6 @@ namespace TalbeRia.Infrastructure.Model
     using TalbeRia.Core.Diagrams;
     using TalbeRia.Core.Diagrams.Fields;
     using TalbeRia.Infrastructure.Events;
-    using TalbeRia.Shared.Errors;
     using Prism.Events;
     using System;
     using System.Printing;
@@ -48,7 +47,7 @@ namespace TalbeRia.Infrastructure.Model
         /// Set by Unity property injection. Setting it refreshes the overset field from the current
         /// settings.
         /// </summary>
-        [Microsoft.Practices.Unity.Dependency]
+        [Unity.Dependency]
         public IAppSettingsService AppSettingsService
         {
             get => _settingsService;
@@ -65,7 +64,7 @@ namespace TalbeRia.Infrastructure.Model
             }
         }
 
-        [Microsoft.Practices.Unity.Dependency]
+        [Unity.Dependency]
         public IEventAggregator EventAggregator
         {
             get => _eventAggregator;

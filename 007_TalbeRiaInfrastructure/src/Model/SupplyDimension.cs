@@ -29,6 +29,15 @@ namespace TalbeRia.Infrastructure.Model
         }
 
         /// <summary>
+        /// Initializes a new instance of the <see cref="SupplyDimension"/> class with no header or footer.
+        /// </summary>
+        /// <param name="width">The width.</param>
+        /// <param name="length">The length.</param>
+        public SupplyDimension(decimal width, decimal? length) : this(width, length, null, null)
+        {
+        }
+
+        /// <summary>
         /// Gets the width.
         /// </summary>
         /// <value>

@@ -1,6 +1,5 @@
 using TalbeRia.Controls.Diagrams;
 using TalbeRia.Core.Diagrams.Serialization;
-using TalbeRia.Controls.Printing;
 using System.Printing;
 using System.Threading.Tasks;
 using System.Linq;

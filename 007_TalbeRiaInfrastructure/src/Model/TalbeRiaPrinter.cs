@@ -179,6 +179,11 @@ namespace TalbeRia.Infrastructure.Model
         Printing = 0x20,
 
         /// <summary>
+        /// The printer could not be opened.
+        /// </summary>
+        NotFound = 0x40,
+
+        /// <summary>
         /// No information about the actual error as the printer
         /// status could not be queried correctly.
         /// </summary>
@@ -283,7 +288,27 @@ namespace TalbeRia.Infrastructure.Model
         /// <summary>
         /// Black mark.
         /// </summary>
-        BlackMark = 2
+        BlackMark = 2,
+
+        /// <summary>
+        /// Continuous supply cut to a length the label fixes.
+        /// </summary>
+        Fixed = Continuous,
+
+        /// <summary>
+        /// Old template whose label length can be changed.
+        /// </summary>
+        Static = 3,
+
+        /// <summary>
+        /// Old template laid out on ghosted shapes.
+        /// </summary>
+        Flow = 4,
+
+        /// <summary>
+        /// Old template for pharmacy film.
+        /// </summary>
+        PharmacyFilm = 5
     }
 
     /// <summary>

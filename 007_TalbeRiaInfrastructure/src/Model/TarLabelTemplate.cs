@@ -37,6 +37,7 @@ namespace TalbeRia.Infrastructure.Model
         public static string LabelLengthKey => "LabelLength";
         public static string OrientationKey => "Orientation";
         public static string TitleKey => "MetadataTitle";
+        public static XName ThumbnailKey => XName.Get("Thumbnail", "http://www.dorsalia.com/schemas/tac/2015");
         public SupplyInfo Supply => _supply;
         public RibbonInfo Ribbon => _ribbon;
         public decimal? _labelLength;

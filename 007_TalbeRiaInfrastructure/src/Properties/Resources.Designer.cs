@@ -204,6 +204,15 @@ namespace TalbeRia.Infrastructure.Properties {
         }
         
         /// <summary>
+        ///   Looks up a localized string similar to PDF Files.
+        /// </summary>
+        public static string FileDialog_DisplayText_PortableDocumentFormat {
+            get {
+                return ResourceManager.GetString("FileDialog_DisplayText_PortableDocumentFormat", resourceCulture);
+            }
+        }
+        
+        /// <summary>
         ///   Looks up a localized string similar to My Saved Labels.
         /// </summary>
         public static string Folder_MySavedLabels {
@@ -603,12 +612,20 @@ namespace TalbeRia.Infrastructure.Properties {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Printed: {0}
-        ///Not Printed: {1}.
+        ///   Looks up a localized string similar to Printed: {0}.
         /// </summary>
         public static string PrintPreviewView_Notification_Message {
             get {
                 return ResourceManager.GetString("PrintPreviewView_Notification_Message", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Print Warning.
+        /// </summary>
+        public static string PrintPreviewView_Notification_TitleText {
+            get {
+                return ResourceManager.GetString("PrintPreviewView_Notification_TitleText", resourceCulture);
             }
         }
         
@@ -618,6 +635,15 @@ namespace TalbeRia.Infrastructure.Properties {
         public static string PrintPreviewView_PrintLabelsTitle {
             get {
                 return ResourceManager.GetString("PrintPreviewView_PrintLabelsTitle", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Select Printer.
+        /// </summary>
+        public static string PrintPreviewView_PrinterSelect_TitleText {
+            get {
+                return ResourceManager.GetString("PrintPreviewView_PrinterSelect_TitleText", resourceCulture);
             }
         }
         
@@ -789,6 +815,15 @@ namespace TalbeRia.Infrastructure.Properties {
         public static string TemplateConvertView_Title {
             get {
                 return ResourceManager.GetString("TemplateConvertView_Title", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to New Label.
+        /// </summary>
+        public static string TextNewLabel {
+            get {
+                return ResourceManager.GetString("TextNewLabel", resourceCulture);
             }
         }
     }

@@ -4,7 +4,6 @@ using System.Data.Common;
 using TalbeRia.Shared;
 using System.Windows.Media;
 using System.IO;
-using TalbeRia.Infrastructure.Data;
 using System.Drawing;
 using TalbeRia.Controls;
 using Splat;

@@ -109,7 +109,7 @@ namespace TalbeRia.Infrastructure.ViewModels
                     _document?.ComputePageCount().ContinueWith(c =>
                     {
                         RaisePropertyChanged("SelectedPage");
-                        RaisePropertyChanged("PrintCount");
+                        RaisePropertyChanged("PageCount");
                         CustomPrintRange = false;
                         StartingPage = 1;
                         EndingPage = AvailablePages;
@@ -294,7 +294,7 @@ namespace TalbeRia.Infrastructure.ViewModels
             {
                 if (SetProperty(ref _startingPage, value, "StartingPage"))
                 {
-                    RaisePropertyChanged("PrintCount");
+                    RaisePropertyChanged("PageCount");
                     // Moving the start of the range also jumps the preview to that page, so
                     // VirtualSelectedPage becomes 1.
                     SelectedPage = value;
@@ -309,7 +309,7 @@ namespace TalbeRia.Infrastructure.ViewModels
             {
                 if (SetProperty(ref _endingPage, value, "EndingPage"))
                 {
-                    RaisePropertyChanged("PrintCount");
+                    RaisePropertyChanged("PageCount");
                 }
             }
         }
@@ -325,7 +325,7 @@ namespace TalbeRia.Infrastructure.ViewModels
                 {
                     StartingPage = 1;
                     EndingPage = AvailablePages;
-                    RaisePropertyChanged("PrintCount");
+                    RaisePropertyChanged("PageCount");
                 }
             }
         }
@@ -363,7 +363,7 @@ namespace TalbeRia.Infrastructure.ViewModels
             _printCommand = new DelegateCommand(Print).ObservesProperty(() => SelectedPrinter).ObservesProperty(() => Document).ObservesProperty(() => IsPrinting);
             _printerCommand = new DelegateCommand(OpenPrinterSelectPopup);
             _printerCheckTimer = new DispatcherTimer();
-            _printerCheckTimer.Interval = new TimeSpan(2000L);
+            _printerCheckTimer.Interval = TimeSpan.FromMilliseconds(2000);
             _printerCheckTimer.Tick += _printerCheckTimer_Tick;
         }
 
@@ -636,10 +636,10 @@ namespace TalbeRia.Infrastructure.ViewModels
         {
             if (SelectedPrinter != null)
             {
-                // The queue status is shown as its text value. The value "0" is treated as nothing
-                // to report, which hides the status line.
+                // The queue status is shown as its text value. PrintQueueStatus.None is treated as
+                // nothing to report, which hides the status line.
                 string printStatus = SelectedPrinter.Printer.QueueStatus.ToString();
-                if(printStatus == "0")
+                if(printStatus == "None")
                 {
                     PrinterStatus = null;
                 }

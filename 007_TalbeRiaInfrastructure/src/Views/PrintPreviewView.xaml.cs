@@ -19,9 +19,9 @@ namespace TalbeRia.Infrastructure.Views
 			if (Environment.OSVersion.Version >= Windows8Version)
 			{
 				var trigger = new InteractionRequestTrigger();
-				// The trigger's source is bound to the view model's Diagram.PrintRequest, so it
-				// follows whatever diagram the DataContext currently holds.
-				BindingOperations.SetBinding(trigger, EventTriggerBase.SourceObjectProperty, new Binding("Diagram.PrintRequest"));
+				// The trigger's source is bound to the view model's PrintJobSentNotification, so a
+				// toast tells that the print job was sent.
+				BindingOperations.SetBinding(trigger, EventTriggerBase.SourceObjectProperty, new Binding("PrintJobSentNotification"));
 				trigger.Actions.Add(new ToastAction() { DisplayTime = TimeSpan.FromSeconds(10) });
 
 				Interaction.GetTriggers(this).Add(trigger);
