@@ -11,8 +11,9 @@ namespace TalbeRia.Controls.Diagrams
         Centimeters,
 
         /// <summary>
-        /// The imperial unit shown to the user: inches.
+        /// The names the application's settings give the inch and the metric display.
         /// </summary>
-        Imperial = Inches
+        Imperial = Inches,
+        Millimeter = Centimeters
     }
 }
