@@ -1,3 +1,4 @@
+using IQToolkit;
 using TalbeRia.Controls;
 using TalbeRia.Infrastructure.DataAccess;
 using TalbeRia.Infrastructure.DataAccess.DTO;
@@ -182,12 +183,11 @@ namespace TalbeRia.Infrastructure
 					printers.Add(printer);
 			}
 
-			// The lookup checks FullName while the insert uses Name. If those differ, a queue is
-			// rebuilt on every check and Add throws on the second pass.
+			// Queues are kept by FullName, the key the lookup above uses.
 			foreach (var printer in printers.Where(c => !expandedAvailablePrinters.ContainsKey(c.FullName)))
 			{
 				localLogger?.Log($"Adding found printer '{printer.FullName}'", Category.Debug, Priority.None);
-				expandedAvailablePrinters.Add(printer.Name, printer);
+				expandedAvailablePrinters.Add(printer.FullName, printer);
 			}
 
 			localLogger?.Log("Printer expansion complete", Category.Debug, Priority.None);

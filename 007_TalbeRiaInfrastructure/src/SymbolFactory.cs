@@ -44,12 +44,14 @@ namespace TalbeRia.Infrastructure
 		public SymbolFactory(ISymbolResolver symbolResolver)
 		{
 			// This match ignores case. Barcode and TypeName must be one or more letters or digits,
-			// and TypeDescription needs at least one character.
-			_regExSymbolInfo = new Regex("^TalbeRia.Infrastructure.Model.SymbolInfo;Barcode:[0-9A-Za-z]+;TypeName:[0-9A-Za-z]+;TypeDescription:.+$", RegexOptions.IgnoreCase);
+			// and TypeDescription needs at least one character. SVG markup, which SymbolInfo and
+			// FileSymbol write, matches too.
+			_regExSymbolInfo = new Regex(@"^\s*<|^TalbeRia.Infrastructure.Model.SymbolInfo;Barcode:[0-9A-Za-z]+;TypeName:[0-9A-Za-z]+;TypeDescription:.+$", RegexOptions.IgnoreCase);
 			// This match is case-sensitive. Any text after "File:" is accepted, even none.
 			_regExFileSymbol = new Regex("^File:.*$");
-			// This match is case-sensitive and needs the exact spacing after each separator.
-			_regExSymbolInfoFromDatabase = new Regex(@"^TalbeRia.Model.DatabaseSymbol; BarcodeType:.+, LabelType\[[0-9A-Za-z]*,J:;;[0-9A-Za-z-]*,J:\.][0-9A-Za-z]*, LabelTypeDescription:.+$");
+			// This match is case-sensitive and needs the exact spacing after each separator. The
+			// "@<id>" that DatabaseSymbolInfo writes matches too.
+			_regExSymbolInfoFromDatabase = new Regex(@"^@[0-9]+$|^TalbeRia.Model.DatabaseSymbol; BarcodeType:.+, LabelType\[[0-9A-Za-z]*,J:;;[0-9A-Za-z-]*,J:\.][0-9A-Za-z]*, LabelTypeDescription:.+$");
 
 			_symbolResolver = symbolResolver;
 		}

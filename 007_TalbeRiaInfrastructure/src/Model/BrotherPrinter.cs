@@ -151,8 +151,8 @@ namespace TalbeRia.Infrastructure.Model
 
         public override bool Equals(object obj)
         {
-            // Only FentaVelPrinter instances can compare equal, matched on FullName.
-            var other = obj as FentaVelPrinter;
+            // Equal to another BrotherPrinter of the same FullName.
+            var other = obj as BrotherPrinter;
             if (other == null) return false;
 
             return FullName == other.FullName;

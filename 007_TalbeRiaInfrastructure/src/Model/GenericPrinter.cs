@@ -129,8 +129,9 @@ namespace TalbeRia.Infrastructure.Model
 
         public override bool Equals(object obj)
         {
-            // Equality is by FullName against FentaVelPrinter; GetHashCode uses the same FullName.
-            var otherPrinter = obj as FentaVelPrinter;
+            // Equality is by FullName against another GenericPrinter; GetHashCode uses the same
+            // FullName.
+            var otherPrinter = obj as GenericPrinter;
             if (otherPrinter == null)
             {
                 return false;

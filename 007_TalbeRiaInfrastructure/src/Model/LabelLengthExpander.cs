@@ -46,9 +46,9 @@ namespace TalbeRia.Infrastructure.Model
 
         private void OnSelectionChanged(object sender, PropertyChangedEventArgs args)
         {
-            // Only a change of the selection's item list triggers a refit; other selection
-            // properties are ignored.
-            if (args.PropertyName != nameof(label.DiagramDocument.SelectionService.Selection.Items))
+            // Only a change of the selection's item list (raised as "Item[]") triggers a refit;
+            // other selection properties are ignored.
+            if (args.PropertyName != "Item[]")
             {
                 return;
             }

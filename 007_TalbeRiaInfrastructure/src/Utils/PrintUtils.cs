@@ -59,8 +59,8 @@ namespace TalbeRia.Infrastructure.Utils
             nsmgr.AddNamespace("ns0000", "http://schemas.microsoft.com/windows/2003/08/printing/printschemakeywords");
             nsmgr.AddNamespace("psf", "http://schemas.microsoft.com/windows/2003/08/printing/printschemaframework");
             XmlElement psfPrintTicket = doc.DocumentElement;
-            XmlNode XNValueWidth = psfPrintTicket.SelectSingleNode("//psf:ParameterDef[@name='ns0000:MediaSizeWidth']//psf:Property[@name = 'psf:Value']//psf:Value", nsmgr);
-            XmlNode XNValueHeight = psfPrintTicket.SelectSingleNode("//psf:ParameterDef[@name='ns0000:MediaSizeHeight']//psf:Property[@name = 'psf:Value']//psf:Value", nsmgr);
+            XmlNode XNValueWidth = psfPrintTicket.SelectSingleNode("//psf:ScoredProperty[@name='ns0000:MediaSizeWidth']/psf:Value", nsmgr);
+            XmlNode XNValueHeight = psfPrintTicket.SelectSingleNode("//psf:ScoredProperty[@name='ns0000:MediaSizeHeight']/psf:Value", nsmgr);
             XmlNode XNValueTPCCP = psfPrintTicket.SelectSingleNode("//psf:ParameterDef[@name='ns0000:TacPrinterCopyCountPD']//psf:Property[@name = 'psf:Value']//psf:Value", nsmgr);
             XmlNode XNOptionOrientation = psfPrintTicket.SelectSingleNode("//psf:Feature[@name='ns0000:PageOrientation']//psf:Option", nsmgr);
             // Inches to centimetres, rounded to 2 decimals, then to micrometres, plus 2500 on
@@ -68,8 +68,8 @@ namespace TalbeRia.Infrastructure.Utils
             XNValueWidth.InnerText = Convert.ToInt32(Math.Round(width * CentimetersPerInch, 2) * 10000 + 2500).ToString();
             XNValueHeight.InnerText = Convert.ToInt32(Math.Round(height * CentimetersPerInch, 2) * 10000).ToString();
             XNValueTPCCP.InnerText = copyCount.ToString();
-            // The enum name becomes the keyword, e.g. Landscape gives ns0000:Landscape.
-            XNOptionOrientation.Value = "ns0000:" + orientation.ToString();
+            // The enum name becomes the option's keyword, e.g. Landscape gives ns0000:Landscape.
+            XNOptionOrientation.Attributes["name"].Value = "ns0000:" + orientation.ToString();
             PrintTicket ticket = null;
             using (MemoryStream stream = new MemoryStream())
             {
