@@ -51,6 +51,31 @@ namespace TalbeRia.Tests.Infrastructure
         }
 
         [Fact]
+        public void TheSavedLabelsFolderFollowsTheSettings()
+        {
+            using (new SettingsFileScope())
+            {
+                var events = new EventAggregator();
+                var container = new UnityContainer();
+                container.RegisterInstance<Prism.Logging.ILoggerFacade>(new TestLogger());
+                container.RegisterInstance<IEventAggregator>(events);
+                container.RegisterType<IAppSettingsService, AppSettingsService>(new Unity.Lifetime.ContainerControlledLifetimeManager());
+                container.RegisterType<ApplicationDirectories>(new Unity.Lifetime.ContainerControlledLifetimeManager());
+                var directories = container.Resolve<ApplicationDirectories>();
+                Assert.Equal(ApplicationDirectories.DefaultSavedLabels, directories.SavedLabels);
+
+                string changedTo = null;
+                directories.SavedLabelsChanged += path => changedTo = path;
+                var service = container.Resolve<IAppSettingsService>();
+                var elsewhere = Path.Combine(Path.GetTempPath(), "Labels elsewhere");
+                service.UpdateSettings(new ApplicationSettings.ApplicationSettingsBuilder().CopyFrom(service.GetSettings()).SetSavedLabelsLocation(elsewhere).Build());
+
+                Assert.Equal(elsewhere, directories.SavedLabels);
+                Assert.Equal(elsewhere, changedTo);
+            }
+        }
+
+        [Fact]
         public void MissingKeysGetTheirDefaultsAndAnUnreadableFileGivesTheDefaultSettings()
         {
             using (var file = new SettingsFileScope())

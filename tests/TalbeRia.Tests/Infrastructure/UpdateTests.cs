@@ -54,6 +54,7 @@ namespace TalbeRia.Tests.Infrastructure
                     // The file the server does not have is not downloaded.
                     Assert.Equal(new[] { "program", "library" }, result.Downloaded);
                     Assert.Equal(2, result.Stored);
+                    Assert.Equal(2, result.Reloaded);
 
                     // A channel the server does not serve has no updates.
                     Assert.Empty(runner.CheckAndDownload("daily").Found);
@@ -71,11 +72,21 @@ namespace TalbeRia.Tests.Infrastructure
             public string[] Found;
             public string[] Downloaded;
             public int Stored;
+            public int Reloaded;
         }
 
         public class UpdateRunner : MarshalByRefObject
         {
             private const string PersistKey = "TalbeRia.Tests.Updates";
+
+            private static UpdateService CreateService(IUnityContainer container, string channelName)
+            {
+                // As InfrastructureModule makes it, for products of which nothing is installed.
+                var products = new[] { new Product("TalbeRia", null, true), new Product("TalbeRiaLibrary", null) };
+                return container.Resolve<UpdateService>(
+                    new ParameterOverride("channel", UpdateService.GetUpdateChannel(channelName)),
+                    new ParameterOverride("products", products));
+            }
 
             public UpdateResult CheckAndDownload(string channelName)
             {
@@ -87,11 +98,7 @@ namespace TalbeRia.Tests.Infrastructure
                 container.RegisterInstance<IPersist<Update>>(new RegistryPersist<Update>(PersistKey));
                 try
                 {
-                    // As InfrastructureModule makes it, for products of which nothing is installed.
-                    var products = new[] { new Product("TalbeRia", null, true), new Product("TalbeRiaLibrary", null) };
-                    var service = container.Resolve<UpdateService>(
-                        new ParameterOverride("channel", UpdateService.GetUpdateChannel(channelName)),
-                        new ParameterOverride("products", products));
+                    var service = CreateService(container, channelName);
 
                     var found = service.CheckForUpdates().Result ?? new Update[0];
                     var downloaded = found.Length == 0 ? found : service.DownloadUpdates(found).Result;
@@ -99,7 +106,9 @@ namespace TalbeRia.Tests.Infrastructure
                     {
                         Found = found.Select(u => u.Product + " " + u.Version.ToString(3)).OrderBy(s => s).ToArray(),
                         Downloaded = downloaded.Select(u => File.ReadAllText(u.DownloadedFile)).ToArray(),
-                        Stored = container.Resolve<IPersist<Update>>().GetItems(channelName).Count
+                        Stored = container.Resolve<IPersist<Update>>().GetItems(channelName).Count,
+                        // Switching to the channel again brings back its downloaded updates.
+                        Reloaded = CreateService(container, channelName).AvailableUpdates?.Length ?? 0
                     };
                     foreach (var update in downloaded)
                         File.Delete(update.DownloadedFile);
