@@ -6,9 +6,10 @@ namespace TalbeRia.Infrastructure.Model
     public static class SensorType
     {
         /// <summary>
-        /// Labels separated by a gap.
+        /// Supply whose labels are cut at the length the label itself sets, so that the gap
+        /// between them is common to every length: continuous supply.
         /// </summary>
-        public const SupplyType CommonGap = SupplyType.Gap;
+        public const SupplyType CommonGap = SupplyType.Continuous;
 
         /// <summary>
         /// Continuous supply, cut at the label length.
