@@ -516,7 +516,7 @@ namespace TalbeRia.PipeWizard.ViewModels
             }
 
             var supplies = _category.AvailableSupplies.Where(s => s.Dimensions.Width >= _selectedLabelSpecification.MinSupplyWidth
-                                                                && s.BackgroundColor == _selectedMaterialColor.BackgroundColor)
+                                                                && Equals(s.BackgroundColor, _selectedMaterialColor.BackgroundColor))
                                                       .OrderBy(s => s.Dimensions.Width);
             Supply = supplies.FirstOrDefault();
 
@@ -526,7 +526,7 @@ namespace TalbeRia.PipeWizard.ViewModels
             }
 
             var ribbons = _availableRibbons.Where(r => r.Width >= _selectedLabelSpecification.MinSupplyWidth
-                                                    && r.Color == _selectedMaterialColor.ForegroundColor)
+                                                    && Equals(r.Color, _selectedMaterialColor.ForegroundColor))
                                            .OrderBy(r => r.Width);
             // First throws if no loaded ribbon is wide enough in the required colour.
             Ribbon = ribbons.First();
