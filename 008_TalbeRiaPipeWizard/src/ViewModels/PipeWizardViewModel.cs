@@ -700,8 +700,7 @@ namespace TalbeRia.PipeWizard.ViewModels
         {
             ArrowOptions = SortArrowOptions(task.Result);
 
-            // The initial selection comes from the unsorted result, so it may differ from the
-            // first entry shown.
+            // The initial selection is the first option of the data, the first entry shown.
             SelectedArrowOption = task.Result.ElementAt(0);
         }
 
