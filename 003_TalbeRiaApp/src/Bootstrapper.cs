@@ -9,7 +9,6 @@ namespace TalbeRia.App
     using TalbeRia.Infrastructure;
     using TalbeRia.Infrastructure.Events;
     using TalbeRia.Infrastructure.Model;
-    using TalbeRia.Infrastructure.Print;
     using TalbeRia.PipeWizard;
     using TalbeRia.Shared;
     using ViewNames = TalbeRia.Shared.ViewNames;

@@ -35,7 +35,7 @@ namespace TalbeRia.App
         /// <summary>
         /// The extension labels are saved with.
         /// </summary>
-        public static readonly string LabelFileExtension = ".xml2";
+        public static readonly string LabelFileExtension = TalbeRia.Infrastructure.Extensions.XmlTacEncryptedFile;
 
         /// <summary>
         /// Key of the generic label wizard's icon in the application resources.

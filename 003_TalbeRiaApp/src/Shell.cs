@@ -1,9 +1,7 @@
-using TalbeRia.App.ApplicationModule.Views;
 using TalbeRia.App.ViewModels;
 using TalbeRia.Controls.Diagrams.Visuals.Telerik;
 using TalbeRia.Controls.Utils;
 using TalbeRia.Infrastructure.Events;
-using TalbeRia.Infrastructure.Resources;
 using TalbeRia.Shared;
 using Unity;
 using Prism.Events;
@@ -59,15 +57,6 @@ namespace TalbeRia.App
 			{
 				this.MainGrid.Children.Remove(nonVisibleRichTextBox);
 			});
-		}
-
-		/// <summary>
-		/// The settings dialog shown when the view model raises its settings request.
-		/// </summary>
-		[Dependency]
-		public ApplicationConfigurationView ConfigurationView
-		{
-			set { this.settingsPopup.WindowContent = value; }
 		}
 
 		protected override void OnClosing(System.ComponentModel.CancelEventArgs e)

@@ -50,10 +50,6 @@ namespace TalbeRia.App.ApplicationModule
             // GenericLabel wizard
             container.RegisterType<IxtaVexWizard, GenericLabelWizard.GenericLabelWizard>("generic_label_wizard_name", new ContainerControlledLifetimeManager());
 
-            // One shared manager is used for the custom supplies database across every view that
-            // resolves it.
-            container.RegisterType<ICustomSuppliesSQLiteManager, CustomSuppliesSQLiteManager>(new ContainerControlledLifetimeManager());
-
             // The views are added and resolved immediately, in this order, under fixed names that
             // navigation uses to find them.
             IRegion region = regionManager.Regions[RegionNames.MainRegion];

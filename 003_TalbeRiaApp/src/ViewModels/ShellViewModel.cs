@@ -181,7 +181,7 @@ namespace TalbeRia.App.ViewModels
         /// On Windows 8 and later the toast only opens settings at the updates page; the download
         /// itself starts only from the plain dialog on older systems.
         /// </summary>
-        private void OnUpdatesAvailable(Infrastructure.Updates.Update[] updates)
+        private void OnUpdatesAvailable(TalbeRia.Infrastructure.Updates.Update[] updates)
         {
             // Notification API is only available on Windows 8+
             if (Environment.OSVersion.Version >= Bootstrapper.Windows8Version)
@@ -220,7 +220,7 @@ namespace TalbeRia.App.ViewModels
             }
         }
         
-        private void OnUpdatesDownloaded(Infrastructure.Updates.Update[] updates)
+        private void OnUpdatesDownloaded(TalbeRia.Infrastructure.Updates.Update[] updates)
         {
             // Uses a major-version check instead of Bootstrapper.Windows8Version as in the
             // available handler; keep the two tests in step when changing either.

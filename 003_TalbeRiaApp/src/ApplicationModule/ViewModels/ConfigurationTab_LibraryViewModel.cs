@@ -3,6 +3,7 @@ using TalbeRia.Shared;
 using InteractionRequest = Prism.Interactivity.InteractionRequest;
 using Prism.Commands;
 using Prism.Mvvm;
+using System.IO;
 using System.Windows.Input;
 
 namespace TalbeRia.App.ApplicationModule.ViewModels
@@ -125,6 +126,20 @@ namespace TalbeRia.App.ApplicationModule.ViewModels
 
         private void MigrateSavedLabelsFiles(string sourceLocation, string targetLocation)
         {
+            // The saved labels move with their sub-folders. A file already at the new place is
+            // kept, and the old one then stays where it was.
+            if (string.IsNullOrEmpty(sourceLocation) || !Directory.Exists(sourceLocation))
+                return;
+
+            foreach (string file in Directory.GetFiles(sourceLocation, "*", SearchOption.AllDirectories))
+            {
+                string target = Path.Combine(targetLocation, file.Substring(sourceLocation.Length).TrimStart(Path.DirectorySeparatorChar, Path.AltDirectorySeparatorChar));
+                if (!File.Exists(target))
+                {
+                    Directory.CreateDirectory(Path.GetDirectoryName(target));
+                    File.Move(file, target);
+                }
+            }
         }
 
 

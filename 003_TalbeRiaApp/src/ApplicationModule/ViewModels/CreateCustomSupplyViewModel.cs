@@ -368,10 +368,10 @@ namespace TalbeRia.App.ApplicationModule.ViewModels
 
             // LabelWidth.Value is safe because IsValidWidthSpecified rejected null. Length stays
             // null when not entered, which only continuous supplies allow; for example width 50
-            // with no length gives SupplyDimension(50m, null, null, null).
+            // with no length gives SupplyDimension(50m, null).
             var sizeInfo = new SupplyDimension(
                     Convert.ToDecimal(this.LabelWidth.Value),
-                    this.LabelLength != null ? Convert.ToDecimal(this.LabelLength.Value) : (decimal?)null, null, null
+                    this.LabelLength != null ? Convert.ToDecimal(this.LabelLength.Value) : (decimal?)null
                 );
 
             var result = await this._printerManagementService.StoreSupply(

@@ -4,8 +4,6 @@ using TalbeRia.Shared;
 using System;
 using System.Windows;
 using System.Windows.Controls;
-using TalbeRia.App.ApplicationModule.ViewModels;
-using Unity;
 
 namespace TalbeRia.App.ApplicationModule.Views
 {
@@ -14,16 +12,6 @@ namespace TalbeRia.App.ApplicationModule.Views
     /// </summary>
     public partial class ConfigurationTab_GeneralView : RibbonViewTab
     {
-        /// <summary>
-        /// Unity injects the view model after construction, and it becomes the DataContext for all
-        /// bindings.
-        /// </summary>
-        [Dependency]
-        public ConfigurationTab_GeneralViewModel VM
-        {
-            set { DataContext = value; }
-        }
-
         public ConfigurationTab_GeneralView()
         {
             InitializeComponent();

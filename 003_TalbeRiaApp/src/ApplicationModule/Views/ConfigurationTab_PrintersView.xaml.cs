@@ -2,8 +2,6 @@ using TalbeRia.Infrastructure;
 using TalbeRia.Shared;
 using System.Windows;
 using System.Windows.Controls;
-using TalbeRia.App.ApplicationModule.ViewModels;
-using Unity;
 
 namespace TalbeRia.App.ApplicationModule.Views
 {
@@ -12,16 +10,6 @@ namespace TalbeRia.App.ApplicationModule.Views
     /// </summary>
     public partial class ConfigurationTab_PrintersView : RibbonViewTab
     {
-        /// <summary>
-        /// Unity injects the view model after construction, and it becomes the DataContext for all
-        /// bindings.
-        /// </summary>
-        [Dependency]
-        public ConfigurationTab_PrintersViewModel VM
-        {
-            set { DataContext = value; }
-        }
-
         public ConfigurationTab_PrintersView()
         {
             // Layout and bindings come from the XAML; this tab adds no code-behind logic.

@@ -1,7 +1,5 @@
 using TalbeRia.Controls;
 using System.Windows.Input;
-using TalbeRia.App.ApplicationModule.ViewModels;
-using Unity;
 
 namespace TalbeRia.App.ApplicationModule.Views
 {
@@ -10,16 +8,6 @@ namespace TalbeRia.App.ApplicationModule.Views
     /// </summary>
     public partial class CreateCustomSupplyView : HeaderedView
     {
-        /// <summary>
-        /// Unity injects the view model after construction, and it becomes the DataContext for all
-        /// bindings.
-        /// </summary>
-        [Dependency]
-        public CreateCustomSupplyViewModel VM
-        {
-            set { DataContext = value; }
-        }
-
         public CreateCustomSupplyView()
         {
             InitializeComponent();

@@ -1,11 +1,8 @@
 using TalbeRia.Controls;
 using TalbeRia.Controls.Diagrams;
-using TalbeRia.Controls.Diagrams.Shapes;
 using TalbeRia.Core;
 using TalbeRia.Infrastructure;
 using TalbeRia.Infrastructure.Model;
-using TalbeRia.App.ApplicationModule.ViewModels;
-using Unity;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
@@ -18,16 +15,6 @@ namespace TalbeRia.App.ApplicationModule.Views
     /// </summary>
     public partial class CreateLabelView : Controls.HeaderedView
     {
-        /// <summary>
-        /// Unity injects the view model after construction, and it becomes the DataContext for all
-        /// bindings.
-        /// </summary>
-        [Dependency]
-        public CreateLabelViewModel VM
-        {
-            set { DataContext = value; }
-        }
-
         public CreateLabelView()
         {
             InitializeComponent();

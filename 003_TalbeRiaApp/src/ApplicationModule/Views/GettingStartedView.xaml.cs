@@ -1,7 +1,5 @@
 using System.Windows;
 using System.Windows.Controls;
-using TalbeRia.App.ApplicationModule.ViewModels;
-using Unity;
 
 namespace TalbeRia.App.ApplicationModule.Views
 {
@@ -17,16 +15,6 @@ namespace TalbeRia.App.ApplicationModule.Views
         public static char PlaySymbol = '▶';
         public static string PauseSymbol = "❚❚";
         public static char StopSymbol = '■';
-
-        /// <summary>
-        /// Unity injects the view model after construction, and it becomes the DataContext for all
-        /// bindings.
-        /// </summary>
-        [Dependency]
-        public GettingStartedViewModel VM
-        {
-            set { DataContext = value; }
-        }
 
         public GettingStartedView()
         {

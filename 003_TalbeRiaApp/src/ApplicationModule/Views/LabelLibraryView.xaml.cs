@@ -4,8 +4,6 @@ using System.Windows.Controls;
 using System.Windows.Input;
 using TalbeRia.Infrastructure.Model;
 using TalbeRia.Core;
-using TalbeRia.App.ApplicationModule.ViewModels;
-using Unity;
 
 
 namespace TalbeRia.App.ApplicationModule.Views
@@ -15,16 +13,6 @@ namespace TalbeRia.App.ApplicationModule.Views
     /// </summary>
     public partial class LabelLibraryView : Controls.HeaderedView
     {
-        /// <summary>
-        /// Unity injects the view model after construction, and it becomes the DataContext for all
-        /// bindings.
-        /// </summary>
-        [Dependency]
-        public LabelLibraryViewModel VM
-        {
-            set { DataContext = value; }
-        }
-
         public LabelLibraryView()
         {
             InitializeComponent();
