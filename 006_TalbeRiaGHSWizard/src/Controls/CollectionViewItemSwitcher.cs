@@ -176,12 +176,11 @@ namespace TalbeRia.GHSWizard.Controls
             StringFormat = StringFormat,
             Bindings =
             {
-                new Binding(nameof(Source.CurrentPosition))
+                new Binding(nameof(Source) + "." + nameof(Source.CurrentPosition))
                 {
-                    // The path resolves against this control, so it reads a CurrentPosition
-                    // property on the switcher itself rather than on Source. The converter turns
-                    // the zero-based index into a one-based one, and a null position is shown as
-                    // 1.
+                    // The path resolves against this control and reads the CurrentPosition of its
+                    // Source. The converter turns the zero-based index into a one-based one, and a
+                    // null position is shown as 1.
                     Source = this,
                     Mode = BindingMode.OneWay, // Mode cannot get overriden, see bug 118064 for reference.
                     TargetNullValue = 1,

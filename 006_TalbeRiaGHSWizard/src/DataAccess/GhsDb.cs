@@ -175,11 +175,9 @@ namespace TalbeRia.GHSWizard.DataAccess
 		[Table, Association(Member = "Product", KeyMembers = "ProductID", RelatedEntityID = "Products", RelatedKeyMembers = "Id"), Association(Member = "HazardStatement", KeyMembers = "HazardStatementID", RelatedEntityID = "HazardStatements", RelatedKeyMembers = "Id"), Column(Member = "HazardStatementID"), Column(Member = "ProductID")]
 		public virtual IEntityTable<ProductHazardStatementDTO> ProductHazardStatements
 		{
-			// The table name passed here is singular, "ProductHazardStatement", unlike most other
-			// tables. It must match the table name in the database and not the property name.
 			get
 			{
-				return this.provider.GetTable<ProductHazardStatementDTO>("ProductHazardStatement");
+				return this.provider.GetTable<ProductHazardStatementDTO>("ProductHazardStatements");
 			}
 		}
 
@@ -188,9 +186,7 @@ namespace TalbeRia.GHSWizard.DataAccess
 		{
 			get
 			{
-				// The table name is singular, as with the product hazard statements, and must
-				// match the database.
-				return this.provider.GetTable<ProductPrecautionaryStatementDTO>("ProductPrecautionaryStatement");
+				return this.provider.GetTable<ProductPrecautionaryStatementDTO>("ProductPrecautionaryStatements");
 			}
 		}
 
@@ -199,13 +195,12 @@ namespace TalbeRia.GHSWizard.DataAccess
 		/// statements. Text is stored this way because a statement can need additional text. This
 		/// type maps LanguageID while other types map LanguageId.
 		/// </summary>
-		[Table, Association(Member = "Language", KeyMembers = "LanguageId", RelatedEntityID = "Languages", RelatedKeyMembers = "Id"), Association(Member = "PrecautionaryStatement", KeyMembers = "PrecautionaryStatementID", RelatedEntityID = "PrecautionaryStatements", RelatedKeyMembers = "Id"), Column(Member = "PlaceholderIndex"), Association(Member = "Product", KeyMembers = "ProductID", RelatedEntityID = "Products", RelatedKeyMembers = "Id"), Column(Member = "PrecautionaryStatementID"), Column(Member = "LanguageID"), Column(Member = "ProductID"), Column(Member = "Text")]
+		[Table, Association(Member = "Language", KeyMembers = "LanguageID", RelatedEntityID = "Languages", RelatedKeyMembers = "Id"), Association(Member = "PrecautionaryStatement", KeyMembers = "PrecautionaryStatementID", RelatedEntityID = "PrecautionaryStatements", RelatedKeyMembers = "Id"), Column(Member = "PlaceholderIndex"), Association(Member = "Product", KeyMembers = "ProductID", RelatedEntityID = "Products", RelatedKeyMembers = "Id"), Column(Member = "PrecautionaryStatementID"), Column(Member = "LanguageID"), Column(Member = "ProductID"), Column(Member = "Text")]
 		public virtual IEntityTable<ProductPrecautionaryStatementTextDTO> ProductPrecautionaryStatementTexts
 		{
 			get
 			{
-				// The table name is singular, like the other product link tables.
-				return this.provider.GetTable<ProductPrecautionaryStatementTextDTO>("ProductPrecautionaryStatementText");
+				return this.provider.GetTable<ProductPrecautionaryStatementTextDTO>("ProductPrecautionaryStatementTexts");
 			}
 		}
 

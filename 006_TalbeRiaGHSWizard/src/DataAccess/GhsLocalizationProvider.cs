@@ -7,6 +7,7 @@ namespace TalbeRia.GHSWizard.DataAccess
 
     using TalbeRia.GHSWizard.DataAccess.Entities;
     using TalbeRia.GHSWizard.Models;
+    using TalbeRia.GHSWizard.Properties;
 
     using Prism.Logging;
 

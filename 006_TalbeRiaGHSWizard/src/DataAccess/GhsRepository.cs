@@ -502,7 +502,7 @@ namespace TalbeRia.GHSWizard.DataAccess
 
                 if (dataItem == null)
                 {
-                    var item = StoreProduct(product);
+                    var item = InsertProduct(product);
                     affected = item != null;
                     return new EntityChange<viewModels.Product>(EntityChangeAction.Add, item, affected); // inserted
                 }
@@ -521,7 +521,7 @@ namespace TalbeRia.GHSWizard.DataAccess
 
             return task;
         }
-        private viewModels.Product StoreProduct(viewModels.Product product)
+        private viewModels.Product InsertProduct(viewModels.Product product)
         {
             ProductDTO dataItem = product.ToDTO();
 
@@ -661,7 +661,7 @@ namespace TalbeRia.GHSWizard.DataAccess
 
                 if (supplierDataItem == null)
                 {
-                    var item = StoreSupplier(supplier);
+                    var item = InsertSupplier(supplier);
                     affected = item != null;
                     return new EntityChange<viewModels.Supplier>(EntityChangeAction.Add, item, affected);
                 }
@@ -677,7 +677,7 @@ namespace TalbeRia.GHSWizard.DataAccess
 
             return task;
         }
-        private viewModels.Supplier StoreSupplier(viewModels.Supplier supplier)
+        private viewModels.Supplier InsertSupplier(viewModels.Supplier supplier)
         {
             var dataItem = supplier.ToDTO();
 

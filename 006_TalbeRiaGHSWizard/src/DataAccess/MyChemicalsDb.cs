@@ -80,7 +80,7 @@ namespace TalbeRia.GHSWizard.DataAccess
         [Column(Member = "LanguageID")]
         [Column(Member = "ProductID")]
         [Association(Member = "PrecautionaryStatement", KeyMembers = "PrecautionaryStatementID", RelatedEntityID = "PrecautionaryStatements", RelatedKeyMembers = "Id")]
-        [Association(Member = "Language", KeyMembers = "LanguageId", RelatedEntityID = "Languages", RelatedKeyMembers = "Id")]
+        [Association(Member = "Language", KeyMembers = "LanguageID", RelatedEntityID = "Languages", RelatedKeyMembers = "Id")]
         [Column(Member = "PlaceholderIndex")]
         public virtual IEntityTable<ProductPrecautionaryStatementTextDTO> ProductPrecautionaryStatementTexts => Provider.GetTable<ProductPrecautionaryStatementTextDTO>(ProductPrecautionaryStatementTextsTable);
 

@@ -8,6 +8,7 @@ using System;
 using System.Data.SQLite;
 using System.Security.AccessControl;
 using System.Security.Principal;
+using TalbeRia.GHSWizard.Properties;
 
 namespace TalbeRia.GHSWizard.DataAccess
 {

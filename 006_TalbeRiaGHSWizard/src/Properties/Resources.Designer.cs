@@ -850,5 +850,149 @@ namespace TalbeRia.GHSWizard.Properties {
                 return ResourceManager.GetString("WizardStep_SupplySelect_Title", resourceCulture);
             }
         }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Loading the hazard category texts of language {0}..
+        /// </summary>
+        public static string Debug_LoadHazardCategoryTexts_0 {
+            get {
+                return ResourceManager.GetString("Debug_LoadHazardCategoryTexts_0", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Loading the hazard class texts of language {0}..
+        /// </summary>
+        public static string Debug_LoadHazardClassTexts_0 {
+            get {
+                return ResourceManager.GetString("Debug_LoadHazardClassTexts_0", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Loading the hazard statement texts of language {0}..
+        /// </summary>
+        public static string Debug_LoadHazardStatementTexts_0 {
+            get {
+                return ResourceManager.GetString("Debug_LoadHazardStatementTexts_0", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Loading the precautionary statement texts of language {0}..
+        /// </summary>
+        public static string Debug_LoadPrecautionaryStatementTexts_0 {
+            get {
+                return ResourceManager.GetString("Debug_LoadPrecautionaryStatementTexts_0", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Loading the signal word texts of language {0}..
+        /// </summary>
+        public static string Debug_LoadSignalWordTexts_0 {
+            get {
+                return ResourceManager.GetString("Debug_LoadSignalWordTexts_0", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Loaded {1} hazard category texts of language {0}..
+        /// </summary>
+        public static string Debug_LoadedHazardCategoryTexts_0_Count_1 {
+            get {
+                return ResourceManager.GetString("Debug_LoadedHazardCategoryTexts_0_Count_1", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Loaded {1} hazard class texts of language {0}..
+        /// </summary>
+        public static string Debug_LoadedHazardClassTexts_0_Count_1 {
+            get {
+                return ResourceManager.GetString("Debug_LoadedHazardClassTexts_0_Count_1", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Loaded {1} hazard statement texts of language {0}..
+        /// </summary>
+        public static string Debug_LoadedHazardStatementTexts_0_Count_1 {
+            get {
+                return ResourceManager.GetString("Debug_LoadedHazardStatementTexts_0_Count_1", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Loaded {1} precautionary statement texts of language {0}..
+        /// </summary>
+        public static string Debug_LoadedPrecautionaryStatementTexts_0_Count_1 {
+            get {
+                return ResourceManager.GetString("Debug_LoadedPrecautionaryStatementTexts_0_Count_1", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Loaded {1} signal word texts of language {0}..
+        /// </summary>
+        public static string Debug_LoadedSignalWordTexts_0_Count_1 {
+            get {
+                return ResourceManager.GetString("Debug_LoadedSignalWordTexts_0_Count_1", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Please wait while the substance is saved..
+        /// </summary>
+        public static string EditSubstanceViewEditStep_ItemsSavingNotification_Message {
+            get {
+                return ResourceManager.GetString("EditSubstanceViewEditStep_ItemsSavingNotification_Message", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Saving substance.
+        /// </summary>
+        public static string EditSubstanceViewEditStep_ItemsSavingNotification_Title {
+            get {
+                return ResourceManager.GetString("EditSubstanceViewEditStep_ItemsSavingNotification_Title", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Additional Information.
+        /// </summary>
+        public static string EditSubstanceView_AdditionalPrecautionaryStatementsFillRequest_Title {
+            get {
+                return ResourceManager.GetString("EditSubstanceView_AdditionalPrecautionaryStatementsFillRequest_Title", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to -- The My Chemicals database (Properties.Resources.MyChemicalsSQLiteSchema): the user&apos;s own ....
+        /// </summary>
+        public static string MyChemicalsSQLiteSchema {
+            get {
+                return ResourceManager.GetString("MyChemicalsSQLiteSchema", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to _Delete.
+        /// </summary>
+        public static string EditSubstanceView_Button_Delete {
+            get {
+                return ResourceManager.GetString("EditSubstanceView_Button_Delete", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to _Delete.
+        /// </summary>
+        public static string SupplierEditView_Button_Delete {
+            get {
+                return ResourceManager.GetString("SupplierEditView_Button_Delete", resourceCulture);
+            }
+        }
     }
 }

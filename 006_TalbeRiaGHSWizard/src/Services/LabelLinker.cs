@@ -119,7 +119,7 @@ namespace TalbeRia.GHSWizard.Services
             // language is used instead.
             if (string.IsNullOrEmpty(signalWord))
             {
-                var resName = "Common::GHSWizardNoSignalWordCaption";
+                var resName = nameof(Resources.LabelWizard_GHS_SignalWord_NoHazards);
                 var culture = new CultureInfo(c.CurrentLanguage.Code);
 
                 signalWord = Resources.ResourceManager.GetString(resName, culture);
@@ -133,7 +133,7 @@ namespace TalbeRia.GHSWizard.Services
             // culture lookup below dereferences it.
             if (c == null || !c.HazardStatements.Any())
             {
-                var resName = "Common::GHSWizardNoHazardWordCaption";
+                var resName = nameof(Resources.LabelWizard_GHS_HazardStatements_NoHazards);
                 var culture = new CultureInfo(c.CurrentLanguage.Code);
 
                 return Resources.ResourceManager.GetString(resName, culture);

@@ -10,8 +10,8 @@ namespace TalbeRia.GHSWizard.Views
 	public partial class GhsWizardView : HeaderedView
 	{
 		/// <summary>
-		/// Relative URIs of the wizard step pages, used as navigation targets; each must match a
-		/// XAML file path in this assembly.
+		/// Relative URIs of the wizard step pages, used as navigation targets; each must match the
+		/// name of a view registered with the content region.
 		/// </summary>
 		public static readonly Uri CASNumberStep;
 		public static readonly Uri SubstanceSelectStep;
@@ -38,10 +38,10 @@ namespace TalbeRia.GHSWizard.Views
 		/// </summary>
 		static GhsWizardView()
 		{
-			CASNumberStep = new Uri("Views/WizardStep_CASNumber.xaml", UriKind.Relative);
-			SubstanceSelectStep = new Uri("Views/WizardStep_SubstanceSelect.xaml", UriKind.Relative);
-			ConfirmLabelDetailsStep = new Uri("Views/WizardStep_ConfirmLabelDetails.xaml", UriKind.Relative);
-			SupplySelectStep = new Uri("Views/WizardStep_SupplySelect.xaml", UriKind.Relative);
+			CASNumberStep = new Uri(nameof(WizardStep_CASNumber), UriKind.Relative);
+			SubstanceSelectStep = new Uri(nameof(WizardStep_SubstanceSelect), UriKind.Relative);
+			ConfirmLabelDetailsStep = new Uri(nameof(WizardStep_ConfirmLabelDetails), UriKind.Relative);
+			SupplySelectStep = new Uri(nameof(WizardStep_SupplySelect), UriKind.Relative);
 		}
 	}
 }
