@@ -14,5 +14,9 @@ namespace TalbeRia.GHSWizard
         public static readonly string PrintPreviewView = Shared.ViewNames.PrintPreviewView;
 
         public static readonly string EditView = Shared.ViewNames.EditView;
+
+        // The supply step is shown inside the wizard view, so returning to it means returning to
+        // that view.
+        public static readonly string WizardStep_ChooseSupplyView = GhsWizardView.OriginalString;
     }
 }

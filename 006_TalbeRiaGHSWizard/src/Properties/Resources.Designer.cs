@@ -994,5 +994,14 @@ namespace TalbeRia.GHSWizard.Properties {
                 return ResourceManager.GetString("SupplierEditView_Button_Delete", resourceCulture);
             }
         }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Clear selection.
+        /// </summary>
+        public static string EditSubstance_Button_ClearSelection {
+            get {
+                return ResourceManager.GetString("EditSubstance_Button_ClearSelection", resourceCulture);
+            }
+        }
     }
 }

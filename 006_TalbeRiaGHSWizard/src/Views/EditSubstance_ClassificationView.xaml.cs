@@ -1,6 +1,8 @@
 using System;
 using System.Windows.Controls;
+using TalbeRia.GHSWizard.ViewModels;
 using TalbeRia.Shared;
+using Unity;
 
 namespace TalbeRia.GHSWizard.Views
 {
@@ -10,6 +12,12 @@ namespace TalbeRia.GHSWizard.Views
     public partial class EditSubstance_ClassificationView : RibbonViewTab
     {
         #region Constructors
+
+        [Dependency]
+        public EditSubstance_ClassificationViewModel VM
+        {
+            set { DataContext = value; }
+        }
 
         public EditSubstance_ClassificationView()
         {

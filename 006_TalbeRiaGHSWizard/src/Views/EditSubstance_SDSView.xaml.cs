@@ -1,5 +1,7 @@
 using System.Windows.Controls;
+using TalbeRia.GHSWizard.ViewModels;
 using TalbeRia.Shared;
+using Unity;
 
 namespace TalbeRia.GHSWizard.Views
 {
@@ -9,6 +11,12 @@ namespace TalbeRia.GHSWizard.Views
     public partial class EditSubstance_SDSView : RibbonViewTab
     {
         #region Constructors
+
+        [Dependency]
+        public EditSubstance_SDSViewModel VM
+        {
+            set { DataContext = value; }
+        }
 
         public EditSubstance_SDSView()
         {
