@@ -27,7 +27,7 @@ namespace TalbeRia.PipeWizard
         {
             // Container-controlled lifetime keeps one repository instance for the container's
             // life.
-            this.m_Container.RegisterType<IPipeRepository, PipeRepository>(new Microsoft.Practices.Unity.ContainerControlledLifetimeManager());
+            this.m_Container.RegisterType<IPipeRepository, PipeRepository>(new ContainerControlledLifetimeManager());
 
             // Resolved after registration; the name must match the one used when navigating.
             this.m_RegionManager.Regions[RegionNames.MainRegion].Add(
