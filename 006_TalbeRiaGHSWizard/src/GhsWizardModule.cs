@@ -6,7 +6,9 @@ using System.Windows;
 using Prism.Regions;
 using Prism.Modularity;
 using Unity;
+using Unity.Injection;
 using Unity.Lifetime;
+using Prism.Logging;
 using IQToolkit;
 using IQToolkit.Data;
 using IQToolkit.Data.Common;
@@ -14,6 +16,7 @@ using IQToolkit.Data.Mapping;
 using IQToolkit.Data.SQLite;
 
 using TalbeRia.Shared;
+using TalbeRia.Infrastructure;
 using TalbeRia.GHSWizard.DataAccess;
 using TalbeRia.GHSWizard.Models;
 using TalbeRia.GHSWizard.Services;
@@ -46,7 +49,9 @@ namespace TalbeRia.GHSWizard
             var provider = new GhsDb(CreateGhsDbProvider());
 
             _container.RegisterType<IxtaVexLinker, LabelLinker>(new ContainerControlledLifetimeManager());
-            _container.RegisterType < IMyChemicalsManager, MyChemicalsSQLiteManager>(new ContainerControlledLifetimeManager());
+            // The user's own substances are shared by every user of this machine.
+            _container.RegisterType < IMyChemicalsManager, MyChemicalsSQLiteManager>(new ContainerControlledLifetimeManager(),
+                new InjectionConstructor(typeof(ILoggerFacade), Path.Combine(ApplicationDirectories.AppDataCommon, "MyChemicals.db")));
             _container.RegisterInstance<GhsDb>(provider, new ContainerControlledLifetimeManager());
             _container.RegisterType<IGhsLocalizationProvider, GhsLocalizationProvider>(new ContainerControlledLifetimeManager());
             _container.RegisterType<IGhsRepository, GhsRepository>(new ContainerControlledLifetimeManager());

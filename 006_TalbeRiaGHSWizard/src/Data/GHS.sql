@@ -362,12 +362,39 @@ INSERT INTO ProductPrecautionaryStatementTexts (ProductID, PrecautionaryStatemen
     (3, 16, NULL, 0, 'a licensed chemical waste contractor'),
     (4, 17, NULL, 0, 'alcohol-resistant foam');
 
+-- Signal word and name, product id and CAS number, the statements, and the supplier below the
+-- four pictogram slots; text follows the ribbon's colour (written as the label writer writes it).
 INSERT INTO GhsTemplates (Id, Template) VALUES
-    (1, '<StudioGraph Ribbon="12001" LabelLength="3" MetadataTitle="GHS"><StudioLayer name="0" /></StudioGraph>');
+    (1, '<StudioGraph Ribbon="12001" LabelLength="3" MetadataTitle="GHS">
+  <StudioLayer name="0">
+    <scalableText Position="0.15,1.1" Size="1.6,0.3" ZIndex="0" Text="%signal_word" TextColor="%RIBBON" FontFamily="Arial" />
+    <scalableText Position="1.8,1.1" Size="2.05,0.3" ZIndex="1" Text="%substance_name" TextColor="%RIBBON" FontFamily="Arial" />
+    <scalableText Position="0.15,1.4" Size="1.6,0.2" ZIndex="2" Text="%product_id" TextColor="%RIBBON" FontFamily="Arial" />
+    <scalableText Position="1.8,1.4" Size="2.05,0.2" ZIndex="3" Text="%cas_number" TextColor="%RIBBON" FontFamily="Arial" />
+    <paragraph Position="0.15,1.65" Size="3.7,0.45" ZIndex="4" IsTemplate="True">
+      <fd>
+        <Paragraph TextColor="%RIBBON">
+          <Run Text="%hazard_statements" />
+        </Paragraph>
+      </fd>
+    </paragraph>
+    <paragraph Position="0.15,2.1" Size="3.7,0.5" ZIndex="5" IsTemplate="True">
+      <fd>
+        <Paragraph TextColor="%RIBBON">
+          <Run Text="%precautionary_statements" />
+        </Paragraph>
+      </fd>
+    </paragraph>
+    <scalableText Position="0.15,2.62" Size="1.2,0.2" ZIndex="6" Text="%supplier_name" TextColor="%RIBBON" FontFamily="Arial" />
+    <scalableText Position="1.4,2.62" Size="1.5,0.2" ZIndex="7" Text="%supplier_address" TextColor="%RIBBON" FontFamily="Arial" />
+    <scalableText Position="2.95,2.62" Size="0.9,0.2" ZIndex="8" Text="%supplier_phone" TextColor="%RIBBON" FontFamily="Arial" />
+  </StudioLayer>
+</StudioGraph>');
 
--- The GHS supplies of the catalogue: a 4 x 3 inch die-cut label and a 4 inch roll, each with four
--- diamonds across the top (their option is named "GHS 4 Rauten"; GhsSupply reads the diamond
--- count from that name).
+-- The GHS supplies of the catalogue, each with four diamonds across the top of a 4 x 3 inch
+-- label: a die-cut label whose diamonds are pre-printed (its option is named "GHS 4 Rauten";
+-- GhsSupply reads the diamond count from that name) and a blank 4 inch roll on which the
+-- template's diamonds (TemplateDiamondCount) are printed in the ribbon's colour.
 INSERT INTO GhsSupplyTemplates (Id, SupplySKU, SupplyOrientationId, TemplateId, TemplateDiamondCount, PictogramBorder, PictogramSize, Pictogram1Center, Pictogram2Center, Pictogram3Center, Pictogram4Center, Pictogram5Center) VALUES
     (1, 'D-4030-GHS4', 1, 1, 4, 2, 0.9, '0.55,0.6', '1.5,0.6', '2.5,0.6', '3.45,0.6', NULL),
     (2, 'C-4000-GHS4', 1, 1, 4, 2, 0.9, '0.55,0.6', '1.5,0.6', '2.5,0.6', '3.45,0.6', NULL);

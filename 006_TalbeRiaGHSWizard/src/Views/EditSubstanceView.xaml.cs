@@ -17,21 +17,6 @@ namespace TalbeRia.GHSWizard.Views
 			set { DataContext = value; }
 		}
 
-		/// <summary>
-		/// The dialogs shown by AdditionalTextFillRequest and SavingNotification.
-		/// </summary>
-		[Dependency]
-		public AdditionalPrecautionaryStatementsTextViewModel AdditionalTextVM
-		{
-			set { additionalTextView.DataContext = value; }
-		}
-
-		[Dependency]
-		public ProcessNotificationViewModel ProcessNotificationVM
-		{
-			set { processNotificationView.DataContext = value; }
-		}
-
 		public EditSubstanceView()
 		{
 			InitializeComponent();

@@ -1,8 +1,6 @@
 using System;
 using System.Windows.Controls;
-using TalbeRia.GHSWizard.ViewModels;
 using TalbeRia.Shared;
-using Unity;
 
 namespace TalbeRia.GHSWizard.Views
 {
@@ -12,12 +10,6 @@ namespace TalbeRia.GHSWizard.Views
     public partial class EditSubstance_ClassificationView : RibbonViewTab
     {
         #region Constructors
-
-        [Dependency]
-        public EditSubstance_ClassificationViewModel VM
-        {
-            set { DataContext = value; }
-        }
 
         public EditSubstance_ClassificationView()
         {

@@ -1,5 +1,4 @@
 using System;
-using Unity;
 using TalbeRia.GHSWizard.ViewModels;
 using TalbeRia.Shared;
 
@@ -7,12 +6,6 @@ namespace TalbeRia.GHSWizard.Views
 {
 	public partial class EditSubstance_PrecautionaryStatementsView : RibbonViewTab
 	{
-
-		[Dependency]
-		public EditSubstance_PrecautionaryStatementsViewModel VM
-		{
-			set { DataContext = value; }
-		}
 
 		/// <summary>
 		/// Builds the tab from its XAML; the statement list and the default button are wired there.

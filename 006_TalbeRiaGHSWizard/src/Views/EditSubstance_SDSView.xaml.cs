@@ -1,7 +1,5 @@
 using System.Windows.Controls;
-using TalbeRia.GHSWizard.ViewModels;
 using TalbeRia.Shared;
-using Unity;
 
 namespace TalbeRia.GHSWizard.Views
 {
@@ -11,12 +9,6 @@ namespace TalbeRia.GHSWizard.Views
     public partial class EditSubstance_SDSView : RibbonViewTab
     {
         #region Constructors
-
-        [Dependency]
-        public EditSubstance_SDSViewModel VM
-        {
-            set { DataContext = value; }
-        }
 
         public EditSubstance_SDSView()
         {

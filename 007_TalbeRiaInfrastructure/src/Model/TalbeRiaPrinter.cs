@@ -308,7 +308,23 @@ namespace TalbeRia.Infrastructure.Model
         /// <summary>
         /// Old template for pharmacy film.
         /// </summary>
-        PharmacyFilm = 5
+        PharmacyFilm = 5,
+
+        /// <summary>
+        /// Die-cut labels, told apart by the gap between them (the GHS wizard's single labels).
+        /// </summary>
+        Die_cut = Gap,
+
+        /// <summary>
+        /// Labels on a continuous roll (the GHS wizard's rolls).
+        /// </summary>
+        Roll = Continuous,
+
+        /// <summary>
+        /// A continuous roll whose GHS diamonds are printed in the ribbon's colour, as many as the
+        /// label template has.
+        /// </summary>
+        SelnevelInksConfigurable = Continuous
     }
 
     /// <summary>

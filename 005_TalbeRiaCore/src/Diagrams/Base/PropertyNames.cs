@@ -9,10 +9,14 @@ namespace TalbeRia.Core.Diagrams.Base
   {
     public const string CenterVertical = "CenterVertical";
     public const string DataViewQuery = "DataViewQuery";
+    // The fill of a shape (GeometryDiagramItem).
+    public const string FillColor = "Background";
     public const string Foreground = "TextColor";
     public const string Invert = "IsInverted";
     public const string IsTemplate = "IsTemplate";
     public const string OversetIndicatorVisibility = "ShowOversetIndicator";
     public const string Text = "Text";
+    // The outline of a shape (GeometryDiagramItem).
+    public const string TextColor = "BorderColor";
   }
 }

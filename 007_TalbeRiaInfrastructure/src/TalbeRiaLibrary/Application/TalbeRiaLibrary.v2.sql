@@ -173,6 +173,20 @@ INSERT INTO Supply (SKU, BaseSKU, CategoryID, BackgroundColorID, LabelWidth, Lab
     ('A-2080-YL', 'A-2080-YL', 2, 5, 2.0, 8.0),
     ('A-4160-YL', 'A-4160-YL', 2, 5, 4.0, 16.0);
 
+-- GHS labels (the GHS wizard's GHS.db names them): die-cut labels with four pre-printed
+-- diamonds, whose count the wizard reads from the option name, and a blank roll on which the
+-- diamonds are printed.
+INSERT INTO SupplyOptionTypes (Id, Name) VALUES
+    (2, 'GHS');
+
+INSERT INTO SupplyOptions (Id, TypeID, Name, ColorID, HeaderHeight, FooterHeight) VALUES
+    (2, 2, 'GHS 4 Rauten', 3, NULL, NULL),
+    (3, 2, 'GHS', NULL, NULL, NULL);
+
+INSERT INTO Supply (SKU, BaseSKU, CategoryID, OptionID, BackgroundColorID, LabelWidth, LabelLength) VALUES
+    ('D-4030-GHS4', 'D-4030-GHS4', 2, 2, 1, 4.0, 3.0),
+    ('C-4000-GHS4', 'C-4000-GHS4', 1, 3, 1, 4.0, NULL);
+
 -- 12001 is the ribbon the ammonia pipe wizard asks for by SKU.
 INSERT INTO Ribbon (SKU, ColorID, Width) VALUES
     ('12001', 2, 4.33),

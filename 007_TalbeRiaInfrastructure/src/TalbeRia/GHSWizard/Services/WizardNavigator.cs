@@ -12,7 +12,7 @@ namespace TalbeRia.GHSWizard.Services
         private LinkedList<WizardStep> _steps;
         private LinkedListNode<WizardStep> _currentStep;
         public IRegionManager RegionManager { get; }
-        public WizardStep CurrentStep => _currentStep.Value;
+        public WizardStep CurrentStep => _currentStep?.Value;
         public IReadOnlyCollection<WizardStep> Steps => _steps;
 
         public WizardNavigator(IRegionManager regionManager)
