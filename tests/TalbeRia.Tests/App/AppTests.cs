@@ -39,7 +39,7 @@ namespace TalbeRia.Tests.App
             }
         }
 
-        private static IUnityContainer CreateContainer()
+        internal static IUnityContainer CreateContainer()
         {
             var container = new UnityContainer();
             container.RegisterInstance<ILoggerFacade>(new TestLogger());
