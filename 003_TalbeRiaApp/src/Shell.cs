@@ -2,7 +2,6 @@ using TalbeRia.App.ViewModels;
 using TalbeRia.Controls.Diagrams.Visuals.Telerik;
 using TalbeRia.Controls.Utils;
 using TalbeRia.Infrastructure.Events;
-using TalbeRia.Infrastructure.Resources;
 using TalbeRia.Shared;
 using Unity;
 using Prism.Events;

@@ -27,7 +27,7 @@ namespace TalbeRia.PipeWizard
         {
             // Container-controlled lifetime keeps one repository instance for the container's
             // life.
-            this.m_Container.RegisterType<IAmmoniaPipeRepository, AmmoniaPipeRepository>(new Microsoft.Practices.Unity.ContainerControlledLifetimeManager());
+            this.m_Container.RegisterType<IAmmoniaPipeRepository, AmmoniaPipeRepository>(new ContainerControlledLifetimeManager());
 
             // The view is resolved after registration so it can take the repository; the name must
             // match the navigation target.

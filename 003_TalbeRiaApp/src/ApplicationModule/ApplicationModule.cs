@@ -5,6 +5,7 @@ using TalbeRia.GenericLabelWizard;
 using TalbeRia.GHSWizard;
 using TalbeRia.PipeWizard;
 using TalbeRia.Shared;
+using ViewNames = TalbeRia.Shared.ViewNames;
 using TalbeRia.Infrastructure.Views;
 using Unity;
 using Unity.Lifetime;
@@ -44,13 +45,10 @@ namespace TalbeRia.App.ApplicationModule
 
             // PIPE wizard
             container.RegisterType<IxtaVexWizard, PipeWizard.PipeWizard>("pipe_wizard_name", new ContainerControlledLifetimeManager());
+            container.RegisterType<IxtaVexWizard, PipeWizard.AmmoniaWizard>("ammonia_wizard_name", new ContainerControlledLifetimeManager());
 
             // GenericLabel wizard
             container.RegisterType<IxtaVexWizard, GenericLabelWizard.GenericLabelWizard>("generic_label_wizard_name", new ContainerControlledLifetimeManager());
-
-            // One shared manager is used for the custom supplies database across every view that
-            // resolves it.
-            container.RegisterType<ICustomSuppliesSQLiteManager, CustomSuppliesSQLiteManager>(new ContainerControlledLifetimeManager());
 
             // The views are added and resolved immediately, in this order, under fixed names that
             // navigation uses to find them.

@@ -30,10 +30,10 @@ namespace TalbeRia.App.EditModule
         public static readonly string StaticBarRegion = "StaticBarRegion";
 
         // Navigation parameters the editor reads when it opens a label.
-        public static readonly string Label = "label";
+        public static readonly string Label = NavPayload.LabelTemplate;
         public static readonly string CanExpandLength = "AutoLabelLength";
         public static readonly string IsProtected = "IsProtected";
-        public static readonly string InitialView = "Source";
+        public static readonly string InitialView = NavPayload.LabelTemplateSource;
 
         // Navigation parameters the editor hands to print preview, under the names it reads.
         public static readonly string Copies = "copies";

@@ -8,6 +8,12 @@ namespace TalbeRia.Controls.Diagrams
         Pixels,
         Inches,
         Mils,
-        Centimeters
+        Centimeters,
+
+        /// <summary>
+        /// The names the application's settings give the inch and the metric display.
+        /// </summary>
+        Imperial = Inches,
+        Millimeter = Centimeters
     }
 }

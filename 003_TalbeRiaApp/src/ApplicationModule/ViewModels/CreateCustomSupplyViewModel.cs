@@ -385,7 +385,7 @@ namespace TalbeRia.App.ApplicationModule.ViewModels
                         null,
                         null,
                         sizeInfo,
-                        this.IsLabelContinues ? SupplyType.Continuous : SupplyType.Die,
+                        this.IsLabelContinues ? SupplyType.Continuous : SupplyType.Gap,
                         orientations[0],
                         orientations.Length > 1 ? orientations[1] : (PageOrientation?)null,
                         this.IsLT9Supply,

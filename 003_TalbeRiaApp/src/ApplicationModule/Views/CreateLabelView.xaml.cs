@@ -1,6 +1,5 @@
 using TalbeRia.Controls;
 using TalbeRia.Controls.Diagrams;
-using TalbeRia.Controls.Diagrams.Shapes;
 using TalbeRia.Core;
 using TalbeRia.Infrastructure;
 using TalbeRia.Infrastructure.Model;

@@ -16,12 +16,10 @@ using Prism.Regions;
 using Prism.Interactivity.InteractionRequest;
 
 using TalbeRia.Infrastructure.Model;
-using TalbeRia.Infrastructure.Mvvm;
 using TalbeRia.Core.Diagrams;
 using TalbeRia.Core.Diagrams.Base;
 using TalbeRia.Core.Diagrams.Messaging;
 using TalbeRia.Core.Diagrams.Data;
-using TalbeRia.Core.Infrastructure;
 
 namespace TalbeRia.App.EditModule.ViewModels
 {
@@ -618,7 +616,7 @@ namespace TalbeRia.App.EditModule.ViewModels
             // Help content is fetched once and reused. If it cannot be found, help is not shown.
             if (HelpContent == null)
             {
-                HelpContent = Infrastructure.Help.HelpProvider.Instance.GetContent(topicName);
+                HelpContent = TalbeRia.Infrastructure.Help.HelpProvider.Instance.GetContent(topicName);
 
                 if (HelpContent != null){
                     IsHelpShown = true;

@@ -1,15 +1,11 @@
 using TalbeRia.App.ApplicationModule;
-using TalbeRia.App.EditModule.Commands;
 using TalbeRia.App.EditModule.Events;
 using TalbeRia.App.EditModule.Models;
 using TalbeRia.App.EditModule.Views;
 using TalbeRia.App.Model;
 using TalbeRia.App.Properties;
 using TalbeRia.App.Shared;
-using TalbeRia.App.Utils;
 using TalbeRia.Controls.Diagrams;
-using TalbeRia.Controls.Diagrams.Commands;
-using TalbeRia.Controls.Diagrams.Utils;
 using TalbeRia.Controls.Diagrams.Visuals;
 using TalbeRia.Controls.Utils;
 using TalbeRia.Core.Diagrams;

@@ -12,13 +12,10 @@ using System.Printing;
 using TalbeRia.Controls.Diagrams;
 using TalbeRia.Controls.Utils;
 using TalbeRia.Core.Diagrams.Base;
-using TalbeRia.Core.Diagrams.Labels;
 using TalbeRia.Infrastructure;
 using TalbeRia.Infrastructure.Events;
-using TalbeRia.Infrastructure.Extensions;
 using TalbeRia.Infrastructure.Model;
 using TalbeRia.Infrastructure.ViewModels;
-using TalbeRia.Infrastructure.Writer;
 using TalbeRia.Shared;
 using Prism.Commands;
 using Prism.Events;
@@ -471,7 +468,7 @@ namespace TalbeRia.App.GenericLabelAssistantModule.ViewModels
             // next view.
             Document = null;
             var navigationParameters = new NavigationParameters();
-            navigationParameters.Add("Label", _labelTemplate);
+            navigationParameters.Add(NavPayload.LabelTemplate, _labelTemplate);
             navigationParameters.Add("PreviousView", "CreateLabelView");
             _regionManager.RequestNavigate(RegionNames.MainRegion, ViewNames.PrintPreviewView, navigationParameters);
         }
@@ -485,7 +482,7 @@ namespace TalbeRia.App.GenericLabelAssistantModule.ViewModels
             _moduleManager.LoadModule(ModuleNames.EditModule);
             Document = null;
             var navigationParameters = new NavigationParameters();
-            navigationParameters.Add("Label", _labelTemplate);
+            navigationParameters.Add(NavPayload.LabelTemplate, _labelTemplate);
             navigationParameters.Add("PreviousView", "CreateLabelView");
             _regionManager.RequestNavigate(RegionNames.MainRegion, ViewNames.EditView, navigationParameters);
         }

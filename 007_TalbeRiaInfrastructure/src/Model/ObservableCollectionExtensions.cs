@@ -1,12 +1,12 @@
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 
-namespace TalbeRia.App.EditModule
+namespace TalbeRia.Infrastructure.Model
 {
-    internal static class ObservableCollectionExtensions
+    public static class ObservableCollectionExtensions
     {
         /// <summary>
-        /// Appends the items in order, each reported as its own addition.
+        /// Adds the items one by one, so each raises its own change notification.
         /// </summary>
         public static void AddRange<T>(this ObservableCollection<T> collection, IEnumerable<T> items)
         {
