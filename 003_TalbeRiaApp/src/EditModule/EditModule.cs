@@ -79,6 +79,11 @@ namespace TalbeRia.App.EditModule
             _regionManager.RegisterViewWithRegion(RibbonRegion, typeof(RibbonView_Save));
             _regionManager.RegisterViewWithRegion(RibbonRegion, typeof(RibbonView_Print));
             _regionManager.RegisterViewWithRegion(DataSourceManagementRegion, typeof(DataSourceSelectionView));
+            // The data source manager also picks the file for the relink dialog a label raises when it
+            // opens, which may come before the data source dialog was ever shown: its one view (and
+            // view model) is made now and is the one that dialog shows.
+            _container.RegisterType<DataSourceManagementView>(new ContainerControlledLifetimeManager());
+            _container.Resolve<DataSourceManagementView>();
             _regionManager.RegisterViewWithRegion(DataSourceRegion, typeof(DataSourceManagementView));
             _regionManager.RegisterViewWithRegion(SupplyOptionsRegion, typeof(TalbeRia.Infrastructure.Views.SupplyOptionsView));
             _regionManager.RegisterViewWithRegion(ElementViewerRegion, typeof(ElementViewer));

@@ -10,6 +10,8 @@ namespace TalbeRia.Infrastructure.Model
     /// </summary>
     public class FileSymbol : ISymbol
     {
+        private const string FilePrefix = "File:";
+
         private string path;
         private string content;
         private bool isLoaded;
@@ -23,7 +25,11 @@ namespace TalbeRia.Infrastructure.Model
             path = filename;
         }
 
-        public string Identifier => path;
+        /// <summary>
+        /// The path after the prefix SymbolFactory knows a file symbol by, so a symbol recorded by
+        /// its identifier (the editor's history) is made again as a file symbol.
+        /// </summary>
+        public string Identifier => FilePrefix + path;
 
         public Task<string> GetContent()
         {
@@ -50,8 +56,13 @@ namespace TalbeRia.Infrastructure.Model
 
         public void Deserialize(XmlSerializationInfo info)
         {
-            // Only the path is restored; content is read again on next access.
+            // Only the path is restored, from an identifier or a plain path; content is read again
+            // on next access.
             path = info.GetContent();
+            if (path.StartsWith(FilePrefix))
+            {
+                path = path.Substring(FilePrefix.Length);
+            }
         }
 
         private string Load()

@@ -30,7 +30,7 @@ namespace TalbeRia.App.EditModule.ViewModels
         /// <param name="dataSource">The <see cref="SequenceBarcodeDataSource"/> this wrapper instance manages.</param>
         public SequenceBarcodeDataSourceWrapper(SequenceBarcodeDataSource dataSource)
         {
-            _leadingZeroRegex = new Regex(@"^([+-]?)0+(\d+)$", RegexOptions.Compiled);
+            _leadingZeroRegex = new Regex(@"^[+-]?(0+)\d+$", RegexOptions.Compiled);
             _dataSource = dataSource;
             // The current end condition instance is reused in its slot, so the selected item stays
             // one of the available options and keeps its settings. The other slot gets a default:
