@@ -347,7 +347,7 @@ namespace TalbeRia.App.ApplicationModule.ViewModels
 
         void OnOpenewVersionChangeLog()
         {
-            Notification notification = new Notification
+            Notification notification = new Confirmation
             {
                 Title = "Changes to this version",
                 Content = Resources.AppRestartDialog_Message,

@@ -254,7 +254,7 @@ namespace TalbeRia.App.ApplicationModule.ViewModels
             //show version change log on app update
             if (Settings.Default.HasAppLaunchFirstTime)
             {
-                var appUpdateNotification = new Notification 
+                var appUpdateNotification = new Confirmation 
                 {
                     Title = Resources.AppUpdate_Title,
                     Content = Resources.AppRestartDialog_Message
