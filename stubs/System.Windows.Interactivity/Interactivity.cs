@@ -26,14 +26,14 @@ namespace System.Windows.Interactivity
     }
 
     /// <summary>
-    /// Adds behaviour to the element it is attached to.
+    /// The attaching part that behaviors, trigger actions and triggers share.
     /// </summary>
-    public abstract class Behavior : Freezable, IAttachedObject
+    public abstract class AttachableObject : Freezable, IAttachedObject
     {
         private readonly Type associatedType;
         private DependencyObject associatedObject;
 
-        internal Behavior(Type associatedType)
+        internal AttachableObject(Type associatedType)
         {
             this.associatedType = associatedType;
         }
@@ -50,13 +50,23 @@ namespace System.Windows.Interactivity
             }
 
             associatedObject = Attachment.Check(associatedObject, dependencyObject, associatedType);
+            AttachParts(dependencyObject);
             OnAttached();
         }
 
         public void Detach()
         {
             OnDetaching();
+            DetachParts();
             associatedObject = null;
+        }
+
+        internal virtual void AttachParts(DependencyObject dependencyObject)
+        {
+        }
+
+        internal virtual void DetachParts()
+        {
         }
 
         protected virtual void OnAttached()
@@ -70,6 +80,16 @@ namespace System.Windows.Interactivity
         protected override Freezable CreateInstanceCore()
         {
             return (Freezable)Activator.CreateInstance(GetType());
+        }
+    }
+
+    /// <summary>
+    /// Adds behaviour to the element it is attached to.
+    /// </summary>
+    public abstract class Behavior : AttachableObject
+    {
+        internal Behavior(Type associatedType) : base(associatedType)
+        {
         }
     }
 
@@ -85,35 +105,10 @@ namespace System.Windows.Interactivity
     /// <summary>
     /// Something a trigger does when it fires.
     /// </summary>
-    public abstract class TriggerAction : Freezable, IAttachedObject
+    public abstract class TriggerAction : AttachableObject
     {
-        private readonly Type associatedType;
-        private DependencyObject associatedObject;
-
-        internal TriggerAction(Type associatedType)
+        internal TriggerAction(Type associatedType) : base(associatedType)
         {
-            this.associatedType = associatedType;
-        }
-
-        protected DependencyObject AssociatedObject => associatedObject;
-
-        DependencyObject IAttachedObject.AssociatedObject => associatedObject;
-
-        public void Attach(DependencyObject dependencyObject)
-        {
-            if (dependencyObject == associatedObject)
-            {
-                return;
-            }
-
-            associatedObject = Attachment.Check(associatedObject, dependencyObject, associatedType);
-            OnAttached();
-        }
-
-        public void Detach()
-        {
-            OnDetaching();
-            associatedObject = null;
         }
 
         internal void CallInvoke(object parameter)
@@ -122,19 +117,6 @@ namespace System.Windows.Interactivity
         }
 
         protected abstract void Invoke(object parameter);
-
-        protected virtual void OnAttached()
-        {
-        }
-
-        protected virtual void OnDetaching()
-        {
-        }
-
-        protected override Freezable CreateInstanceCore()
-        {
-            return (Freezable)Activator.CreateInstance(GetType());
-        }
     }
 
     public abstract class TriggerAction<T> : TriggerAction where T : DependencyObject
@@ -150,43 +132,28 @@ namespace System.Windows.Interactivity
     /// Runs its actions, in order, when it fires.
     /// </summary>
     [ContentProperty("Actions")]
-    public abstract class TriggerBase : Freezable, IAttachedObject
+    public abstract class TriggerBase : AttachableObject
     {
         private static readonly DependencyPropertyKey ActionsPropertyKey = DependencyProperty.RegisterReadOnly(
             "Actions", typeof(TriggerActionCollection), typeof(TriggerBase), new PropertyMetadata());
 
         public static readonly DependencyProperty ActionsProperty = ActionsPropertyKey.DependencyProperty;
 
-        private DependencyObject associatedObject;
-
-        internal TriggerBase()
+        internal TriggerBase() : base(typeof(DependencyObject))
         {
             SetValue(ActionsPropertyKey, new TriggerActionCollection());
         }
 
         public TriggerActionCollection Actions => (TriggerActionCollection)GetValue(ActionsProperty);
 
-        protected DependencyObject AssociatedObject => associatedObject;
-
-        DependencyObject IAttachedObject.AssociatedObject => associatedObject;
-
-        public void Attach(DependencyObject dependencyObject)
+        internal override void AttachParts(DependencyObject dependencyObject)
         {
-            if (dependencyObject == associatedObject)
-            {
-                return;
-            }
-
-            associatedObject = Attachment.Check(associatedObject, dependencyObject, typeof(DependencyObject));
             Actions.Attach(dependencyObject);
-            OnAttached();
         }
 
-        public void Detach()
+        internal override void DetachParts()
         {
-            OnDetaching();
             Actions.Detach();
-            associatedObject = null;
         }
 
         protected void InvokeActions(object parameter)
@@ -195,19 +162,6 @@ namespace System.Windows.Interactivity
             {
                 action.CallInvoke(parameter);
             }
-        }
-
-        protected virtual void OnAttached()
-        {
-        }
-
-        protected virtual void OnDetaching()
-        {
-        }
-
-        protected override Freezable CreateInstanceCore()
-        {
-            return (Freezable)Activator.CreateInstance(GetType());
         }
     }
 
