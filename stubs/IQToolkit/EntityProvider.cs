@@ -146,32 +146,36 @@ namespace IQToolkit.Data
             return Expression.Lambda<Func<object>>(Expression.Convert(body, typeof(object))).Compile()();
         }
 
+        /// <summary>Runs one command; the callers query from several threads, so they take turns on the connection.</summary>
         internal TResult Run<TResult>(string sql, IList<object> values, Func<DbCommand, TResult> action)
         {
-            var opened = Connection.State != ConnectionState.Open;
-            if (opened)
-                Connection.Open();
-
-            try
+            lock (Connection)
             {
-                using (var command = Connection.CreateCommand())
-                {
-                    command.CommandText = sql;
-                    for (int i = 0; i < values.Count; i++)
-                    {
-                        var parameter = command.CreateParameter();
-                        parameter.ParameterName = "@p" + i;
-                        parameter.Value = values[i] ?? DBNull.Value;
-                        command.Parameters.Add(parameter);
-                    }
-
-                    return action(command);
-                }
-            }
-            finally
-            {
+                var opened = Connection.State != ConnectionState.Open;
                 if (opened)
-                    Connection.Close();
+                    Connection.Open();
+
+                try
+                {
+                    using (var command = Connection.CreateCommand())
+                    {
+                        command.CommandText = sql;
+                        for (int i = 0; i < values.Count; i++)
+                        {
+                            var parameter = command.CreateParameter();
+                            parameter.ParameterName = "@p" + i;
+                            parameter.Value = values[i] ?? DBNull.Value;
+                            command.Parameters.Add(parameter);
+                        }
+
+                        return action(command);
+                    }
+                }
+                finally
+                {
+                    if (opened)
+                        Connection.Close();
+                }
             }
         }
 
