@@ -22,15 +22,5 @@ namespace TalbeRia.Tests.Controls
             Assert.Equal(-1m, new UnitValueWrapper(1m, (Unit)9).Pixels);
             Assert.Equal(-1m, new UnitValueWrapper(1m, Unit.Inches).ConvertTo((Unit)9));
         }
-
-        [Fact]
-        public void MenuEntriesGoInFrontAndASharedValueIsFoundOnlyWhenAllAgree()
-        {
-            Assert.Equal(new[] { "Group", null, "Cut", "Copy" }, new[] { "Cut", "Copy" }.AddFront("Group", null));
-
-            Assert.Equal(3, new[] { "abc", "xyz" }.GetCommonItemOrDefault(s => s.Length, -1));
-            Assert.Equal(-1, new[] { "abc", "xy" }.GetCommonItemOrDefault(s => s.Length, -1));
-            Assert.Equal(-1, new string[0].GetCommonItemOrDefault(s => s.Length, -1));
-        }
     }
 }

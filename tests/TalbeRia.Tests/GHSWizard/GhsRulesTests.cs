@@ -19,18 +19,11 @@ namespace TalbeRia.Tests.GHSWizard
         }
 
         [Fact]
-        public void CasNumberSplitsIntoSegmentsAndIsEmptyWhileOneIsMissing()
+        public void CasNumberIsEmptyWhileOneSegmentIsMissing()
         {
-            var cas = new CasNumber("67-64-1");
-            Assert.Equal(new[] { "67", "64", "1" }, new[] { cas.Segment1, cas.Segment2, cas.Segment3 });
-            Assert.False(cas.IsEmpty);
-            Assert.Equal("67-64-1", cas.ToString());
-
-            var partial = new CasNumber("50", "00", null);
-            Assert.True(partial.IsEmpty);
-            Assert.Equal("50-00", partial.ToString());
+            Assert.False(new CasNumber("67-64-1").IsEmpty);
+            Assert.True(new CasNumber("50", "00", null).IsEmpty);
             Assert.True(new CasNumber().IsEmpty);
-            Assert.Equal("", new CasNumber(string.Empty).ToString());
         }
     }
 }

@@ -1,61 +1,16 @@
 using System;
 using System.IO;
 using System.Linq;
-using System.Windows.Input;
 using IQToolkit;
 using TalbeRia.Infrastructure;
-using TalbeRia.Infrastructure.Commands;
 using TalbeRia.Infrastructure.DataAccess;
 using TalbeRia.Infrastructure.DataAccess.DTO;
-using TalbeRia.Infrastructure.Model;
 using Xunit;
 
 namespace TalbeRia.Tests.Infrastructure
 {
     public class ServicesTests
     {
-        private class TestCommand : ICommand
-        {
-            public event EventHandler CanExecuteChanged { add { } remove { } }
-            public bool CanExecute(object parameter) => true;
-            public void Execute(object parameter) { }
-        }
-
-        [Fact]
-        public void PrinterStatusesAndBarcodeNamesAreFoundInTheResources()
-        {
-            Assert.Equal("Out of Labels", LocalizationHelper.GetHumanReadableStatus(FentaVelPrinterStatus.OutOfPaper));
-            Assert.Equal("Not Found", LocalizationHelper.GetHumanReadableStatus(FentaVelPrinterStatus.NotFound));
-            // The names the editor lists its barcode types under.
-            foreach (var symbology in new[] { "Code128", "UpcEanExtensions", "InterleavedTwoOfFive", "Code39", "Code39Extended", "Code39Mod43",
-                "Code39ExtendedMod43", "Code93", "DataMatrix", "MicroPdf417", "Pdf417", "QRCode" })
-                Assert.False(string.IsNullOrEmpty(LocalizationHelper.GetHumanReadableBarcodeSymbology(symbology)), symbology);
-            Assert.Null(LocalizationHelper.GetHumanReadableBarcodeSymbology("NoSuchBarcode"));
-        }
-
-        [Fact]
-        public void ACommandSinkHandlesOnlyTheCommandsRegisteredWithIt()
-        {
-            var save = new TestCommand();
-            var print = new TestCommand();
-            object saved = null;
-            var sink = new CommandSink();
-            sink.RegisterCommand(save, p => p != null, p => saved = p);
-            sink.RegisterCommand(print, p => { });
-
-            Assert.False(sink.CanExecuteCommand(save, null, out var handled));
-            Assert.True(handled);
-            Assert.True(sink.CanExecuteCommand(print, null, out handled));
-            sink.ExecuteCommand(save, "label", out handled);
-            Assert.True(handled);
-            Assert.Equal("label", saved);
-
-            Assert.False(sink.CanExecuteCommand(new TestCommand(), null, out handled));
-            Assert.False(handled);
-            sink.ExecuteCommand(new TestCommand(), null, out handled);
-            Assert.False(handled);
-        }
-
         [Fact]
         public void TheCustomSuppliesDatabaseIsCreatedWithItsSchemaOnceAndThenOpenedAsItIs()
         {

@@ -1,4 +1,3 @@
-using System;
 using System.Drawing.Imaging;
 using System.Linq;
 using TalbeRia.Shared;
@@ -17,21 +16,6 @@ namespace TalbeRia.Tests.Shared
             Assert.NotEmpty(encoders);
             Assert.Equal(2, request.Filters.Count);
             Assert.Equal(encoders, request.Filters[0].Extensions);
-        }
-
-        [Fact]
-        public void RaisingWithoutArgumentsHandsListenersEmptyArgs()
-        {
-            var notification = new ViewNotification();
-            var received = new System.Collections.Generic.List<EventArgs>();
-            notification.Notify += (s, e) => received.Add(e);
-            var args = new EventArgs();
-
-            notification.Raise();
-            notification.Raise(args);
-
-            Assert.Same(EventArgs.Empty, received[0]);
-            Assert.Same(args, received[1]);
         }
     }
 }

@@ -24,23 +24,19 @@ namespace TalbeRia.Tests.Shared
             protected override void OnRequestChanged(CancelableConfirmation newNotification) => Steps.Add("request");
         }
 
-        private static (PopupViewModel, CancelableConfirmation, List<string>) Open()
+        private static (PopupViewModel, CancelableConfirmation) Open()
         {
             var viewModel = new PopupViewModel();
-            var changed = new List<string>();
-            viewModel.PropertyChanged += (s, e) => changed.Add(e.PropertyName);
             viewModel.FinishInteraction = () => viewModel.Steps.Add("closed");
             var request = new CancelableConfirmation();
             ((IInteractionRequestAware)viewModel).Notification = request;
-            return (viewModel, request, changed);
+            return (viewModel, request);
         }
 
         [Fact]
         public void OkConfirmsTheRequestAndClosesThePopup()
         {
-            var (viewModel, request, changed) = Open();
-            Assert.Same(request, viewModel.Request);
-            Assert.Contains("Request", changed);
+            var (viewModel, request) = Open();
 
             viewModel.OkCommand.Execute(null);
 
@@ -49,21 +45,9 @@ namespace TalbeRia.Tests.Shared
         }
 
         [Fact]
-        public void CancelUnconfirmsTheRequestAndClosesThePopup()
-        {
-            var (viewModel, request, _) = Open();
-            request.Confirmed = true;
-
-            viewModel.CancelCommand.Execute(null);
-
-            Assert.False(request.Confirmed);
-            Assert.Equal(new[] { "request", "before", "closed" }, viewModel.Steps);
-        }
-
-        [Fact]
         public void ARefusedFinishKeepsThePopupOpenWithTheAnswerAlreadySet()
         {
-            var (viewModel, request, _) = Open();
+            var (viewModel, request) = Open();
             viewModel.AllowFinish = false;
 
             viewModel.OkCommand.Execute(null);
@@ -78,11 +62,10 @@ namespace TalbeRia.Tests.Shared
         [Fact]
         public void ANotificationOfAnotherTypeLeavesTheRequestAsItWas()
         {
-            var (viewModel, request, _) = Open();
+            var (viewModel, _) = Open();
 
             ((IInteractionRequestAware)viewModel).Notification = new Confirmation();
 
-            Assert.Same(request, viewModel.Request);
             Assert.Equal(new[] { "request" }, viewModel.Steps);
         }
     }

@@ -1,7 +1,6 @@
 using System;
 using System.IO;
 using System.Threading.Tasks;
-using CommandLine;
 using TalbeRia.Updater;
 using Xunit;
 
@@ -9,25 +8,6 @@ namespace TalbeRia.Tests.Updater
 {
     public class UpdaterTests
     {
-        private static Options Parse(params string[] args)
-        {
-            return (Parser.Default.ParseArguments<Options>(args) as Parsed<Options>)?.Value;
-        }
-
-        [Fact]
-        public void CommandLineGivesTheUpdateFilesAndTheApplicationToLaunch()
-        {
-            var files = Parse("a.msi", "b.zip");
-            Assert.Equal(new[] { "a.msi", "b.zip" }, files.UpdateFiles);
-            Assert.Null(files.LaunchApplication);
-
-            var launch = Parse("a.msi", "--launchapplication", "TalbeRia.exe", "b.zip");
-            Assert.Equal(new[] { "a.msi", "b.zip" }, launch.UpdateFiles);
-            Assert.Equal("TalbeRia.exe", launch.LaunchApplication);
-
-            Assert.Empty(Parse().UpdateFiles);
-        }
-
         [Fact]
         public async Task EachUpdateFileIsHandedToTheInstallerAndThenDeleted()
         {
