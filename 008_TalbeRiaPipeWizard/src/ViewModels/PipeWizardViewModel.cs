@@ -706,16 +706,12 @@ namespace TalbeRia.PipeWizard.ViewModels
 
         private IReadOnlyCollection<LabelSpecification> OnLabelSpecificationsInitialized(Task<IReadOnlyCollection<LabelSpecification>> task)
         {
-            LabelSpecifications = task.Result;
-            SelectedLabelSpecification = task.Result.FirstOrDefault();
-            return LabelSpecifications;
+            return LabelSpecifications = task.Result;
         }
 
         private IReadOnlyCollection<MaterialColor> OnMaterialColorsInitialized(Task<IReadOnlyCollection<MaterialColor>> task)
         {
-            MaterialColors = task.Result;
-            SelectedMaterialColor = task.Result.FirstOrDefault();
-            return MaterialColors;
+            return MaterialColors = task.Result;
         }
     }
 }

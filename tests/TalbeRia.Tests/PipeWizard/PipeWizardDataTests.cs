@@ -102,6 +102,8 @@ namespace TalbeRia.Tests.PipeWizard
                 Assert.True(option.ArrowID == null || arrows.ContainsKey(option.ArrowID.Value));
             }
             Assert.Equal(ArrowPosition.Left | ArrowPosition.Right, (ArrowPosition)Enum.Parse(typeof(ArrowPosition), options.First(o => o.Key == "2R").Position));
+            // The user tells the options apart by name alone.
+            Assert.Equal(options.Length, options.Select(o => Resources.ResourceManager.GetString("ArrowOptions_" + o.Key)).Distinct().Count());
         }
 
         [Fact]
