@@ -102,13 +102,18 @@ namespace TalbeRia.Infrastructure.Library
 
         /// <summary>
         /// Returns true when the saved-labels folder exists or was just created. It only builds the
-        /// index and watcher when the folder already existed.
+        /// index and watcher when the folder already existed, and returns false when that index
+        /// cannot be opened.
         /// </summary>
         public bool TryCreateDefaultLibraryFolder()
         {
             if (Directory.Exists(_myLabelsLocation))
             {
-                _myLabelsDatabase = CreateMyLabelsIndex();
+                if (!TryCreateMyLabelsIndex())
+                {
+                    return false;
+                }
+
                 _myLabelsWatcher = CreateMyLabelsWatcher();
 
                 return true;
@@ -203,6 +208,20 @@ namespace TalbeRia.Infrastructure.Library
             return database;
         }
 
+        private bool TryCreateMyLabelsIndex()
+        {
+            try
+            {
+                _myLabelsDatabase = CreateMyLabelsIndex();
+                return true;
+            }
+            catch (Exception e) when (e is ArgumentException || e is DbException)
+            {
+                myLogger.Log("Unable to open the my labels index\r\n" + e, Category.Exception, Priority.High);
+                return false;
+            }
+        }
+
         private FileSystemWatcher CreateMyLabelsWatcher()
         {
             // Without read access no watcher is created and null is returned. Callers must allow
@@ -267,9 +286,11 @@ namespace TalbeRia.Infrastructure.Library
             // connection here, and that connection must survive into the next round.
             _myLabelsDatabaseReferences.Clear();
 
-            _myLabelsDatabase = CreateMyLabelsIndex();
-
-            MyLabelsLibraryChanged?.Invoke(this, EventArgs.Empty);
+            // An index that cannot be opened is logged and nothing is told of a change.
+            if (TryCreateMyLabelsIndex())
+            {
+                MyLabelsLibraryChanged?.Invoke(this, EventArgs.Empty);
+            }
         }
 
         private static bool IsSupportedFile(string path)
