@@ -13,11 +13,12 @@ namespace TalbeRia.Infrastructure.Model
     public class ApplicationSettings : IApplicationSettings, IEquatable<IApplicationSettings>
     {
         /// <summary>
-        /// Fallback values; ShowWelcomeScreen and OversetIndicatorsEnabled are not set here and
-        /// stay false on this instance, unlike their true attribute defaults.
+        /// Fallback values, the same as the attribute defaults.
         /// </summary>
         private static readonly ApplicationSettings defaultSettings = new ApplicationSettings
         {
+            ShowWelcomeScreen = true,
+            OversetIndicatorsEnabled = true,
             UpdateChannel = "stable",
             DisplayUnit = Unit.Imperial,
             ArrowKeyMovementIncrement = 6,

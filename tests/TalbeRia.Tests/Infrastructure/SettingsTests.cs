@@ -51,6 +51,18 @@ namespace TalbeRia.Tests.Infrastructure
         }
 
         [Fact]
+        public void AFirstStartShowsTheWelcomeScreenAndTheOversetIndicators()
+        {
+            using (new SettingsFileScope())
+            {
+                // No settings file yet: Bootstrapper.OpenStartView reads ShowWelcomeScreen.
+                var settings = CreateService(new EventAggregator()).GetSettings();
+                Assert.True(settings.ShowWelcomeScreen);
+                Assert.True(settings.OversetIndicatorsEnabled);
+            }
+        }
+
+        [Fact]
         public void TheSavedLabelsFolderFollowsTheSettings()
         {
             using (new SettingsFileScope())
