@@ -377,10 +377,10 @@ namespace TalbeRia.Infrastructure
 		}
 
 		/// <summary>
-		/// Reads the colour map directly, so it fails if nothing has loaded colours yet.
+		/// Loads the colour map when nothing has loaded it yet.
 		/// </summary>
 		Task<IReadOnlyCollection<SupplyColor>> IPrinterManagementService.GetAvailableColors()
-			=> Task.FromResult(availableColorMap.Values.ToList().AsReadOnly() as IReadOnlyCollection<SupplyColor>);
+			=> Task.FromResult(FindAvailableColors().Values.ToList().AsReadOnly() as IReadOnlyCollection<SupplyColor>);
 
 		private IDictionary<int, SupplyColor> FindAvailableColors()
 		{
@@ -389,22 +389,19 @@ namespace TalbeRia.Infrastructure
 			if (availableColorMap != null)
 				return availableColorMap;
 
-			availableColorMap = new Dictionary<int, SupplyColor>();
+			var colorMap = new Dictionary<int, SupplyColor>();
 
-			// Other threads can see the map while it is still being filled, because it is assigned
-			// before this lock is taken.
-			lock (availableColorMap) {
+			ColorDTO[] colorDtos;
 
-				ColorDTO[] colorDtos;
+			lock (talbeRiaDb)
+				colorDtos = talbeRiaDb.Colors.ToArray();
 
-				lock (talbeRiaDb)
-					colorDtos = talbeRiaDb.Colors.ToArray();
+			foreach (var colorDto in colorDtos)
+				colorMap.Add(colorDto.Id, colorDto.ToDomain());
 
-				foreach (var colorDto in colorDtos)
-					availableColorMap.Add(colorDto.Id, colorDto.ToDomain());
-			}
-
-			return availableColorMap;
+			// Published only once filled, so other threads never see a part of it.
+			availableColorMap = colorMap;
+			return colorMap;
 		}
 
 		private IDictionary<int, SupplyOption> FindAvailableSupplyOptions()
