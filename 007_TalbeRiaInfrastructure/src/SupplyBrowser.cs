@@ -122,7 +122,7 @@ namespace TalbeRia.Infrastructure
 					//	Select the first item if we did not find a similar size.
 					if (_selectedSize == null)
 					{
-						// Throws if the category has no supplies, since First needs at least one
+						// Initialize lists only categories with supplies, so there is a first
 						// size.
 						SelectedSize = _availableSizes.First();
 					}
@@ -234,8 +234,9 @@ namespace TalbeRia.Infrastructure
 		public async Task Initialize()
 		{
 			// Categories are loaded before ribbons; the category setter triggers the size, option
-			// and lookup chain.
+			// and lookup chain. An empty category (no custom supply yet) has no size to offer.
 			SupplyCategories = (await _printerManagementService.GetAvailableSupplyCategories())
+				.Where(c => c.AvailableSupplies.Any())
 				.OrderBy(c => c.Name)
 				.ToArray();
 
