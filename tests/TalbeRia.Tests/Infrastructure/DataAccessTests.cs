@@ -84,6 +84,30 @@ namespace TalbeRia.Tests.Infrastructure
         }
 
         [Fact]
+        public void TheGenericLabelAssistantFindsItsSupplyAndItsGapAndContinuousCategoriesWithOptions()
+        {
+            var db = OpenLibrary();
+            var sensorTypes = db.SupplySensorTypes.ToArray().ToDictionary(s => s.Id, s => s.Type);
+            var options = db.SupplyOptions.ToArray().ToDictionary(o => o.Id, o => o.Name);
+            var categories = db.SupplyCategories.ToArray().OrderBy(c => c.Name).ToArray();
+            Func<SupplyCategoryDTO, string> sensorType = c => c.SensorTypeID != null ? sensorTypes[c.SensorTypeID.Value] : null;
+
+            // As GenericLabelAssistantViewModel looks them up (supplies are found by BaseSKU).
+            var start = db.Supply.Where(s => s.BaseSKU == "CD031").ToArray().Single();
+            var universal = categories.Single(c => sensorType(c) == "G" && c.Name == "Universal");
+            var cbl = categories.First(c => sensorType(c) == "C" && c.Name.StartsWith("CBL"));
+
+            Assert.Contains(start.CategoryID, new[] { universal.Id, cbl.Id });
+            foreach (var category in new[] { universal, cbl })
+            {
+                var supplies = db.Supply.Where(s => s.CategoryID == category.Id).ToArray();
+                // The assistant reads the selected option's name of whichever supply it shows.
+                Assert.All(supplies, s => Assert.NotNull(s.OptionID));
+                Assert.Contains(supplies, s => options[s.OptionID.Value] == "Label Number");
+            }
+        }
+
+        [Fact]
         public void ACustomSupplyIsStoredWithItsGraphicAndFoundAgain()
         {
             var path = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N") + ".db");

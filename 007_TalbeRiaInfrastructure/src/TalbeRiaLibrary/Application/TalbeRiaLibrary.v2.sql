@@ -187,6 +187,20 @@ INSERT INTO Supply (SKU, BaseSKU, CategoryID, OptionID, BackgroundColorID, Label
     ('D-4030-GHS4', 'D-4030-GHS4', 2, 2, 1, 4.0, 3.0),
     ('C-4000-GHS4', 'C-4000-GHS4', 1, 3, 1, 4.0, NULL);
 
+-- The generic label assistant starts from supply CD031 and moves between the Gap category
+-- 'Universal' and the first Continuous category whose name starts with 'CBL'; every supply
+-- there has an option, and 'Label Number' adds the blank header text.
+INSERT INTO SupplyOptions (Id, TypeID, Name, ColorID, HeaderHeight, FooterHeight) VALUES
+    (4, 1, 'Label Number', NULL, NULL, NULL);
+
+INSERT INTO SupplyCategories (Id, Name, IconID, DefaultOrientationID, AlternateOrientationID, SensorTypeID) VALUES
+    (4, 'Universal', 1, 1, 2, 2),
+    (5, 'CBL', 1, 1, 2, 1);
+
+INSERT INTO Supply (SKU, BaseSKU, CategoryID, OptionID, BackgroundColorID, LabelWidth, LabelLength) VALUES
+    ('CD031', 'CD031', 5, 4, 1, 4.0, NULL),
+    ('U-4030-LN', 'U-4030-LN', 4, 4, 1, 4.0, 3.0);
+
 -- 12001 is the ribbon the ammonia pipe wizard asks for by SKU.
 INSERT INTO Ribbon (SKU, ColorID, Width) VALUES
     ('12001', 2, 4.33),
