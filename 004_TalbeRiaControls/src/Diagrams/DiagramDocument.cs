@@ -127,11 +127,11 @@ namespace TalbeRia.Controls.Diagrams
                     // here.
                     var source = (nextRecordTargets.FirstOrDefault(x => (x as IDataSourceTarget).DataSource != null) as IDataSourceTarget);
                     var dataSourceRecordCount = source.DataSource.Count();
-                    // Each page uses one record plus one more per next-record item. Integer
-                    // division drops a partial page. For example, 10 records with 2 enabled items
-                    // gives 10 / 3 = 3 pages.
+                    // Each page uses one record plus one more per next-record item, and a short
+                    // last group still gets its page. For example, 10 records with 2 enabled items
+                    // gives 4 pages.
                     var sectionCountPerRecord = (nextEnabledCount + 1);
-                    return Task.FromResult(pageCount = dataSourceRecordCount / sectionCountPerRecord);
+                    return Task.FromResult(pageCount = (dataSourceRecordCount + sectionCountPerRecord - 1) / sectionCountPerRecord);
                 }
 
                 var pageCountRequestWithDataSource = new RequestMessage<Task<long>>(DiagramMessage.GetPageCountMessageId, "Get Page Count Message");

@@ -420,8 +420,8 @@ namespace TalbeRia.Core.Diagrams
                             if (d.DataSource != null )
                             {
                                 // The text is filled from each target's own record number;
-                                // ElementAt on an index past the end throws.
-                                d.Text = d.DataSource.ElementAt(target.NextRecordNo) ?? " ";
+                                // an index past the end gives a blank.
+                                d.Text = d.DataSource.ElementAtOrDefault(target.NextRecordNo) ?? " ";
                             }
                         }
                     }
@@ -494,7 +494,7 @@ namespace TalbeRia.Core.Diagrams
             {
                 if (target is IScalableTextDiagramItem)
                 {
-                    (target as IScalableTextDiagramItem).Text = t.DataSource.ElementAt(dataSourceIndex) ?? " ";
+                    (target as IScalableTextDiagramItem).Text = t.DataSource.ElementAtOrDefault(dataSourceIndex) ?? " ";
                 }
                 if (target is IParagraphDiagramItem)
                 {
@@ -502,7 +502,7 @@ namespace TalbeRia.Core.Diagrams
                     if (itemProject is ParagraphDiagramItem)
                     {
                         var item = itemProject as ParagraphDiagramItem;
-                        var text = t.DataSource.ElementAt(dataSourceIndex) ?? " ";
+                        var text = t.DataSource.ElementAtOrDefault(dataSourceIndex) ?? " ";
                         item.UpdateTextDataDrivenNextRecord(text);
                     }
                 }

@@ -121,6 +121,23 @@ namespace TalbeRia.Tests.Core
         }
 
         [Fact]
+        public void ACsvShorterThanALabelsNextRecordsPrintsItsRecordsAndLeavesTheRestBlank()
+        {
+            var csv = new CsvDataSource { Name = "d", HasHeaders = true, DataProvider = new CsvDataSource.TextCsvDataProvider("v\na\nb\n") };
+            var graph = GraphWith(csv);
+            var texts = Enumerable.Range(0, 3).Select(i => Place(new TestText(), i * 20, 0)).ToArray();
+            foreach (var text in texts)
+            {
+                graph.AddItem(text);
+                text.ChangeDataSource(csv.CreateViewBuilder().SelectColumn("v").Build());
+                text.IsNextRecordEnable = text != texts[0];
+            }
+
+            graph.DispatchMessage(new PayloadMessage<long>(DiagramMessage.PageChangedMessageId, "page", 0));
+            Assert.Equal(new[] { "a", "b", "" }, texts.Select(t => t.Text));
+        }
+
+        [Fact]
         public void DataDrivenParagraphShowsEachPagesRecordInTheRibbonColour()
         {
             var csv = new CsvDataSource { Name = "d", HasHeaders = true, DataProvider = new CsvDataSource.TextCsvDataProvider("v\na\nb\n") };

@@ -144,15 +144,15 @@ namespace TalbeRia.Core.Diagrams.Data {
       {
         IEnumerable<string> indexValues = _data.AsEnumerable();
         indexValues = indexValues.Skip(pageLevelNo * nextRecordPageSize).Take(nextRecordPageSize);
-        // A page beyond the data gives an empty string. A short last group can still throw from
-        // ElementAt when nextRecordNo is at or beyond its count.
+        // A page beyond the data, or a record past the end of a short last group, gives an
+        // empty string.
         if (indexValues.Count() == 0)
         {
           return string.Empty;
         }
         else
         {
-          return indexValues.ElementAt(nextRecordNo);
+          return indexValues.ElementAtOrDefault(nextRecordNo) ?? string.Empty;
         }
       }
     }
