@@ -177,6 +177,7 @@ namespace TalbeRia.Controls
                 {
                     var renderPage = RenderPage(docPaginator.GetPage(i));
 
+                    WriteVectorImage(renderPage);
                     var source = CreateBitmapFromRenderTargetBitmap(renderPage);
 
                     Paragraph paragraph = new Paragraph();

@@ -1,11 +1,12 @@
 // Stand-in for Telerik UI for WPF: PdfFormatProvider (Telerik.Windows.Documents.FormatProviders.Pdf).
-// A renderer, so a plain stand-in: it writes a valid PDF with one blank page per section, of
-// the section's page size, and draws none of the content.
-using System.Collections.Generic;
-using System.Globalization;
+// It hands the writing on to PDFsharp: one page per section, of the section's page size, with the
+// section's images drawn on it one below the other inside its margin, each at its own size.
+// Text is not drawn.
 using System.IO;
 using System.Linq;
-using System.Text;
+using System.Windows.Media.Imaging;
+using PdfSharp.Drawing;
+using PdfSharp.Pdf;
 using Telerik.Windows.Documents.Media;
 using Telerik.Windows.Documents.Model;
 
@@ -15,31 +16,39 @@ namespace Telerik.Windows.Documents.FormatProviders.Pdf
 	{
 		public void Export(RadDocument document, Stream output)
 		{
-			var sections = document.Sections.ToList();
-			var objects = new List<string>
+			using (var pdf = new PdfDocument())
 			{
-				"<< /Type /Catalog /Pages 2 0 R >>",
-				"<< /Type /Pages /Kids [" + string.Concat(sections.Select((s, i) => (i + 3) + " 0 R ")) + "] /Count " + sections.Count + " >>",
-			};
-			objects.AddRange(sections.Select(s => string.Format(CultureInfo.InvariantCulture, "<< /Type /Page /Parent 2 0 R /MediaBox [0 0 {0:0.##} {1:0.##}] >>",
-				Unit.DipToPoint(s.PageSize.Width), Unit.DipToPoint(s.PageSize.Height))));
-
-			var pdf = new StringBuilder("%PDF-1.4\n");
-			var offsets = new List<int>();
-			for (var i = 0; i < objects.Count; i++)
-			{
-				offsets.Add(pdf.Length);
-				pdf.Append(i + 1).Append(" 0 obj\n").Append(objects[i]).Append("\nendobj\n");
+				foreach (var section in document.Sections)
+				{
+					var page = pdf.AddPage();
+					page.Width = XUnit.FromPoint(Unit.DipToPoint(section.PageSize.Width));
+					page.Height = XUnit.FromPoint(Unit.DipToPoint(section.PageSize.Height));
+					var margin = Unit.DipToPoint(section.PageMargin.All);
+					var top = margin;
+					using (var graphics = XGraphics.FromPdfPage(page))
+					{
+						foreach (var image in section.Blocks.OfType<Paragraph>().SelectMany(p => p.Inlines.OfType<ImageInline>()))
+						{
+							var source = image.Source;
+							var encoder = new PngBitmapEncoder();
+							encoder.Frames.Add(BitmapFrame.Create(source));
+							using (var png = new MemoryStream())
+							{
+								encoder.Save(png);
+								png.Position = 0;
+								using (var picture = XImage.FromStream(png))
+								{
+									// The bitmap's own size in points: its pixels at its resolution.
+									var height = source.PixelHeight * 72.0 / source.DpiY;
+									graphics.DrawImage(picture, margin, top, source.PixelWidth * 72.0 / source.DpiX, height);
+									top += height;
+								}
+							}
+						}
+					}
+				}
+				pdf.Save(output, false);
 			}
-
-			var xref = pdf.Length;
-			pdf.Append("xref\n0 ").Append(objects.Count + 1).Append("\n0000000000 65535 f \n");
-			foreach (var offset in offsets)
-				pdf.Append(offset.ToString("D10", CultureInfo.InvariantCulture)).Append(" 00000 n \n");
-			pdf.Append("trailer\n<< /Size ").Append(objects.Count + 1).Append(" /Root 1 0 R >>\nstartxref\n").Append(xref).Append("\n%%EOF\n");
-
-			var bytes = Encoding.ASCII.GetBytes(pdf.ToString());
-			output.Write(bytes, 0, bytes.Length);
 		}
 	}
 }
