@@ -161,6 +161,25 @@ namespace TalbeRia.Tests.EditModule
         }
 
         [Fact]
+        public void TheBarcodeDataPreviewFollowsTheValueTypedForANewBarcode()
+        {
+            var context = SynchronizationContext.Current;
+            SynchronizationContext.SetSynchronizationContext(new InlineContext());
+            try
+            {
+                var data = new BarcodeDataViewModel(new TestBarcode { Source = new SingleValueBarcodeDataSource("123") }, new EventAggregator());
+                Assert.Equal("123", data.PreviewText);
+
+                ((SingleValueBarcodeDataSourceWrapper)data.SelectedDataSource).Value = "456";
+                Assert.Equal("456", data.PreviewText);
+            }
+            finally
+            {
+                SynchronizationContext.SetSynchronizationContext(context);
+            }
+        }
+
+        [Fact]
         public void AMissingCsvFileIsRelinkedToTheFileTheUserPicksOrItsLinkIsRemoved()
         {
             var folder = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N"))).FullName;

@@ -34,6 +34,7 @@ namespace TalbeRia.App.EditModule.ViewModels
                                             new SequenceBarcodeDataSourceWrapper(AsOrCreate<SequenceBarcodeDataSource>(this.barcodeItem.Source)),
                                             new DataFileDataSourceWrapper(this.barcodeItem, AsOrCreate<DataViewBarcodeDataSource>(this.barcodeItem.Source), eventAggregator)
                                         };
+            ((System.ComponentModel.INotifyPropertyChanged)this.barcodeItem.Source).PropertyChanged += BarcodeDataViewModel_PropertyChanged;
             CalculatePreview();
         }
 

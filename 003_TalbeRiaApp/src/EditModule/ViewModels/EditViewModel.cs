@@ -1411,9 +1411,13 @@ namespace TalbeRia.App.EditModule.ViewModels
             AddImage(item, fit);
         }
 
-        private void AddSymbolExecuted(SymbolInfo symbol)
+        private async void AddSymbolExecuted(SymbolInfo symbol)
         {
             symbol.Timestamp.LastOpenTime = DateTime.Now;
+            // A symbol of the history is rebuilt unloaded in a new session, and its size is read
+            // from its content.
+            if (!symbol.IsLoaded)
+                await symbol.Load();
             var diagramArea = this.Document.SurfaceAreaSize;
 
             SizeF fit = FitInSize(symbol.SvgSize.Width, symbol.SvgSize.Height,
@@ -1613,7 +1617,7 @@ namespace TalbeRia.App.EditModule.ViewModels
 
             if (ribbonField != null)
             {
-                symbol.BindPropertyToField(FontProperties.FontColor, ribbonField);
+                symbol.BindPropertyToField(nameof(ISymbolDiagramItem.ForegroundColor), ribbonField);
             }
 
             this.AddItem(symbol);

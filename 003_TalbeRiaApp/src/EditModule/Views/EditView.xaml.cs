@@ -7,6 +7,7 @@ using System.Windows.Input;
 using System.Windows.Threading;
 using TalbeRia.Controls;
 using TalbeRia.Controls.Diagrams;
+using TalbeRia.Controls.Diagrams.Visuals;
 using TalbeRia.Infrastructure;
 using TalbeRia.Shared;
 using log4net;
@@ -62,6 +63,19 @@ namespace TalbeRia.App.EditModule.Views
             // Reports the diagram's print result back through the event args so the requester
             // learns the outcome.
             args.PrintCalled(diagram.Print(args.DocumentName, args.Printer.Printer,args.Ticket, args.PageRange));
+        }
+
+        /// <summary>
+        /// The rulers measure what the scroll viewer of the diagram's template shows: the zoomed
+        /// surface and how far it is scrolled.
+        /// </summary>
+        private void OnDiagramLoaded(object sender, RoutedEventArgs e)
+        {
+            if (!(diagram.Template?.FindName("PART_ScrollViewer", diagram) is ScrollViewer scrollViewer)) return;
+            horizontalRuler.SetBinding(DiagramRuler.ExtentWidthProperty, new Binding(nameof(ScrollViewer.ExtentWidth)) { Source = scrollViewer });
+            horizontalRuler.SetBinding(DiagramRuler.OffsetProperty, new Binding(nameof(ScrollViewer.HorizontalOffset)) { Source = scrollViewer });
+            verticalRuler.SetBinding(DiagramRuler.ExtentHeightProperty, new Binding(nameof(ScrollViewer.ExtentHeight)) { Source = scrollViewer });
+            verticalRuler.SetBinding(DiagramRuler.OffsetProperty, new Binding(nameof(ScrollViewer.VerticalOffset)) { Source = scrollViewer });
         }
 
         private void OnItemEditingComplete(object sender, MouseButtonEventArgs e)
