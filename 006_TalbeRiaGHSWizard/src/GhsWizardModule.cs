@@ -91,11 +91,10 @@ namespace TalbeRia.GHSWizard
             var assemblyPath = Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location);
             string dbDir = Path.Combine(assemblyPath, "Data");
             string filePath = Path.Combine(dbDir, @"GHS.db");
-            string password = "<db-password>";
             IQToolkit.Data.Mapping.AttributeMapping mapping = new IQToolkit.Data.Mapping.AttributeMapping(typeof(GhsDb));
             // Synchronous=Full makes SQLite flush every write to disk before a commit returns,
             // trading speed for durability.
-            string connectionString = @"Provider=IQToolkit.Data.SQLite;connection string=""Data Source=" + filePath + @";Version=3;Password=" + password + @";Synchronous=Full""";
+            string connectionString = @"Provider=IQToolkit.Data.SQLite;connection string=""Data Source=" + filePath + @";Version=3;Synchronous=Full""";
             var pr = DbEntityProvider.From(typeof(SQLiteQueryProvider), connectionString, mapping, QueryPolicy.Default);
             return pr;
         }

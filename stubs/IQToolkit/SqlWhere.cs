@@ -1,7 +1,8 @@
 // Stand-in for IQToolkit: turns a Where predicate over one table into a parameterised SQLite
 // condition. It knows the shapes the callers write: comparisons of columns with captured values
-// (null-safe, as in C#), &&, ||, !, nullable HasValue/Value and string.Contains. Anything else
-// returns null, and the caller filters the loaded rows in memory instead.
+// (null-safe, as in C#), &&, ||, !, nullable HasValue/Value and string.Contains (as SQLite's
+// LIKE: ASCII case ignored). Anything else returns null, and the caller filters the loaded rows
+// in memory instead.
 using System;
 using System.Collections.Generic;
 using System.Linq.Expressions;
@@ -65,7 +66,7 @@ namespace IQToolkit.Data
                 case ExpressionType.Call:
                     var call = (MethodCallExpression)e;
                     if (call.Method.DeclaringType == typeof(string) && call.Method.Name == nameof(string.Contains) && call.Arguments.Count == 1)
-                        return "(instr(" + Sql(call.Object) + ", " + Sql(call.Arguments[0]) + ") > 0)";
+                        return "(" + Sql(call.Object) + @" LIKE '%' || replace(replace(replace(" + Sql(call.Arguments[0]) + @", '\', '\\'), '%', '\%'), '_', '\_') || '%' ESCAPE '\')";
                     break;
             }
 

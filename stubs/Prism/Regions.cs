@@ -133,7 +133,8 @@ namespace Prism.Regions
         bool CanGoBack { get; }
 
         /// <summary>
-        /// The entry navigated to last; during OnNavigatedTo it is the entry being arrived at.
+        /// The entry navigated to last; during OnNavigatedTo it is the entry being arrived at,
+        /// but going back it is still the entry being left.
         /// </summary>
         IRegionNavigationJournalEntry CurrentEntry { get; }
 
@@ -155,8 +156,8 @@ namespace Prism.Regions
         public IRegionNavigationJournalEntry CurrentEntry { get; private set; }
 
         /// <summary>
-        /// Navigates to the previous entry with its parameters; only when that navigation arrives
-        /// does the entry become current again.
+        /// Navigates to the previous entry with its parameters; only when that navigation is done
+        /// (after OnNavigatedTo) does the entry become current again.
         /// </summary>
         public void GoBack()
         {
@@ -166,7 +167,7 @@ namespace Prism.Regions
             }
 
             var entry = backStack.Peek();
-            navigationService.Navigate(entry.Uri, entry.Parameters, context =>
+            navigationService.Navigate(entry.Uri, entry.Parameters, null, context =>
             {
                 backStack.Pop();
                 CurrentEntry = entry;
@@ -211,12 +212,16 @@ namespace Prism.Regions
             Navigate(target, navigationParameters, journal.Record);
         }
 
-        internal void Navigate(Uri target, NavigationParameters parameters, Action<NavigationContext> arrived)
+        /// <summary>
+        /// <paramref name="arrived"/> runs before the views' OnNavigatedTo, <paramref name="done"/>
+        /// after it.
+        /// </summary>
+        internal void Navigate(Uri target, NavigationParameters parameters, Action<NavigationContext> arrived, Action<NavigationContext> done = null)
         {
             var context = new NavigationContext(this, target, parameters);
             var leaving = region.ActiveViews.ToList();
             var confirmers = leaving.SelectMany(ViewAndModel).OfType<IConfirmNavigationRequest>().ToList();
-            Confirm(confirmers, 0, context, () => Arrive(context, leaving, arrived));
+            Confirm(confirmers, 0, context, () => Arrive(context, leaving, arrived, done));
         }
 
         /// <summary>
@@ -240,7 +245,7 @@ namespace Prism.Regions
             });
         }
 
-        private void Arrive(NavigationContext context, List<object> leaving, Action<NavigationContext> arrived)
+        private void Arrive(NavigationContext context, List<object> leaving, Action<NavigationContext> arrived, Action<NavigationContext> done)
         {
             var view = FindView(context) ?? throw new InvalidOperationException(
                 $"The region {region.Name} has no view named {context.Uri.OriginalString}.");
@@ -250,11 +255,13 @@ namespace Prism.Regions
             }
 
             region.Activate(view);
-            arrived(context);
+            arrived?.Invoke(context);
             foreach (var aware in ViewAndModel(view).OfType<INavigationAware>())
             {
                 aware.OnNavigatedTo(context);
             }
+
+            done?.Invoke(context);
         }
 
         /// <summary>

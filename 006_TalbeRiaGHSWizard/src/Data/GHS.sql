@@ -45,8 +45,8 @@ CREATE TABLE HazardStatementTexts (
     Text TEXT NOT NULL,
     UNIQUE (HazardStatementID, LanguageId));
 
--- NeedsAdditionalText 1: the text holds "[&]" placeholders (Strings.BlankSpace) that each
--- product fills in (ProductPrecautionaryStatementTexts).
+-- NeedsAdditionalText 1: the text holds "<!>" placeholders (Strings.BlankSpace) that each
+-- product fills in (ProductPrecautionaryStatementText).
 CREATE TABLE PrecautionaryStatements (
     Id INTEGER PRIMARY KEY,
     Code TEXT NOT NULL UNIQUE,
@@ -115,17 +115,17 @@ CREATE TABLE ProductHazardCategories (
     ProductID INTEGER NOT NULL REFERENCES Products (Id),
     HazardCategoryID INTEGER NOT NULL REFERENCES HazardCategories (Id));
 
-CREATE TABLE ProductHazardStatements (
+CREATE TABLE ProductHazardStatement (
     ProductID INTEGER NOT NULL REFERENCES Products (Id),
     HazardStatementID INTEGER NOT NULL REFERENCES HazardStatements (Id));
 
-CREATE TABLE ProductPrecautionaryStatements (
+CREATE TABLE ProductPrecautionaryStatement (
     ProductID INTEGER NOT NULL REFERENCES Products (Id),
     PrecautionaryStatementID INTEGER NOT NULL REFERENCES PrecautionaryStatements (Id));
 
 -- LanguageID NULL: the text is used for every language. PlaceholderIndex counts the statement's
 -- placeholders from 0.
-CREATE TABLE ProductPrecautionaryStatementTexts (
+CREATE TABLE ProductPrecautionaryStatementText (
     ProductID INTEGER NOT NULL REFERENCES Products (Id),
     PrecautionaryStatementID INTEGER NOT NULL REFERENCES PrecautionaryStatements (Id),
     LanguageID INTEGER NULL REFERENCES Languages (Id),
@@ -261,8 +261,8 @@ INSERT INTO PrecautionaryStatementTexts (Id, PrecautionaryStatementID, LanguageI
     (13, 13, 1, 'Call a POISON CENTER or doctor if you feel unwell.'),
     (14, 14, 1, 'Store in a well-ventilated place. Keep container tightly closed.'),
     (15, 15, 1, 'Store locked up.'),
-    (16, 16, 1, 'Dispose of contents/container to [&].'),
-    (17, 17, 1, 'In case of fire: Use [&] to extinguish.');
+    (16, 16, 1, 'Dispose of contents/container to <!>.'),
+    (17, 17, 1, 'In case of fire: Use <!> to extinguish.');
 
 INSERT INTO Pictograms (Id, SymbolId, DisplaySymbol, PreferredWidth, PreferredHeight, PreferredPositionX, PreferredPositionY) VALUES
     (1, 1, NULL, 1.0, 1.0, 0.5, 0.5),
@@ -344,20 +344,20 @@ INSERT INTO ProductHazardCategories (ProductID, HazardCategoryID) VALUES
     (4, 1), (4, 3), (4, 10),
     (5, 13);
 
-INSERT INTO ProductHazardStatements (ProductID, HazardStatementID) VALUES
+INSERT INTO ProductHazardStatement (ProductID, HazardStatementID) VALUES
     (1, 1), (1, 9), (1, 10),
     (2, 1), (2, 9),
     (3, 6),
     (4, 1), (4, 4), (4, 12),
     (5, 3);
 
-INSERT INTO ProductPrecautionaryStatements (ProductID, PrecautionaryStatementID) VALUES
+INSERT INTO ProductPrecautionaryStatement (ProductID, PrecautionaryStatementID) VALUES
     (1, 1), (1, 2), (1, 4), (1, 11), (1, 14), (1, 16),
     (2, 1), (2, 2), (2, 9), (2, 11), (2, 14),
     (3, 3), (3, 9), (3, 10), (3, 11), (3, 15), (3, 16),
     (4, 1), (4, 3), (4, 6), (4, 9), (4, 10), (4, 17);
 
-INSERT INTO ProductPrecautionaryStatementTexts (ProductID, PrecautionaryStatementID, LanguageID, PlaceholderIndex, Text) VALUES
+INSERT INTO ProductPrecautionaryStatementText (ProductID, PrecautionaryStatementID, LanguageID, PlaceholderIndex, Text) VALUES
     (1, 16, NULL, 0, 'an approved waste disposal plant'),
     (3, 16, NULL, 0, 'a licensed chemical waste contractor'),
     (4, 17, NULL, 0, 'alcohol-resistant foam');

@@ -175,9 +175,11 @@ namespace TalbeRia.GHSWizard.DataAccess
 		[Table, Association(Member = "Product", KeyMembers = "ProductID", RelatedEntityID = "Products", RelatedKeyMembers = "Id"), Association(Member = "HazardStatement", KeyMembers = "HazardStatementID", RelatedEntityID = "HazardStatements", RelatedKeyMembers = "Id"), Column(Member = "HazardStatementID"), Column(Member = "ProductID")]
 		public virtual IEntityTable<ProductHazardStatementDTO> ProductHazardStatements
 		{
+			// The table name passed here is singular, "ProductHazardStatement", unlike most other
+			// tables. It must match the table name in the database and not the property name.
 			get
 			{
-				return this.provider.GetTable<ProductHazardStatementDTO>("ProductHazardStatements");
+				return this.provider.GetTable<ProductHazardStatementDTO>("ProductHazardStatement");
 			}
 		}
 
@@ -186,7 +188,9 @@ namespace TalbeRia.GHSWizard.DataAccess
 		{
 			get
 			{
-				return this.provider.GetTable<ProductPrecautionaryStatementDTO>("ProductPrecautionaryStatements");
+				// The table name is singular, as with the product hazard statements, and must
+				// match the database.
+				return this.provider.GetTable<ProductPrecautionaryStatementDTO>("ProductPrecautionaryStatement");
 			}
 		}
 
@@ -200,7 +204,8 @@ namespace TalbeRia.GHSWizard.DataAccess
 		{
 			get
 			{
-				return this.provider.GetTable<ProductPrecautionaryStatementTextDTO>("ProductPrecautionaryStatementTexts");
+				// The table name is singular, like the other product link tables.
+				return this.provider.GetTable<ProductPrecautionaryStatementTextDTO>("ProductPrecautionaryStatementText");
 			}
 		}
 

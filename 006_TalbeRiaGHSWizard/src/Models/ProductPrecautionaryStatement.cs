@@ -143,9 +143,9 @@ namespace TalbeRia.GHSWizard.Models
                 return _statement.PrecautionaryStatementText;
             }
 
-            // Each "[&]" marker becomes a numbered format item, e.g. "Keep at [&] in [&]" becomes
+            // Each "<!>" marker becomes a numbered format item, e.g. "Keep at <!> in <!>" becomes
             // "Keep at {0} in {1}".
-            var tokenizer = new StringTokenizer(_statement.PrecautionaryStatementText, "[&]");
+            var tokenizer = new StringTokenizer(_statement.PrecautionaryStatementText, Properties.Strings.BlankSpace);
             var sb = new StringBuilder();
             var i = 0;
             foreach (var token in tokenizer.GetTokens())

@@ -7,8 +7,8 @@ namespace TalbeRia.GHSWizard.Properties
     {
         /// <summary>
         /// Marks a place in a precautionary statement text that each product fills in, e.g.
-        /// "Dispose of contents/container to [&amp;].".
+        /// "Dispose of contents/container to &lt;!&gt;.".
         /// </summary>
-        public const string BlankSpace = "[&]";
+        public const string BlankSpace = "<!>";
     }
 }

@@ -119,10 +119,10 @@ namespace TalbeRia.GHSWizard.ViewModels
 
             var tokenizer = new StringTokenizer(
                 _statement.PrecautionaryStatement.PrecautionaryStatementText,
-                Strings.BlankSpace);
+                "<!>");
 
             // Counts only placeholders, so the index of a field matches the position of its
-            // additional text; for "A [&] B [&]" the two fields get indexes 0 and 1.
+            // additional text; for "A <!> B <!>" the two fields get indexes 0 and 1.
             int requiredFieldIndex = 0;
             foreach (var token in tokenizer.GetTokens())
             {

@@ -53,9 +53,11 @@ namespace TalbeRia.GHSWizard.ViewModels
                 !product.PrecautionaryStatements.Select(p => p.PrecautionaryStatement).Contains(x)).ToArray();
             foreach (var p in precStatements)
             {
-                // Each new wrapper gets the localization provider so its text can be shown in the
-                // current language.
-                product.PrecautionaryStatements.Add(new ProductPrecautionaryStatement(product, p) { LocalizationProvider = _localizationProvider });
+                // Each new wrapper gets the localization provider and the product's language, so
+                // its text is shown in that language.
+                var statement = new ProductPrecautionaryStatement(product, p) { LocalizationProvider = _localizationProvider };
+                product.PrecautionaryStatements.Add(statement);
+                statement.SetCurrentLanguage(product.CurrentLanguage ?? Language.Default);
             }
         }
 

@@ -99,10 +99,11 @@ namespace TalbeRia.GHSWizard.ViewModels
             _product?.HazardStatements?.OrderBy(p => p.HazardStatementCode);
 
         /// <summary>
-        /// Source for product precautionary statements collection.
+        /// Source for product precautionary statements collection, with the product's texts in
+        /// their placeholders.
         /// </summary>
-        public IEnumerable<PrecautionaryStatement> ProductPrecautionaryStatements =>
-            _product?.PrecautionaryStatements?.Select(p => p.PrecautionaryStatement).OrderBy(p => p.PrecautionaryStatementCode);
+        public IEnumerable<ProductPrecautionaryStatement> ProductPrecautionaryStatements =>
+            _product?.PrecautionaryStatements?.OrderBy(p => p.PrecautionaryStatement.PrecautionaryStatementCode);
 
         /// <summary>
         /// Performs logic when navigated to this view.

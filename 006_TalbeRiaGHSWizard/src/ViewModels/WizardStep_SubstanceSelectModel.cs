@@ -178,13 +178,14 @@ namespace TalbeRia.GHSWizard.ViewModels
             // bound to the view.
             _repo.FindProducts(filter).ContinueWith(t =>
             {
-                // Check if there was no error and result is not empty.
-                if (t.IsFaulted || t.Result.Count == 0) return;
+                // Check if there was no error.
+                if (t.IsFaulted) return;
 
                 // Set sources.
                 FoundProducts   = t.Result;
                 // Each successful search selects its first result, replacing any earlier user
-                // choice; a failed or empty search keeps the previous list and selection.
+                // choice; an empty search lists nothing and selects nothing, and a failed one
+                // keeps the previous list and selection.
                 SelectedProduct = FoundProducts.FirstOrDefault();
 
             }, TaskScheduler.FromCurrentSynchronizationContext());

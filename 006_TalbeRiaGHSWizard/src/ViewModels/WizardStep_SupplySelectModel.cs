@@ -61,7 +61,7 @@ namespace TalbeRia.GHSWizard.ViewModels
         /// <summary>
         /// Enthält alle gefilterten Etiketten.
         /// </summary>
-        private IReadOnlyCollection<GhsSupply> _supply;
+        private IReadOnlyCollection<GhsSupply> _supply = new GhsSupply[0];
 
         /// <summary>
         /// Enthält alle verfügbaren Sprachen.
@@ -169,10 +169,9 @@ namespace TalbeRia.GHSWizard.ViewModels
 
             eventAggregator.GetEvent<ProductSelectedEvent>().Subscribe(OnCurrentProductChanged);
             eventAggregator.GetEvent<ProductUpdatedEvent>().Subscribe(OnCurrentProductUpdated);
-            // This continuation runs on a pool thread, so _supply is assigned off the UI thread
-            // and may still be null when the first product arrives; FilteredSupply then yields
-            // null and the UI handlers will throw on it.
-            productRepo.GetSupply().ContinueWith(OnSuppliesReceived);
+            // Until the supplies arrive there are none to offer; when they do, on the UI thread,
+            // the lists are rebuilt and a supply picked, whichever update ran before.
+            productRepo.GetSupply().ContinueWith(OnSuppliesReceived, TaskScheduler.FromCurrentSynchronizationContext());
             // Languages are applied on the UI thread because they set bound properties.
             productRepo.GetLanguages().ContinueWith(t => OnLanguagesReceived(t), TaskScheduler.FromCurrentSynchronizationContext());
 
@@ -311,8 +310,8 @@ namespace TalbeRia.GHSWizard.ViewModels
                 // Rolls are matched on the template's diamond count, single sheets on the stock's
                 // diamond count; either way a supply needs at least as many diamonds as the
                 // product has pictograms. With no product the comparison is against null and
-                // lifted int comparison yields false, so the result is empty. Before the supplies
-                // arrive _supply is null and this returns null, not an empty sequence.
+                // lifted int comparison yields false, so the result is empty, as it is before the
+                // supplies arrive.
                 return SelectedType.Type == SupplyType.Roll ? _supply?.Where(i => i.TemplateDiamondCount >= SelectedProduct?.Pictograms.Count && i.Supply.Category.SensorType == _selectedType.Type) : _supply?.Where(i => i.SupplyDiamondsCount >= SelectedProduct?.Pictograms.Count && i.Supply.Category.SensorType == _selectedType.Type);
             }
         }
@@ -346,7 +345,7 @@ namespace TalbeRia.GHSWizard.ViewModels
             set
             {
                 if (SetProperty(ref _selectedOption, value))
-                    OnChangeSupply();
+                    OnChangeSizeOrOption();
             }
         }
 
@@ -359,16 +358,24 @@ namespace TalbeRia.GHSWizard.ViewModels
             set
             {
                 if (SetProperty(ref _selectedSize, value))
-                {
-                    // Orientations are narrowed to supplies matching both the new size and the
-                    // current option, so the option should be chosen before the size for this list
-                    // to be right. Changing only the option does not rebuild it.
-                    IEnumerable<GhsSupply> availableSupplies = FilteredSupply.Where(x => x.Supply.Dimensions.Equals(SelectedSize) && x.Supply.Option.Equals(SelectedOption));
-                    AvailableOrientations = availableSupplies.Select(x => x.Orientation).Distinct().ToArray();
-                    OnChangeSupply();
-                }
+                    OnChangeSizeOrOption();
             }
         }
+
+        /// <summary>
+        /// Orientations are narrowed to supplies matching both the size and the option, whichever
+        /// of the two is chosen last.
+        /// </summary>
+        private void OnChangeSizeOrOption()
+        {
+            AvailableOrientations = FilteredSupply.Where(FitsSizeAndOption).Select(x => x.Orientation).Distinct().ToArray();
+            OnChangeSupply();
+        }
+
+        /// <summary>
+        /// A roll has no diamonds option to choose (its list is hidden), so only its size counts.
+        /// </summary>
+        private bool FitsSizeAndOption(GhsSupply supply) => supply.Supply.Dimensions.Equals(SelectedSize) && (!DiamondOptionSelectRequired || supply.Supply.Option.Equals(SelectedOption));
 
         /// <summary>
         /// Die gewählte Etikettenausrichtung.
@@ -577,11 +584,8 @@ namespace TalbeRia.GHSWizard.ViewModels
         /// <param name="e">Das ausgewählte Produkt</param>
         private void OnCurrentProductUpdated(Product e)
         {
-            // Updates for any product other than the selected one are ignored; products are
-            // compared by ID, not by reference.
-            if (!new ProductIDEqualityComparer().Equals(e, SelectedProduct))
-                return;
-
+            // The saved product is the one the confirm step shows next, also when it is a copy
+            // with a new ID.
             OnCurrentProductChanged(e);
         }
 
@@ -631,10 +635,10 @@ namespace TalbeRia.GHSWizard.ViewModels
         /// </summary>
         private void OnSetDefaultSupply()
         {
-            // Only a supply matching size, option and orientation all at once is chosen. If any is
-            // unset or the combination does not exist, SelectedSupply becomes null and the preview
-            // keeps its last label.
-            IEnumerable<GhsSupply> filter = FilteredSupply.Where(i => i.Supply.Dimensions.Equals(SelectedSize) && i.Supply.Option.Equals(SelectedOption) && (i.Orientation == SelectedOrientation));
+            // Only a supply matching size, option (but for rolls) and orientation all at once is
+            // chosen. If any is unset or the combination does not exist, SelectedSupply becomes
+            // null and the preview keeps its last label.
+            IEnumerable<GhsSupply> filter = FilteredSupply.Where(i => FitsSizeAndOption(i) && (i.Orientation == SelectedOrientation));
             SelectedSupply = filter.FirstOrDefault();
         }
 
@@ -645,6 +649,8 @@ namespace TalbeRia.GHSWizard.ViewModels
         private void OnSuppliesReceived(Task<IReadOnlyCollection<GhsSupply>> allBrarelioLabels)
         {
             _supply = allBrarelioLabels.Result;
+            UpdateSui();
+            OnChangeSupply();
         }
 
         /// <summary>

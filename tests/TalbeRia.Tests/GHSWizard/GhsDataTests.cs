@@ -18,8 +18,7 @@ namespace TalbeRia.Tests.GHSWizard
     public class GhsDataTests
     {
         /// <summary>
-        /// The shipped GHS.db, mapped as GhsWizardModule maps it, without the placeholder password
-        /// (System.Data.SQLite takes any password as an encrypted database).
+        /// The shipped GHS.db, mapped as GhsWizardModule maps it.
         /// </summary>
         internal static GhsDb OpenGhsDb()
         {

@@ -59,6 +59,22 @@ namespace TalbeRia.Tests.GHSWizard
         }
 
         [Fact]
+        public void SearchIgnoresCaseAndASearchThatFindsNothingListsNothing()
+        {
+            using (var ghs = new GhsWizardTestContainer())
+            {
+                var step = Search(ghs, "acetone");
+                Assert.Equal("Acetone", step.FoundProducts.Single().Name);
+
+                // As the search the step reruns after its substance is deleted.
+                ghs.Resolve<WizardStep_CASNumberModel>().SearchCommand.Execute("no such substance");
+                step.OnNavigatedTo(Arrive(ghs.Navigation.Next.Last()));
+                WaitFor(() => step.FoundProducts.Count == 0);
+                Assert.Null(step.SelectedProduct);
+            }
+        }
+
+        [Fact]
         public void ChosenSubstanceReachesTheConfirmStepWithItsLabelDetails()
         {
             using (var ghs = new GhsWizardTestContainer())
@@ -79,7 +95,9 @@ namespace TalbeRia.Tests.GHSWizard
                 Assert.Equal(new[] { "GHS06", "GHS08", "GHS02" }, methanol.Pictograms.Select(p => p.Symbol.Name));
                 Assert.Equal(new[] { "H225", "H301", "H370" }, confirm.ProductHazardStatements.Select(h => h.HazardStatementCode));
                 Assert.Equal("Toxic if swallowed.", confirm.ProductHazardStatements.ElementAt(1).HazardStatementText);
-                Assert.Equal(new[] { "P210", "P260", "P270", "P280", "P301+P310", "P370+P378" }, confirm.ProductPrecautionaryStatements.Select(p => p.PrecautionaryStatementCode));
+                Assert.Equal(new[] { "P210", "P260", "P270", "P280", "P301+P310", "P370+P378" }, confirm.ProductPrecautionaryStatements.Select(p => p.PrecautionaryStatement.PrecautionaryStatementCode));
+                // The statement is shown with the product's text in its placeholder.
+                Assert.Equal("In case of fire: Use alcohol-resistant foam to extinguish.", confirm.ProductPrecautionaryStatements.Last().FullPrecautionaryStatementText);
                 Assert.False(confirm.EditCommand.CanExecute(null));
             }
         }
@@ -146,6 +164,27 @@ namespace TalbeRia.Tests.GHSWizard
                 Assert.Equal(new[] { 10000 }, repo.FindProducts("Test solvent").Result.Select(p => p.Id));
                 WaitFor(() => changes.Count == 4);
                 Assert.Equal(new[] { EntityChangeAction.Add, EntityChangeAction.Update, EntityChangeAction.Add, EntityChangeAction.Delete }, changes.Select(c => c.Action).ToArray());
+            }
+        }
+
+        [Fact]
+        public void AStatementAddedOnThePrecautionaryTabShowsItsText()
+        {
+            using (var ghs = new GhsWizardTestContainer())
+            {
+                // The editor's tabs take its product from their region's context.
+                var regions = ghs.Resolve<IRegionManager>();
+                regions.Regions.Add(new Region { Name = "EditSubstanceRegion" });
+                var tab = ghs.Resolve<EditSubstance_PrecautionaryStatementsViewModel>();
+                var product = Product.CreateNew();
+                regions.Regions["EditSubstanceRegion"].Context = product;
+                WaitFor(() => tab.AvailablePrecautionaryStatements != null);
+
+                tab.AddPrecautionaryStatementCommand.Execute(tab.AvailablePrecautionaryStatements.Where(p => p.PrecautionaryStatementCode == "P405").ToList());
+
+                var added = product.PrecautionaryStatements.Single();
+                WaitFor(() => added.FullPrecautionaryStatementText != null);
+                Assert.Equal("Store locked up.", added.FullPrecautionaryStatementText);
             }
         }
 

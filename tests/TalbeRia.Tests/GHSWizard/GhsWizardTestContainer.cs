@@ -28,8 +28,7 @@ namespace TalbeRia.Tests.GHSWizard
     /// The services of the GHS wizard, registered as GhsWizardModule.Initialize registers them,
     /// on the Infrastructure services it takes from InfrastructureModule. Initialize itself also
     /// adds the wizard's views, which need WPF, so its registrations are made here; GHS.db is
-    /// opened without the source's placeholder password (System.Data.SQLite takes any password as
-    /// an encrypted database) and My Chemicals lives in a folder of its own.
+    /// opened as it opens it and My Chemicals lives in a folder of its own.
     /// </summary>
     internal sealed class GhsWizardTestContainer : IDisposable
     {
@@ -127,10 +126,14 @@ namespace TalbeRia.Tests.GHSWizard
         }
     }
 
-    /// <summary>The parameters each step hands to the next one.</summary>
+    /// <summary>
+    /// The parameters each step hands to the next one, and where the wizard is resumed.
+    /// </summary>
     internal sealed class RecordedNavigation : IWizardNavigationService
     {
         public List<NavigationParameters> Next { get; } = new List<NavigationParameters>();
+
+        public List<string> Resumed { get; } = new List<string>();
 
         public IReadOnlyCollection<WizardStep> Steps => new WizardStep[0];
 
@@ -138,11 +141,11 @@ namespace TalbeRia.Tests.GHSWizard
 
         public WizardStep FindStep(Uri view) => null;
 
-        public void GoToCurrentStep(NavigationParameters parameters) { }
+        public void GoToCurrentStep(NavigationParameters parameters) => Resumed.Add(nameof(GoToCurrentStep));
 
         public void GoToStep(WizardStep step, NavigationParameters parameters) { }
 
-        public void GoToFirstStep(NavigationParameters parameters) { }
+        public void GoToFirstStep(NavigationParameters parameters) => Resumed.Add(nameof(GoToFirstStep));
 
         public void GoToNextStep(NavigationParameters parameters)
         {
