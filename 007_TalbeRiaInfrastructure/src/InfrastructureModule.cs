@@ -118,9 +118,11 @@ namespace TalbeRia.Infrastructure
             {
                 var talbeRiaApplication = InstalledProduct.EnumerateInstalledProducts().FirstOrDefault(p => p.ProductName == "TalbeRia");
 
+                // Without an installed product, the running program's version counts, as in the
+                // updates tab and the change log.
                 var products = new[]
                 {
-                    new Product("TalbeRia", talbeRiaApplication?.Version, true),
+                    new Product("TalbeRia", talbeRiaApplication?.Version ?? Assembly.GetEntryAssembly()?.GetName().Version, true),
                     new Product("TalbeRiaLibrary", TalbeRiaLibrary.GetInstalledLibrary()?.Version)
                 };
 

@@ -256,14 +256,12 @@ namespace TalbeRia.Infrastructure
 
             if (updates.Any(u => _products[u.Product].RequiresRestart))
             {
-                var installerPath = Path.Combine(Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location), "TalbeRia.Installer.exe");
+                var installerCopyPath = Path.Combine(Path.GetTempPath(), Path.GetFileName(_installerPath));
                 var sb = new StringBuilder();
-                sb.Append("timeout /t 2 /NOBREAK && ");
-                sb.Append(string.Format("\"{0}\"", installerPath));
+                sb.Append("/c timeout /t 2 /NOBREAK && ");
+                sb.Append(string.Format("\"{0}\"", installerCopyPath));
                 sb.Append(" ");
                 sb.Append(updateFiles);
-
-                var installerCopyPath = Path.Combine(Path.GetTempPath(), Path.GetFileName(_installerPath));
 
                 if (File.Exists(installerCopyPath))
                     File.Delete(installerCopyPath);
@@ -272,8 +270,8 @@ namespace TalbeRia.Infrastructure
 
                 Application.Current.Exit += (s, e) =>
                 {
-                    //Start the copied installer
-                    Process.Start(new ProcessStartInfo(installerCopyPath, sb.ToString()));
+                    //cmd.exe waits for the program to exit, then starts the copied installer
+                    Process.Start(new ProcessStartInfo("cmd.exe", sb.ToString()));
                 };
 
                 _logger.Log("Launching: cmd.exe " + sb, Category.Info, Priority.None);

@@ -1,6 +1,8 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
+using System.Xml.Linq;
 using Prism.Events;
 using Prism.Logging;
 using Prism.Regions;
@@ -57,8 +59,12 @@ namespace TalbeRia.Tests.App
         {
             var changeLog = CreateContainer().Resolve<AppVersionChangeLogViewModel>();
 
-            // No product is installed through Windows Installer here, so the assembly's version shows.
+            // No product is installed through Windows Installer here, so the assembly's version
+            // shows: the build gives it the version of the release the notes mark latest.
             Assert.Equal(typeof(AppVersionChangeLogViewModel).Assembly.GetName().Version, changeLog.ApplicationVersion);
+            var notes = XElement.Load(typeof(AppVersionChangeLogViewModel).Assembly.GetManifestResourceStream("TalbeRia.App.Resources.ReleaseNotes.xml"));
+            var latest = Version.Parse(notes.Elements("release").Single(r => (bool?)r.Attribute("latest") == true).Attribute("version").Value);
+            Assert.Equal(new Version(latest.Major, latest.Minor, Math.Max(latest.Build, 0), Math.Max(latest.Revision, 0)), changeLog.ApplicationVersion);
             Assert.StartsWith("- Design labels", changeLog.VersionChangeLog);
         }
 

@@ -5,6 +5,8 @@ using System.Threading;
 using Microsoft.Win32;
 using Prism.Events;
 using Prism.Logging;
+using TalbeRia.App.ApplicationModule;
+using TalbeRia.App.ApplicationModule.ViewModels;
 using TalbeRia.Infrastructure;
 using TalbeRia.Infrastructure.Persistance;
 using TalbeRia.Infrastructure.Updates;
@@ -66,6 +68,22 @@ namespace TalbeRia.Tests.Infrastructure
             }
         }
 
+        [Fact]
+        public void TheUpdatesTabsDailyToggleChecksTheServersDailyChannel()
+        {
+            var root = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N")));
+            File.WriteAllText(Path.Combine(Directory.CreateDirectory(Path.Combine(root.FullName, "daily", "uploads")).FullName, "update_01.s10su"), Manifest);
+            try
+            {
+                using (var server = new TalbeRia.UpdateServer.UpdateServer(root.FullName))
+                    Assert.Equal(new[] { "TalbeRia 2.1.0", "TalbeRiaLibrary 1.2.0", "TalbeRiaLibrary 1.3.0" }, CreateRunner(server.Address, root.FullName).ToggleDaily());
+            }
+            finally
+            {
+                root.Delete(true);
+            }
+        }
+
         [Serializable]
         public class UpdateResult
         {
@@ -88,7 +106,7 @@ namespace TalbeRia.Tests.Infrastructure
                     new ParameterOverride("products", products));
             }
 
-            public UpdateResult CheckAndDownload(string channelName)
+            private static IUnityContainer CreateContainer()
             {
                 // The service continues on the caller's synchronization context.
                 SynchronizationContext.SetSynchronizationContext(new SynchronizationContext());
@@ -96,6 +114,33 @@ namespace TalbeRia.Tests.Infrastructure
                 container.RegisterInstance<ILoggerFacade>(new TestLogger());
                 container.RegisterInstance<IEventAggregator>(new EventAggregator());
                 container.RegisterInstance<IPersist<Update>>(new RegistryPersist<Update>(PersistKey));
+                return container;
+            }
+
+            /// <summary>
+            /// Switches the updates tab of the settings, in admin mode, to daily updates, as its
+            /// button does, and tells what the check it starts finds.
+            /// </summary>
+            public string[] ToggleDaily()
+            {
+                // Nothing is downloaded, so nothing is stored under PersistKey.
+                var container = CreateContainer();
+                var service = CreateService(container, "stable");
+                container.RegisterInstance<IUpdateService>(service);
+                var admin = new ApplicationContext(container.Resolve<IEventAggregator>());
+                admin.SetAdminMode(true);
+                container.RegisterInstance(admin);
+                var tab = container.Resolve<ConfigurationTab_UpdatesViewModel>();
+
+                tab.ToggleDailyUpdates.Execute(ConfigurationTab_UpdatesViewModel.DailyChannelName);
+                SpinWait.SpinUntil(() => service.Status == UpdateServiceStatus.Idle, 10000);
+
+                return (tab.AvailableUpdates ?? new Update[0]).Select(u => u.Product + " " + u.Version.ToString(3)).OrderBy(s => s).ToArray();
+            }
+
+            public UpdateResult CheckAndDownload(string channelName)
+            {
+                var container = CreateContainer();
                 try
                 {
                     var service = CreateService(container, channelName);

@@ -80,7 +80,7 @@ namespace TalbeRia.App.ApplicationModule.ViewModels
         #endregion
 
         #region Properties
-        public static string DailyChannelName => "Daily";
+        public static string DailyChannelName => "daily";
 
         /// <summary>
         /// Gets the interaction request for displaying a confirmation message.
