@@ -530,6 +530,12 @@ namespace Prism.Regions
         /// </summary>
         IRegionManager RegisterViewWithRegion(string regionName, Type viewType);
 
+        /// <summary>
+        /// A new region manager with regions of its own, which shows the views registered with
+        /// this one.
+        /// </summary>
+        IRegionManager CreateRegionManager();
+
         void RequestNavigate(string regionName, string source);
 
         void RequestNavigate(string regionName, Uri source);
@@ -541,12 +547,18 @@ namespace Prism.Regions
 
     public partial class RegionManager : IRegionManager
     {
-        private readonly Dictionary<string, List<Type>> registeredViews = new Dictionary<string, List<Type>>();
+        private readonly Dictionary<string, List<Type>> registeredViews;
 
         public RegionManager(IUnityContainer container)
+            : this(container, new Dictionary<string, List<Type>>())
+        {
+        }
+
+        private RegionManager(IUnityContainer container, Dictionary<string, List<Type>> registeredViews)
         {
             Container = container;
             Regions = new RegionCollection(this);
+            this.registeredViews = registeredViews;
         }
 
         public IRegionCollection Regions { get; }
@@ -567,6 +579,11 @@ namespace Prism.Regions
             }
 
             return this;
+        }
+
+        public IRegionManager CreateRegionManager()
+        {
+            return new RegionManager(Container, registeredViews);
         }
 
         internal void Populate(IRegion region)

@@ -258,15 +258,21 @@ namespace TalbeRia.App.ApplicationModule.ViewModels
         /// <summary>
         /// Creates a new instance of <see cref="ConfigurationTab_PrintersViewModel" />.
         /// </summary>
-        public ConfigurationTab_PrintersViewModel(TalbeRia.Infrastructure.Model.IPrinterSettingsContext printerContext)
+        public ConfigurationTab_PrintersViewModel(TalbeRia.Infrastructure.Model.IPrinterSettingsContext printerContext, IRegionManager regionManager)
         {
             // The injected context holds the committed printer; edits go to a separate copy held
             // in Context.
             this.storedContext = printerContext;
+            RegionManager = regionManager.CreateRegionManager();
         }
         #endregion
 
         #region Properties
+        /// <summary>
+        /// The region manager of the tab's PrinterSettingsRegion, apart from the printer pickers'.
+        /// </summary>
+        public IRegionManager RegionManager { get; }
+
         /// <summary>
         /// Gets or sets the printer configuration context.
         /// </summary>
