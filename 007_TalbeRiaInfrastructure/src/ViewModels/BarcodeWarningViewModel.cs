@@ -18,6 +18,7 @@ namespace TalbeRia.Infrastructure.ViewModels
 			failingBarcodes = newNotification.BarcodeValidationResults
 				.Where(c => !c.IsValid)
 				.GroupBy(c => c.Validator.Symbology);
+			RaisePropertyChanged(nameof(FailingBarcodes));
 
 			base.OnRequestChanged(newNotification);
 		}

@@ -2,6 +2,7 @@ using TalbeRia.Controls.Diagrams;
 using TalbeRia.Infrastructure;
 using TalbeRia.Shared;
 using System;
+using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
 
@@ -16,9 +17,10 @@ namespace TalbeRia.App.ApplicationModule.Views
         {
             InitializeComponent();
 
-            // Both unit lists share the same enum array and start on millimetres, whatever the
-            // saved setting.
-            var unitsList = Enum.GetValues(typeof(Unit));
+            // Both unit lists share the same array, each unit once (Imperial and Millimeter only
+            // name Inches and Centimeters again), and start on millimetres, whatever the saved
+            // setting.
+            var unitsList = Enum.GetValues(typeof(Unit)).Cast<Unit>().Distinct().ToArray();
             this.arrowMoveUnit.ItemsSource = unitsList;
             this.arrowMoveUnit.SelectedItem = Unit.Millimeter;
             this.shiftMoveUnit.ItemsSource = unitsList;
