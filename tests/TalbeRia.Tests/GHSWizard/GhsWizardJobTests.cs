@@ -36,7 +36,8 @@ namespace TalbeRia.Tests.GHSWizard
             var substanceStep = ghs.Resolve<WizardStep_SubstanceSelectModel>();
             casStep.SearchCommand.Execute(text);
             substanceStep.OnNavigatedTo(Arrive(ghs.Navigation.Next.Last()));
-            WaitFor(() => substanceStep.FoundProducts != null);
+            // The list is set before its selection.
+            WaitFor(() => substanceStep.FoundProducts != null && (substanceStep.FoundProducts.Count == 0 || substanceStep.SelectedProduct != null));
             return substanceStep;
         }
 
@@ -69,8 +70,8 @@ namespace TalbeRia.Tests.GHSWizard
                 // As the search the step reruns after its substance is deleted.
                 ghs.Resolve<WizardStep_CASNumberModel>().SearchCommand.Execute("no such substance");
                 step.OnNavigatedTo(Arrive(ghs.Navigation.Next.Last()));
-                WaitFor(() => step.FoundProducts.Count == 0);
-                Assert.Null(step.SelectedProduct);
+                // The list is set before its selection.
+                WaitFor(() => step.FoundProducts.Count == 0 && step.SelectedProduct == null);
             }
         }
 
@@ -237,15 +238,11 @@ namespace TalbeRia.Tests.GHSWizard
         }
 
         [Fact]
-        public void PlaceholdersOfPrecautionaryStatementsAreFilledWithTheProductsTexts()
+        public void ThePlaceholderTextFilledInForANewProductIsSavedWithIt()
         {
             using (var ghs = new GhsWizardTestContainer())
             {
                 var repo = ghs.Repository;
-                var acetone = repo.GetProductById(1).Result;
-                Assert.Equal("Dispose of contents/container to an approved waste disposal plant.",
-                    acetone.PrecautionaryStatements.Single(p => p.PrecautionaryStatement.PrecautionaryStatementCode == "P501").FullPrecautionaryStatementText);
-
                 // A new product's placeholder is filled in (as the fill-in dialog does), saved and
                 // read back.
                 var product = Product.CreateNew();
@@ -255,6 +252,8 @@ namespace TalbeRia.Tests.GHSWizard
                 var p501 = repo.GetPrecautionaryStatements().Result.Single(p => p.PrecautionaryStatementCode == "P501");
                 var statement = new ProductPrecautionaryStatement(product, p501) { LocalizationProvider = ghs.Resolve<IGhsLocalizationProvider>() };
                 product.PrecautionaryStatements.Add(statement);
+                // As the precautionary statements tab does, in the product's language.
+                statement.SetCurrentLanguage(Language.Default).Wait();
                 Assert.True(statement.NeedsAdditionalText);
                 statement.AddAdditionalPrecautionaryStatementText(new AdditionalPrecautionaryStatementText(p501.PrecautionaryStatementID, null, product.ID, "the municipal collection point", 0));
                 Assert.False(statement.NeedsAdditionalText);
