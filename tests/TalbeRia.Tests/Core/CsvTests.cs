@@ -93,19 +93,25 @@ namespace TalbeRia.Tests.Core
             }
         }
 
-        [Fact]
-        public void TextItemsTakeTheNextRecordsOfEachLabel()
+        /// <summary>Three texts on the column of a CSV; the first shows the label's own record, the others the records after it.</summary>
+        private static (TalbeRia.Core.Diagrams.GraphController, TestText[]) NextRecordTexts(string records)
         {
-            var csv = new CsvDataSource { Name = "d", HasHeaders = true, DataProvider = new CsvDataSource.TextCsvDataProvider("v\na\nb\nc\nd\ne\nf\n") };
+            var csv = new CsvDataSource { Name = "d", HasHeaders = true, DataProvider = new CsvDataSource.TextCsvDataProvider("v\n" + records) };
             var graph = GraphWith(csv);
             var texts = Enumerable.Range(0, 3).Select(i => Place(new TestText(), i * 20, 0)).ToArray();
             foreach (var text in texts)
             {
                 graph.AddItem(text);
                 text.ChangeDataSource(csv.CreateViewBuilder().SelectColumn("v").Build());
-                // The first item shows the label's own record, the others the records after it.
                 text.IsNextRecordEnable = text != texts[0];
             }
+            return (graph, texts);
+        }
+
+        [Fact]
+        public void TextItemsTakeTheNextRecordsOfEachLabel()
+        {
+            var (graph, texts) = NextRecordTexts("a\nb\nc\nd\ne\nf\n");
 
             string[] Page(long page)
             {
@@ -123,15 +129,7 @@ namespace TalbeRia.Tests.Core
         [Fact]
         public void ACsvShorterThanALabelsNextRecordsPrintsItsRecordsAndLeavesTheRestBlank()
         {
-            var csv = new CsvDataSource { Name = "d", HasHeaders = true, DataProvider = new CsvDataSource.TextCsvDataProvider("v\na\nb\n") };
-            var graph = GraphWith(csv);
-            var texts = Enumerable.Range(0, 3).Select(i => Place(new TestText(), i * 20, 0)).ToArray();
-            foreach (var text in texts)
-            {
-                graph.AddItem(text);
-                text.ChangeDataSource(csv.CreateViewBuilder().SelectColumn("v").Build());
-                text.IsNextRecordEnable = text != texts[0];
-            }
+            var (graph, texts) = NextRecordTexts("a\nb\n");
 
             graph.DispatchMessage(new PayloadMessage<long>(DiagramMessage.PageChangedMessageId, "page", 0));
             Assert.Equal(new[] { "a", "b", "" }, texts.Select(t => t.Text));
