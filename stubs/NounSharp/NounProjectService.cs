@@ -1,7 +1,7 @@
 // Stand-in for NounSharp, the client of The Noun Project's online icon service. The service is
 // online and cannot be reached from here, so this searches a local folder of SVG icons instead:
 // the folder named by the NounProjectIcons app setting of the program's configuration file
-// (<appSettings><add key="NounProjectIcons" value="C:\Icons" /></appSettings>). An icon is found
+// (<appSettings><add key="NounProjectIcons" value="<folder of .svg files>" /></appSettings>). An icon is found
 // when its file name (without .svg) contains the search term, case ignored; icons come in name
 // order, a page at a time, and each icon's IconUrl is the file's URI. With no folder set, or none
 // there, nothing is found. The folder holds no licence information, so publicDomainOnly is not
