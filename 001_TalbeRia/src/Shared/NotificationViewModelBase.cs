@@ -47,11 +47,14 @@ namespace TalbeRia.Shared
         {
             if (request != null)
             {
-                // Confirmed is set before the check, so a refused finish leaves the request
-                // already marked confirmed.
+                // Confirmed is set before the check and cleared again if the finish is
+                // refused.
                 request.Confirmed = true;
                 if (!CanFinishInteraction(request))
+                {
+                    request.Confirmed = false;
                     return;
+                }
                 BeforeFinishInteraction(request);
             }
 

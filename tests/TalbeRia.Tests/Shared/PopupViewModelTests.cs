@@ -45,13 +45,13 @@ namespace TalbeRia.Tests.Shared
         }
 
         [Fact]
-        public void ARefusedFinishKeepsThePopupOpenWithTheAnswerAlreadySet()
+        public void ARefusedFinishKeepsThePopupOpenAndTheRequestUnconfirmed()
         {
             var (viewModel, request) = Open();
             viewModel.AllowFinish = false;
 
             viewModel.OkCommand.Execute(null);
-            Assert.True(request.Confirmed);
+            Assert.False(request.Confirmed);
 
             viewModel.CancelCommand.Execute(null);
             Assert.False(request.Confirmed);
