@@ -31,8 +31,10 @@ namespace TalbeRia.Shared.Utils {
                     // Throws if the user-choice key exists but holds no value, because ToString is
                     // called on null.
                     string userChoiceProgId = key.GetValue(EvRaOZ7YjfH6g9QeA9.mguOeX6KWt(1724)).ToString();
-                    urlAssociation = Registry.ClassesRoot.OpenSubKey(userChoiceProgId).OpenSubKey(EvRaOZ7YjfH6g9QeA9.mguOeX6KWt(1740)).GetValue("").ToString();
-                } else {
+                    urlAssociation = Registry.ClassesRoot.OpenSubKey(userChoiceProgId)?.OpenSubKey(EvRaOZ7YjfH6g9QeA9.mguOeX6KWt(1740))?.GetValue("").ToString();
+                }
+
+                if (urlAssociation == null) {
                     key            = Registry.LocalMachine.OpenSubKey(EvRaOZ7YjfH6g9QeA9.mguOeX6KWt(1780), false);
                     urlAssociation = key.GetValue("").ToString();
                 }
