@@ -55,9 +55,13 @@ namespace TalbeRia.Shared.Utils {
                 // this printer for a moment and switched back.
                 if (defaultQueue != currentQueue) {
                     OZfnaPiw67g9U12imf.eqll9yOW5ist5VFcDl.mHBAIYnIP(currentQueue);
-                    dialog = new System.Windows.Controls.PrintDialog();
-                    PrintTicket tic = dialog.PrintTicket;
-                    OZfnaPiw67g9U12imf.eqll9yOW5ist5VFcDl.mHBAIYnIP(defaultQueue);
+                    PrintTicket tic;
+                    try {
+                        dialog = new System.Windows.Controls.PrintDialog();
+                        tic = dialog.PrintTicket;
+                    } finally {
+                        OZfnaPiw67g9U12imf.eqll9yOW5ist5VFcDl.mHBAIYnIP(defaultQueue);
+                    }
                     // The ticket is cloned so later changes do not reach the dialog's own ticket.
                     return tic.Clone();
                 }
