@@ -89,7 +89,7 @@ namespace TalbeRia.App.ApplicationModule.ViewModels
                 // The cast to bool throws when the attribute value is not a valid boolean and
                 // yields false when the attribute is absent.
                 var latestRelease = xelement.Descendants(Analytics.Release)
-                                        .Where(item => (bool)item.Attribute(Analytics.Latest))
+                                        .Where(item => (bool?)item.Attribute(Analytics.Latest) == true)
                                         .FirstOrDefault();
 
                 // With no release marked latest, VersionChangeLog keeps its previous value, which
