@@ -316,6 +316,7 @@ namespace TalbeRia.App.ApplicationModule.ViewModels
         {
             // These getters read the update service directly and hold no backing field, so the
             // view learns of their change only through these explicit notifications.
+            RaisePropertyChanged(nameof(Status));
             RaisePropertyChanged(nameof(UpdatesReadyToInstall));
             RaisePropertyChanged(nameof(UpdatesReadyToDownload));
             RaisePropertyChanged(nameof(AvailableUpdates));
