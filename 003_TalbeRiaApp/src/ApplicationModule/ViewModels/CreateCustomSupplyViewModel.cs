@@ -305,9 +305,15 @@ namespace TalbeRia.App.ApplicationModule.ViewModels
             this.CreateMaterialAsync()
                 .ContinueWith(t =>
                 {
-                    // Reading t.Result rethrows any exception from CreateMaterialAsync here, on
-                    // the UI thread. The view navigates back only after a successful store; a
-                    // failed validation or store leaves the form as it is.
+                    // An exception from CreateMaterialAsync is reported here, on the UI thread.
+                    // The view navigates back only after a successful store; a failed validation
+                    // or store leaves the form as it is.
+                    if (t.IsFaulted)
+                    {
+                        this._errorNotificationRequest.Raise(new Notification { Title = Properties.Resources.Common_RequestError_FormTitle, Content = t.Exception.GetBaseException().Message });
+                        return;
+                    }
+
                     if (t.Result)
                         this.GoBack();
                 }
