@@ -32,6 +32,7 @@ namespace TalbeRia.App.ApplicationModule.ViewModels
         private string _searchText;
         private SearchContext _searchContext;
         private SortContext _sortContext;
+        private int _searchVersion;
         private readonly ILoggerFacade _logger;
         private readonly ICommand _setSelectedItem;
         private readonly ICommand _editLabel;
@@ -467,6 +468,7 @@ namespace TalbeRia.App.ApplicationModule.ViewModels
         /// <param name="searchContext">The search context.</param>
         private void UpdateSearchResults(string searchCriteria, SearchContext searchContext)
         {
+            var version = ++_searchVersion;
             // is it empty?
             if (string.IsNullOrEmpty(searchCriteria))
             {
@@ -480,7 +482,13 @@ namespace TalbeRia.App.ApplicationModule.ViewModels
             _labelLibraryService.FindTemplates(searchCriteria,
                 searchContext == SearchContext.CurrentCategory ? _lastSelectedCategory : null)
                 // want the task to be updated on the UI thread
-                .ContinueWith(SearchForTask, TaskScheduler.FromCurrentSynchronizationContext());
+                .ContinueWith(t =>
+                {
+                    if (version == _searchVersion)
+                    {
+                        SearchForTask(t);
+                    }
+                }, TaskScheduler.FromCurrentSynchronizationContext());
         }
 
         private void SearchForTask(Task<IReadOnlyCollection<LabelLibraryTemplateEntry>> searchTask)
