@@ -168,7 +168,7 @@ namespace TalbeRia.App
                 try
                 {
                     // Only synchronous failures are caught here; a fault inside the returned task
-                    // surfaces when Result is read in the continuation.
+                    // is handled in the continuation.
                     loadFileTask = fileService.LoadFromFile(filePath);
                 }
                 catch (Exception ex)
@@ -192,6 +192,15 @@ namespace TalbeRia.App
                 loadFileTask.ContinueWith(
                     (antc) =>
                     {
+                        if (antc.IsFaulted || antc.IsCanceled)
+                        {
+                            var message = $"LabelManagementService failed to load file '{filePath}' passed in the command line.";
+                            Logger.Log(message + Environment.NewLine + antc.Exception, Category.Warn, Priority.Medium);
+                            navigationParams.Add(NavPayload.NotificationException, new FileLoadException(message, antc.Exception));
+                            OpenStartView(regionManager, moduleManager, container, navigationParams);
+                            return;
+                        }
+
                         navigationParams.Add(NavPayload.LabelTemplate, antc.Result);
                         navigationParams.Add(NavPayload.LabelTemplateSource, OpenLabelSource.CommandLine);
                         OpenView(regionManager, RegionNames.MainRegion, ViewNames.EditView, navigationParams);
