@@ -48,8 +48,9 @@ namespace TalbeRia.App.EditModule
 
             _categories.Add(category.Name, category);
 
-            // Entries the factory cannot map come back as null and are still added to the list.
-            var collection = new ObservableCollection<ITimestampItem>(new List<ITimestampItem>(_persist.GetItems(name).Select(timestamp => _timestampItemFactory.Create(timestamp, name))));
+            // Entries the factory cannot map come back as null and are left out of the list; the
+            // store keeps them.
+            var collection = new ObservableCollection<ITimestampItem>(new List<ITimestampItem>(_persist.GetItems(name).Select(timestamp => _timestampItemFactory.Create(timestamp, name)).Where(c => c != null)));
 
             _items.Add(category, collection);
 
