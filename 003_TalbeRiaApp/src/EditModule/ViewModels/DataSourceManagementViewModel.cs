@@ -277,11 +277,13 @@ namespace TalbeRia.App.EditModule.ViewModels
                     Title = Resources.DataSourceManagementView_Configuration_Title
                 };
 
-                // The callback does not check res.Confirmed, so the source is added however the
-                // options dialog closed. A false result from AddDataSource is shown as a duplicate
+                // The source is added only when the options dialog was confirmed. A false result
+                // from AddDataSource is shown as a duplicate
                 // error, and no preview is shown in that case.
                 this.dataSourceCreationRequest.Raise(request, res =>
                     {
+                        if (!res.Confirmed) return;
+
                         if (!diag.AddDataSource(dataSource))
                         {
                             this.errorNotificationRequest.Raise(new Notification
