@@ -140,7 +140,7 @@ namespace TalbeRia.App.EditModule.ViewModels
             {
                 // Detach from the previous source so the row and column handlers only follow the
                 // selected source.
-                if (selectedDataSource != null)
+                if (selectedDataSource != null && !Equals(selectedDataSource, value))
                 {
                     selectedDataSource.ColumnsChanged -= Data_ColumnsChanged;
                     selectedDataSource.RowsChanged -= Data_RowsChanged;
