@@ -193,6 +193,8 @@ namespace TalbeRia.App.EditModule.ViewModels
         private bool isFlipApplicable;
 
         private NavigationContext navigationContext;
+
+        private Action<IxtaVexSuitePrinter> pendingPrintRetry;
         #endregion
 
         #region Constructors
@@ -1933,14 +1935,21 @@ namespace TalbeRia.App.EditModule.ViewModels
                 {
                     // The handler removes itself before it retries, so it runs only once and does
                     // not pile up across attempts.
+                    if (this.pendingPrintRetry != null)
+                    {
+                        this.printerContext.SelectedPrinterChanged -= this.pendingPrintRetry;
+                    }
+
                     Action<IxtaVexSuitePrinter> localCopyofContextUpdate = null;
 
                     localCopyofContextUpdate = p =>
                     {
                         this.printerContext.SelectedPrinterChanged -= localCopyofContextUpdate;
+                        this.pendingPrintRetry = null;
                         this.PrintExecuted(null);
                     };
 
+                    this.pendingPrintRetry = localCopyofContextUpdate;
                     this.printerContext.SelectedPrinterChanged += localCopyofContextUpdate;
 
                     //Open the dialogue to select the preferred printer.
@@ -2008,10 +2017,19 @@ namespace TalbeRia.App.EditModule.ViewModels
         {
             this.IsPrinting = true;
 
-            await printTask;
-
-            this.IsPrinting = false;
-            CommandManager.InvalidateRequerySuggested();
+            try
+            {
+                await printTask;
+            }
+            catch (Exception e)
+            {
+                this.logger.Log("Print job failed: " + e, Category.Exception, Priority.Medium);
+            }
+            finally
+            {
+                this.IsPrinting = false;
+                CommandManager.InvalidateRequerySuggested();
+            }
         }
 
         /// <summary>
