@@ -184,7 +184,8 @@ namespace TalbeRia.App.EditModule.ViewModels
                 using (WebClient wc = new WebClient())
                 {
                     var svgFile = await wc.DownloadStringTaskAsync(icon.IconUrl);
-                    symbol = new SymbolInfo(svgFile);
+                    if (ReferenceEquals(icon, selectedIcon))
+                        symbol = new SymbolInfo(svgFile);
                 }
             }
             catch (Exception e)
