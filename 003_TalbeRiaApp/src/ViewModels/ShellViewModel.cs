@@ -156,12 +156,18 @@ namespace TalbeRia.App.ViewModels
                     m_updateService.UpdatesDownloaded += OnUpdatesDownloaded;
 
                     // Updates found before injection would have no listener, so they are replayed
-                    // once the dispatcher is idle and the shell is up. They go to the downloaded
-                    // handler, not the available one.
+                    // once the dispatcher is idle and the shell is up. Updates already downloaded
+                    // go to the downloaded handler, any others to the available one.
                     if (m_updateService.AvailableUpdates != null && m_updateService.AvailableUpdates.Any())
                     {
+                        bool downloaded = m_updateService.AvailableUpdates.All(u => u.IsDownloaded);
                         Dispatcher.CurrentDispatcher.BeginInvoke(new Action(() =>
-                            OnUpdatesDownloaded(m_updateService.AvailableUpdates)), DispatcherPriority.ApplicationIdle);
+                        {
+                            if (downloaded)
+                                OnUpdatesDownloaded(m_updateService.AvailableUpdates);
+                            else
+                                OnUpdatesAvailable(m_updateService.AvailableUpdates);
+                        }), DispatcherPriority.ApplicationIdle);
                     }
                 }
             }
