@@ -932,7 +932,7 @@ namespace TalbeRia.Controls
             if (diagram?.Graph == null) return;
             var items = from item in diagram.Selection.OfType<IDiagramItem>() select item;
 
-            if (items != null) items.FirstOrDefault().IsFlippedX = !items.FirstOrDefault().IsFlippedX;
+            if (items != null) foreach (var item in items.ToArray()) item.IsFlippedX = !item.IsFlippedX;
         }
 
         #endregion
@@ -945,7 +945,7 @@ namespace TalbeRia.Controls
             if (diagram?.Graph == null) return;
             var items = from item in diagram.Selection.OfType<IDiagramItem>() select item;
 
-            if (items != null) items.FirstOrDefault().IsFlippedY = !items.FirstOrDefault().IsFlippedY;
+            if (items != null) foreach (var item in items.ToArray()) item.IsFlippedY = !item.IsFlippedY;
         }
 
         #endregion
