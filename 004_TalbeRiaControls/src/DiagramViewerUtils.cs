@@ -91,37 +91,41 @@ namespace TalbeRia.Controls
             // out and rendered first.
             return diagram.Dispatcher.BeginInvoke(new Action(() =>
             {
-                printAction(paginator);
-
-                diagram.Document.Graph.DispatchMessage(new DiagramMessage(DiagramMessage.PrintCompletedMessageId, "Print finished..."));
-
-                // Restore happens only after printAction returns; an exception from it skips every
-                // restore below.
-                foreach (var originalVisibility in originalVisibilities)
+                try
                 {
-                    originalVisibility.Key.Visibility = originalVisibility.Value;
-                }
+                    printAction(paginator);
 
-                if (ribbonField != null)
+                    diagram.Document.Graph.DispatchMessage(new DiagramMessage(DiagramMessage.PrintCompletedMessageId, "Print finished..."));
+                }
+                finally
                 {
-                    ribbonField.Value = ribbonColor;
+                    // Restore happens after printAction returns or throws.
+                    foreach (var originalVisibility in originalVisibilities)
+                    {
+                        originalVisibility.Key.Visibility = originalVisibility.Value;
+                    }
+
+                    if (ribbonField != null)
+                    {
+                        ribbonField.Value = ribbonColor;
+                    }
+
+                    if (supplyBackgroundField != null)
+                    {
+                        supplyBackgroundField.Value = supplyBackgroundColor;
+                    }
+
+                    // Note: need to call Measure to re-render to the default size
+
+                    diagram.Surface.Measure(Size.Empty);
+
+                    // Note: restore previous values
+
+                    RestoreValue(diagram, DiagramViewer.ZoomProperty, appearedZoom);
+                    RestoreValue(diagram, DiagramViewer.SurfaceBackgroundProperty, appearedSurfaceBackground);
+
+                    diagram.Document.Graph.DispatchMessage(new DiagramMessage(DiagramMessage.StateResoredMessageId, "State restored..."));
                 }
-
-                if (supplyBackgroundField != null)
-                {
-                    supplyBackgroundField.Value = supplyBackgroundColor;
-                }
-
-                // Note: need to call Measure to re-render to the default size
-
-                diagram.Surface.Measure(Size.Empty);
-
-                // Note: restore previous values
-
-                RestoreValue(diagram, DiagramViewer.ZoomProperty, appearedZoom);
-                RestoreValue(diagram, DiagramViewer.SurfaceBackgroundProperty, appearedSurfaceBackground);
-
-                diagram.Document.Graph.DispatchMessage(new DiagramMessage(DiagramMessage.StateResoredMessageId, "State restored..."));
 
             }), DispatcherPriority.ApplicationIdle).Task;
         }
