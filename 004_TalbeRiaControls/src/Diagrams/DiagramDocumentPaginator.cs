@@ -27,8 +27,7 @@ namespace TalbeRia.Controls.Diagrams
 
         public override bool IsPageCountValid
         {
-            // This always reports the count as valid, even while an asynchronous count may still
-            // be pending.
+            // This always reports the count as valid; the count is computed before it is returned.
             get { return true; }
         }
         public override int PageCount
@@ -55,15 +54,14 @@ namespace TalbeRia.Controls.Diagrams
         }
 
         /// <summary>
-        /// async void means callers cannot wait for the result. When the document has no stored
-        /// count, PageCount may return the value from before the awaited computation finishes. The
-        /// long count is narrowed to int.
+        /// When the document has no stored count, the count is computed and waited for before this
+        /// returns. The long count is narrowed to int.
         /// </summary>
-        public async override void ComputePageCount()
+        public override void ComputePageCount()
         {
             pageCount = (int)diagram.Document.PageCount;
             if (pageCount <= 0)
-                pageCount = (int)await diagram.Document.ComputePageCount();
+                pageCount = (int)diagram.Document.ComputePageCount().GetAwaiter().GetResult();
         }
 
         public override DocumentPage GetPage(int pageNumber)
