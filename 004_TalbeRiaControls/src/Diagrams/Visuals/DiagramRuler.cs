@@ -114,7 +114,7 @@ namespace TalbeRia.Controls.Diagrams.Visuals
 					Math.Max(ActualWidth - ExtentWidth, 0) / 2,
 					0,
 					Math.Min(ExtentWidth, ActualWidth),
-					Height
+					ActualHeight
 				);
 			}
 			else
@@ -123,7 +123,7 @@ namespace TalbeRia.Controls.Diagrams.Visuals
 				return new Rect(
 					0,
 					highlightRectangleYAxis,
-					Width,
+					ActualWidth,
 					Math.Min(ExtentHeight, ActualHeight)
 				);
 			}
@@ -233,8 +233,8 @@ namespace TalbeRia.Controls.Diagrams.Visuals
 			foreach (var t in GetHorizontalTicks(contentRect, tickStep))
 			{
 				drawingContext.DrawLine(m_tickPen,
-					new Point(t.Item2, Height - tickHeight),
-					new Point(t.Item2, Height)
+					new Point(t.Item2, ActualHeight - tickHeight),
+					new Point(t.Item2, ActualHeight)
 				);
 			}
 		}
@@ -253,8 +253,8 @@ namespace TalbeRia.Controls.Diagrams.Visuals
 			foreach (var t in GetVerticalTicks(contentRect, tickStep))
 			{
 				drawingContext.DrawLine(m_tickPen,
-					new Point(Width - tickWidth, t.Item2),
-					new Point(Width, t.Item2)
+					new Point(ActualWidth - tickWidth, t.Item2),
+					new Point(ActualWidth, t.Item2)
 				);
 			}
 		}
@@ -264,7 +264,7 @@ namespace TalbeRia.Controls.Diagrams.Visuals
 			foreach (var t in GetVerticalTicks(contentRect, tickStep))
 			{
 				var text = CreateLabelText(t.Item1);
-				var left = DisplayUnit == Unit.Inches ? (Width - text.Width - 3) : 3 + (m_labelWidth - text.Width) / 2;
+				var left = DisplayUnit == Unit.Inches ? (ActualWidth - text.Width - 3) : 3 + (m_labelWidth - text.Width) / 2;
 				drawingContext.DrawText(text, new Point(left, t.Item2 + 3));
 			}
 		}
