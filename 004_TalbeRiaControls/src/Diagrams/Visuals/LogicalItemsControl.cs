@@ -27,6 +27,11 @@ namespace TalbeRia.Controls.Diagrams.Visuals
 					RemoveLogicalChild(removedItem);
 				}
 			}
+			else if (e.Action == NotifyCollectionChangedAction.Replace)
+			{
+				RemoveLogicalChildren(e.OldItems);
+				AddLogicalChildren(e.NewItems);
+			}
 			else if (e.Action == NotifyCollectionChangedAction.Reset)
 			{
 				// A Reset event carries no item lists, so the whole logical tree is rebuilt from
