@@ -402,6 +402,7 @@ namespace TalbeRia.Controls.Diagrams.Visuals
             };
             set
             {
+                var previousAlignment = this.barcodeElement.CodeAlignment;
                 switch (this.barcodeElement.CodeAlignment)
                 {
                     case Alignment.TopCenter:
@@ -425,7 +426,10 @@ namespace TalbeRia.Controls.Diagrams.Visuals
                 var currentQuietZone = this.barcodeElement.QuietZone;
                 // Swaps top and bottom quiet zone so the gap configured as ChecksumDistance
                 // follows the text to its new side.
-                this.barcodeElement.QuietZone = new Thickness(currentQuietZone.Left, currentQuietZone.Bottom, currentQuietZone.Right, currentQuietZone.Top);
+                if (previousAlignment != this.barcodeElement.CodeAlignment)
+                {
+                    this.barcodeElement.QuietZone = new Thickness(currentQuietZone.Left, currentQuietZone.Bottom, currentQuietZone.Right, currentQuietZone.Top);
+                }
             }
         }
 
