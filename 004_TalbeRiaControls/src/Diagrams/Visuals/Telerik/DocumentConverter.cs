@@ -68,7 +68,7 @@ public static class DocumentConverter
             // Line height is turned into a ratio of the font size, e.g. 24 / 12 gives 2.
             var lineSpacing = document.LineHeight / document.FontSize;
             radDocument.Style.ParagraphProperties.LineSpacing = lineSpacing;
-            radDocument.Style.ParagraphProperties.LineSpacingType = LineSpacingType.Exact;
+            radDocument.Style.ParagraphProperties.LineSpacingType = LineSpacingType.Auto;
         }
 
         if (document.IsLocalValueSet(FlowDocument.FontSizeProperty))
