@@ -32,7 +32,13 @@ namespace TalbeRia.Controls.Diagrams.Visuals
 
         protected override void OnFontFamilyChanged(string oldFontFamily, string newFontFamily)
         {
-            ActionToInline(span => { span.FontFamily = new FontFamily(newFontFamily); });
+            ActionToInline(span =>
+            {
+                if (string.IsNullOrEmpty(newFontFamily))
+                    span.ClearValue(TextElement.FontFamilyProperty);
+                else
+                    span.FontFamily = new FontFamily(newFontFamily);
+            });
         }
 
         protected override void OnFontSizeChanged(float oldFontSize, float newFontSize)

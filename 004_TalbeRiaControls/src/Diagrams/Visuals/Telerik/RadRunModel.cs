@@ -90,7 +90,7 @@ namespace TalbeRia.Controls.Diagrams.Visuals.Telerik
 		{
 			this.TransformOrTransfer(span =>
 			{
-				span.FontFamily = new System.Windows.Media.FontFamily(newFontFamily);
+				span.FontFamily = string.IsNullOrEmpty(newFontFamily) ? null : new System.Windows.Media.FontFamily(newFontFamily);
 			});
 		}
 
