@@ -18,6 +18,8 @@ namespace TalbeRia.Controls.Diagrams.Visuals.Telerik
         #region Private fields
 
         private BarcodeBase _telerikBarcode;
+        private string _text;
+        private Color? _foreground;
         #endregion
 
         public TelerikBarcodeDiagramItem()
@@ -38,7 +40,8 @@ namespace TalbeRia.Controls.Diagrams.Visuals.Telerik
 
         protected override void OnTextChanged(string oldText, string newText)
         {
-            // Text and colour changes arriving before a barcode exists are dropped, not stored.
+            // Text and colour changes are stored and applied once a barcode exists.
+            _text = newText;
             if (_telerikBarcode == null)
                 return;
 
@@ -47,6 +50,7 @@ namespace TalbeRia.Controls.Diagrams.Visuals.Telerik
 
         protected override void OnForegroundChanged(Color oldForeground, Color newForeground)
         {
+            _foreground = newForeground;
             if (_telerikBarcode == null)
                 return;
 
@@ -70,8 +74,7 @@ namespace TalbeRia.Controls.Diagrams.Visuals.Telerik
         }
 
         /// <summary>
-        /// A new barcode starts from its own defaults, so text and foreground set earlier are not
-        /// copied onto it.
+        /// A new barcode receives the text and foreground set earlier.
         /// </summary>
         private void CreateBarcode(string type)
         {
@@ -96,6 +99,14 @@ namespace TalbeRia.Controls.Diagrams.Visuals.Telerik
                 default:
                     _telerikBarcode = null;
                     break;
+            }
+
+            if (_telerikBarcode != null)
+            {
+                if (_text != null)
+                    _telerikBarcode.Text = _text;
+                if (_foreground.HasValue)
+                    _telerikBarcode.Foreground = (System.Windows.Media.Brush)_foreground.Value.ToNativeBrush();
             }
 
             (_visual as ContentPresenter).Content = _telerikBarcode;
