@@ -30,6 +30,7 @@ using Telerik.Windows.Controls;
 using Telerik.Windows.Controls.RichTextBoxUI;
 using Telerik.Windows.Controls.RichTextBoxUI.Menus;
 using Telerik.Windows.Documents.FormatProviders.Rtf;
+using Telerik.Windows.Documents.FormatProviders.Txt;
 using Telerik.Windows.Documents.Layout;
 using Telerik.Windows.Documents.Media;
 using Telerik.Windows.Documents.Model;
@@ -229,7 +230,7 @@ namespace TalbeRia.Controls.Diagrams.Visuals.Telerik
 			var oldText = _document.Selection.GetSelectedText().TrimEnd(Environment.NewLine.ToCharArray());
 
 			var text = string.Empty;
-			for (var i = 1; i < newCount; i++)
+			for (var i = 0; i < newCount; i++)
 				text += oldText + "  ";
 
 			var textColor = (Color) GetPropertyValue("TextColor");
@@ -307,7 +308,7 @@ namespace TalbeRia.Controls.Diagrams.Visuals.Telerik
 		public override IScalableTextDiagramItem ConvertToScalableText()
 		{
 			var scalableText = ((ILogicalItem) this).Graph.ItemFactory.CreateScalableTextDiagramItem();
-			scalableText.Text = _document.Selection.GetSelectedText().TrimEnd(Environment.NewLine.ToCharArray());
+			scalableText.Text = new TxtFormatProvider().Export(_document).TrimEnd(Environment.NewLine.ToCharArray());
 			scalableText.TextColor = (Color) GetPropertyValue("TextColor");
 			scalableText.FontFamily = (string) GetPropertyValue("FontFamily");
 			scalableText.TextAlignment = (TextAlignment) GetPropertyValue("TextAlignment");

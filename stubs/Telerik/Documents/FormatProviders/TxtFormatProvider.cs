@@ -1,0 +1,15 @@
+// Stand-in for Telerik UI for WPF: TxtFormatProvider (Telerik.Windows.Documents.FormatProviders.Txt),
+// which writes the whole text of a RadDocument as plain text, each paragraph ending with a new line.
+using System.Linq;
+using Telerik.Windows.Documents.Model;
+
+namespace Telerik.Windows.Documents.FormatProviders.Txt
+{
+	public class TxtFormatProvider
+	{
+		public string Export(RadDocument document)
+		{
+			return string.Concat(document.GetPieces().Select(p => p.Text));
+		}
+	}
+}
