@@ -75,6 +75,10 @@ namespace TalbeRia.Controls.Diagrams.Visuals.UndoStack
 
 		private void OnUndo()
 		{
+			// Edits made before this sync was attached have no shared command to move.
+			if(_undoStack.Count == 0)
+				return;
+
 			_redoStack.Push(_undoStack.Pop());
 
 			// When the shared service started this undo, it has already moved. Only undos started
@@ -85,6 +89,9 @@ namespace TalbeRia.Controls.Diagrams.Visuals.UndoStack
 
 		private void OnRedo()
 		{
+			if(_redoStack.Count == 0)
+				return;
+
 			_undoStack.Push(_redoStack.Pop());
 
 			if(!_undoInProgress)
