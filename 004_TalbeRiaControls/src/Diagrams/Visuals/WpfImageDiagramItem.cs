@@ -58,8 +58,8 @@ namespace TalbeRia.Controls.Diagrams.Visuals
 
         protected override void OnSourceChanged(IBitmap oldBitmap, IBitmap newBitmap)
         {
-            // Assumes a non-null bitmap; clearing the source passes null into ToNative.
-            _image.Source = newBitmap.ToNative();
+            // A null bitmap clears the image source.
+            _image.Source = newBitmap != null ? newBitmap.ToNative() : null;
         }
 
         protected override void OnSizeChanged(System.Drawing.SizeF old, System.Drawing.SizeF newSize)
