@@ -202,7 +202,7 @@ namespace TalbeRia.Controls.Diagrams.Visuals
             var isItalic = range.GetPropertyValue(TextElement.FontStyleProperty).SafeDependencyPropertyCast<FontStyle>() ==
                 FontStyles.Italic;
 
-            var fontSize = range.GetPropertyValue(TextElement.FontSizeProperty).SafeDependencyPropertyCast<double>();
+            var fontSize = global::Telerik.Windows.Documents.Media.Unit.DipToPoint(range.GetPropertyValue(TextElement.FontSizeProperty).SafeDependencyPropertyCast<double>());
 
             SetText(text, isBold, isItalic, isUnderline, textColor, fontFamily, fontSize, alignment);
         }
