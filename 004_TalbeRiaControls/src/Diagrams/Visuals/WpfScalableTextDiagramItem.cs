@@ -141,9 +141,9 @@ namespace TalbeRia.Controls.Diagrams.Visuals
         protected override void OnLineSpacingChanged(float oldLineSpacing, float newLineSpacing)
         {
             // A line spacing of zero or less hides the visual entirely, and a positive value shows
-            // it again. Because of this, this setting and IsVisible both drive the same
-            // Visibility.
-            mVisual.Visibility = newLineSpacing > 0 ? Visibility.Visible : Visibility.Collapsed;
+            // it again while IsVisible is true. Because of this, this setting and IsVisible both
+            // drive the same Visibility.
+            mVisual.Visibility = newLineSpacing > 0 && IsVisible ? Visibility.Visible : Visibility.Collapsed;
             TextOperations.SetLineSpacing(mVisual, newLineSpacing);
         }
 
