@@ -140,11 +140,8 @@ namespace TalbeRia.Controls.Diagrams.Visuals
 
         private void PerformParagraphOperation(System.Action<Paragraph> action)
         {
-            if (paragraph == null)
-            {
-                paragraphActions.Add(action);
-            }
-            else
+            paragraphActions.Add(action);
+            if (paragraph != null)
             {
                 action(paragraph);
             }

@@ -89,13 +89,14 @@ namespace TalbeRia.Controls.Diagrams.Visuals
 
         /// <summary>
         /// Before Build the action is queued; after Build it is applied to the existing Run at once
-        /// and not queued.
+        /// and also queued for later builds.
         /// </summary>
         private void ActionToInline(Action<Run> action)
         {
             if (_run != null)
             {
                 action(_run);
+                _buildActions.Add(action);
                 return;
             }
 

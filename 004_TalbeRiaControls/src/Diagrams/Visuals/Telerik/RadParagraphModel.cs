@@ -19,7 +19,7 @@ namespace TalbeRia.Controls.Diagrams.Visuals.Telerik;
 public class RadParagraphModel : ParagraphModel
 {
     /// <summary>
-    /// Changes made before Build are queued here and replayed on the new paragraph.
+    /// Changes are queued here and replayed on each new paragraph.
     /// </summary>
     private readonly List<Action<Paragraph>> postInitActions;
 
@@ -145,13 +145,13 @@ public class RadParagraphModel : ParagraphModel
     }
 
     /// <summary>
-    /// Applies the change now if the paragraph exists, otherwise defers it until Build.
+    /// Queues the change for Build and applies it now if the paragraph exists.
     /// </summary>
     private void RunInit(Action<Paragraph> action)
     {
+        postInitActions.Add(action);
         if (paragraph == null)
         {
-            postInitActions.Add(action);
             return;
         }
 

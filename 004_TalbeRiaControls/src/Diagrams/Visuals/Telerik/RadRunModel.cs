@@ -18,8 +18,8 @@ namespace TalbeRia.Controls.Diagrams.Visuals.Telerik
 	{
 		#region Fields
 		/// <summary>
-		/// Setters that ran before Build was called, replayed in order on the new span so it starts
-		/// with the model's current formatting.
+		/// Every setter that ran, replayed in order on each new span so it starts with the model's
+		/// current formatting.
 		/// </summary>
 		private List<Action<Span>> _postBuild;
 		private Span _span;
@@ -167,8 +167,10 @@ namespace TalbeRia.Controls.Diagrams.Visuals.Telerik
 		{
 			// Each Build makes a new span; later property changes apply only to this latest span.
 			_span = new Span();
+			// The replay sets only the new span; the inlines of an earlier build are left alone.
+			_inlines = null;
 
-			// Replays queued changes before the text check below, so text set before Build decides
+			// Replays queued changes before the text check below, so the latest text decides
 			// whether the span is added.
 			foreach (var modelAction in _postBuild)
 			{
@@ -189,15 +191,14 @@ namespace TalbeRia.Controls.Diagrams.Visuals.Telerik
 		}
 
 		/// <summary>
-		/// Before Build the change is queued for replay; afterwards it is applied to the built span
-		/// at once.
+		/// The change is queued for replay by later builds; after Build it is also applied to the
+		/// built span at once.
 		/// </summary>
 		private void TransformOrTransfer(Action<Span> c)
 		{
-			if ( _span == null )
-				_postBuild.Add(c);
-			else
+			if ( _span != null )
 				c(_span);
+			_postBuild.Add(c);
 		}
 		#endregion
 	}
