@@ -33,12 +33,15 @@ namespace TalbeRia.Controls
                 (Direction == MouseWheelDirection.Up && args.Delta > 0) ||
                 (Direction == MouseWheelDirection.Down && args.Delta < 0))
             {
-                // The event is marked handled on a direction match even when the modifiers differ,
-                // so a mismatch still consumes the wheel event.
-                inputEventArgs.Handled = true;
-
                 // Modifiers must match exactly; Ctrl+Shift does not match a Ctrl gesture.
-                return Modifiers == Keyboard.Modifiers;
+                // Only a full match consumes the wheel event.
+                if (Modifiers != Keyboard.Modifiers)
+                {
+                    return false;
+                }
+
+                inputEventArgs.Handled = true;
+                return true;
             }
 
             return false;
