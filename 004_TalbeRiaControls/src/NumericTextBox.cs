@@ -195,7 +195,7 @@ namespace TalbeRia.Controls
 
             // Unparsable or empty text yields zero, which is then clamped, e.g. with Minimum 1 it
             // becomes 1.
-            double.TryParse(text, out result);
+            double.TryParse(m_PercentEndingRegex.Replace(text, string.Empty), out result);
             // With a "%" format the display shows the percentage itself, so typed "25" is stored
             // as 0.25.
             if (m_PercentEndingRegex.IsMatch(StringFormat))
@@ -207,7 +207,14 @@ namespace TalbeRia.Controls
         }
         protected virtual void UpdateText()
         {
-            Text = string.Format(StringFormat, NumericValue);
+            var value = NumericValue;
+
+            if (m_PercentEndingRegex.IsMatch(StringFormat))
+            {
+                value *= 100;
+            }
+
+            Text = string.Format(StringFormat, value);
         }
         /// <summary>
         /// NaN or infinite bounds are ignored, so the default infinite Minimum and Maximum leave
