@@ -46,7 +46,7 @@ namespace TalbeRia.Controls
         {
             get
             {
-                return (RoutedCommand)GetValue(CommandProperty);
+                return (ICommand)GetValue(CommandProperty);
             }
             set
             {
