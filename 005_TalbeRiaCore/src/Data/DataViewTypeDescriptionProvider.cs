@@ -10,8 +10,8 @@ namespace TalbeRia.Core.Data
             var viewRow = instance as DataViewRow;
             if (viewRow == null)
             {
-                // Null for non-row instances leaves the default description in place.
-                return null;
+                // Non-row instances get the base provider's description.
+                return base.GetTypeDescriptor(objectType, instance);
             }
             // Throws for a row detached by Clear, whose DataView is null.
             return viewRow.DataView.GetRowDescriptor();
