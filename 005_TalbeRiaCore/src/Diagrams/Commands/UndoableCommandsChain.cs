@@ -4,8 +4,8 @@ using System.Linq;
 namespace TalbeRia.Core.Diagrams.Commands
 {
 	/// <summary>
-	/// Undo runs the commands in the same order as Execute, not in reverse, so the commands should
-	/// not depend on each other's undo order.
+	/// Undo runs the commands in reverse order of Execute, so later commands may build on
+	/// state set by earlier ones.
 	/// </summary>
 	public class UndoableCommandsChain : IUndoableCommand
 	{
@@ -43,7 +43,7 @@ namespace TalbeRia.Core.Diagrams.Commands
 		{ get { return this._name; } }
 		public void Undo()
 		{
-			foreach (var c in this._cmds) c.Undo();
+			for (int i = this._cmds.Count - 1; i >= 0; i--) this._cmds[i].Undo();
 		}
 
 		public void Execute()

@@ -50,9 +50,10 @@ namespace TalbeRia.Core.Diagrams.Services
                                                             oldState,
                                                             newState);
                 // With makeVisible, scrolling the item into view is chained after the state change
-                // so it also runs as part of undo and redo.
+                // so it also runs as part of undo and redo. The chain undoes in reverse order, so
+                // the first command scrolls on undo only, after the old state is back.
                 return makeVisible
-                    ? new UndoableCommandsChain(ManipulationService.UpdateBoundsCommandName, savedCommand, new UndoableDelegateCommand(ManipulationService.UpdateBoundsCommandName, () => _controller.MakeVisible(item)))
+                    ? new UndoableCommandsChain(ManipulationService.UpdateBoundsCommandName, new UndoableDelegateCommand<IDiagramItem>(ManipulationService.UpdateBoundsCommandName, item, i => { }, i => _controller.MakeVisible(i)), savedCommand, new UndoableDelegateCommand(ManipulationService.UpdateBoundsCommandName, () => _controller.MakeVisible(item)))
                     : (IUndoableCommand)savedCommand;
             }
 
