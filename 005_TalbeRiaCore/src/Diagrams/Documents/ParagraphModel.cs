@@ -130,8 +130,8 @@ namespace TalbeRia.Core.Diagrams.Documents
             this.SerializeProperty("TextAlignment", info, this.TextAlignment != TextAlignment.Left, this.SerializeTextAlignment);
             this.SerializeProperty("LineSpacing", info, this.LineSpacing != null, this.SerializeLineSpacing);
             this.SerializeProperty("SpacingBefore", info, !float.IsNaN(this.SpacingBefore), this.SerializeSpacingBefore);
-            // The markup and the current inlines are both saved. On load, setting InlineSource
-            // rebuilds the inlines from it, and the saved subitems are then appended after them.
+            // The markup and the current inlines are both saved. On load, the inlines rebuilt from
+            // InlineSource are cleared, and the saved subitems are added in their place.
             this.SerializeProperty("InlineSource", info, !string.IsNullOrEmpty(this.InlineSource), this.SerializeInlineSource);
             foreach (var inline in this.inlines)
             {
@@ -150,8 +150,9 @@ namespace TalbeRia.Core.Diagrams.Documents
             this.DeserializeProperty("LineSpacing", info, name => this.LineSpacing = LineSpacing.Parse(info.ReadStringProperty(name)));
             this.DeserializeProperty("SpacingBefore", info, name => this.SpacingBefore = info.ReadFloatProperty(name));
             // Assigning InlineSource here runs OnInlineSourceChanged, which replaces the inline
-            // list before the saved subitems are added below.
-            this.DeserializeProperty("InlineSource", info, name => this.InlineSource = info.ReadStringProperty(name));
+            // list. Where saved subitems follow, that list is cleared, because they hold the
+            // inlines; markup saved without subitems keeps the inlines built from it.
+            this.DeserializeProperty("InlineSource", info, name => { this.InlineSource = info.ReadStringProperty(name); if (info.Element.HasElements) this.inlines.Clear(); });
             // ToList reads every subitem before any of them is added to the list.
             foreach (var inline in info.GetSubitems(this.CreateInlineModelFactory()).ToList())
             {
@@ -206,8 +207,8 @@ namespace TalbeRia.Core.Diagrams.Documents
         protected virtual void OnInlineSourceChanged(string old, string newSource)
         {
             // The list is replaced by a new one built from CreateRuns. ToList runs the lazy
-            // iterator right away, so a null source throws here.
-            this.inlines = CreateRuns(newSource, this.CreateInlineModelFactory()).ToList();
+            // iterator right away, and a null source yields an empty list.
+            this.inlines = CreateRuns(newSource ?? string.Empty, this.CreateInlineModelFactory()).ToList();
         }
 
         private void OnInlinePropertyChanged(object sender, PropertyChangedEventArgs e)
