@@ -87,7 +87,7 @@ namespace TalbeRia.Core.Diagrams.Fields
         /// <summary>
         /// Returns the name of the field.
         /// </summary>
-        public override string ToString() => $"%{Field.Name}";
+        public override string ToString() => $"%{Field?.Name}";
     }
 
     /// <summary>
