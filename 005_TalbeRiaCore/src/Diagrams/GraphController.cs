@@ -361,13 +361,13 @@ namespace TalbeRia.Core.Diagrams
                 return;
 
             int count = 0;
-            // The count is taken before the new item is added to the layer, so it does not include
-            // the item itself. The cast to IDataSourceTarget assumes every next-record target also
-            // implements it.
+            // The item itself is counted apart, whether or not it is in the layer yet, so it is
+            // counted once when enabled. The cast to IDataSourceTarget assumes every next-record
+            // target also implements it.
             IEnumerable<INextRecordTarget> targetsHavingDatasource = this.Layers.TopLayer.Items.OfType<INextRecordTarget>().Where(x => (x as IDataSourceTarget).DataSource != null);
             if (targetsHavingDatasource != null && targetsHavingDatasource.Count() > 0)
             {
-                count = targetsHavingDatasource.Count(x => x.IsNextRecordEnable);
+                count = targetsHavingDatasource.Count(x => x.IsNextRecordEnable && x != addedTarget) + (addedTarget.IsNextRecordEnable ? 1 : 0);
 
                 if (count > 0)
                 {
@@ -390,9 +390,9 @@ namespace TalbeRia.Core.Diagrams
             // mame novy item - priradime mu posledny NextRecordNo
             if (addedTarget.IsNextRecordEnable)
             {
-                // A new enabled item takes the count of enabled targets already present as its
+                // A new enabled item takes the count of enabled targets including itself as its
                 // record number, or 1 when there are none. Example: with two enabled targets it
-                // gets record 2. A disabled item gets 0.
+                // gets record 3. A disabled item gets 0.
                 addedTarget.NextRecordNo = (count == 0 ? 1 : count);
             }
             else
