@@ -34,7 +34,7 @@ namespace TalbeRia.Core.Diagrams.Items.BarcodeDataSource
 
                 // Rewiring only happens when the view actually changes, so handlers are never
                 // attached twice to the same source.
-                if (SetProperty(ref _dataSource, value, XmlElementName))
+                if (SetProperty(ref _dataSource, value, nameof(DataSource)))
                 {
                     if (old != null)
                     {
@@ -158,6 +158,8 @@ namespace TalbeRia.Core.Diagrams.Items.BarcodeDataSource
         {
             if (_query != null)
             {
+                _dataSource.Source.IsAvailableChanged -= OnIsAvailableChanged;
+                _dataSource.Source.DataChanged -= OnDataChanged;
                 _dataSource.Unregister();
                 _dataSource = null;
             }
