@@ -101,7 +101,7 @@ namespace TalbeRia.Core.Diagrams.Items.BarcodeDataSource
         /// Returns the number of items that will be generated.
         /// </summary>
         /// <param name="source">The current sequence data source.</param>
-        public override long GetLength(SequenceBarcodeDataSource source) => (EndValue - source.Start) / source.Increment + 1;
+        public override long GetLength(SequenceBarcodeDataSource source) => source.Increment == 0 ? 0 : (EndValue - source.Start) / source.Increment + 1;
 
         /// <summary>
         /// Serializes the specified object to the specified XML serialization info.
