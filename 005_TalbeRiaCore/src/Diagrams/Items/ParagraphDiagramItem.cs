@@ -425,7 +425,7 @@ namespace TalbeRia.Core.Diagrams.Items
                 {
                     // Shows the record at NextRecordNo, falling back to "1" when that element is
                     // null.
-                    OnTextValueChanged(dataView.ElementAt(NextRecordNo) ?? "1");
+                    OnTextValueChanged(dataView.ElementAtOrDefault(NextRecordNo) ?? "1");
                 }
             }
         }
@@ -434,9 +434,9 @@ namespace TalbeRia.Core.Diagrams.Items
         {
             if (dataView != null && dataView.Source?.IsAvailable == true)
             {
-                // Unlike OnDataSourceChanged, this handler is always made with next-record paging
-                // off and zero record number and page size.
-                dataHandler = new PrintDataSourceHandler(OnTextValueChanged, dataView, dataView.GetLength(), false, 0, 0);
+                // As in OnDataSourceChanged, this handler is made with the stored next-record
+                // flag, record number and page size.
+                dataHandler = new PrintDataSourceHandler(OnTextValueChanged, dataView, dataView.GetLength(), isNextRecordEnable, nextRecordNo, nextRecordPageSize);
             }
             if (field != null)
             {
@@ -589,6 +589,8 @@ namespace TalbeRia.Core.Diagrams.Items
                 // The view is released but dataViewQuery is kept, so attaching again can rebuild
                 // it.
                 dataView.Unregister();
+                dataView.Source.IsAvailableChanged -= DataSourceChanged;
+                dataView.Source.DataChanged -= OnDataChanged;
                 dataView = null;
                 field = null;
             }
