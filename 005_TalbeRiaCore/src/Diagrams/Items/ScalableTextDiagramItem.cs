@@ -374,6 +374,9 @@ namespace TalbeRia.Core.Diagrams.Items
         {
             base.Deserialize(info);
 
+            // The duplicate count is read before the text: the saved text already holds its
+            // copies, and setting the count after it would add more.
+            this.DeserializeProperty(nameof(TextDuplicateCount), info, name => this.TextDuplicateCount = info.ReadIntProperty(name));
             this.DeserializeProperty(nameof(Text), info, name => this.Text = info.ReadStringProperty(name));
             this.DeserializeProperty(nameof(TextColor), info, name => this.TextColor = info.ReadColorProperty(name));
             this.DeserializeProperty(nameof(FontFamily), info, name => this.FontFamily = info.ReadStringProperty(name));
@@ -388,7 +391,6 @@ namespace TalbeRia.Core.Diagrams.Items
             this.DeserializeProperty(nameof(LineSpacing), info, name => this.LineSpacing = info.ReadFloatProperty(name));
             this.DeserializeProperty(nameof(BorderColor), info, name => this.BorderColor = info.ReadColorProperty(name));
             this.DeserializeProperty(nameof(BorderThickness), info, name => this.BorderThickness = info.ReadFloatProperty(name));
-            this.DeserializeProperty(nameof(TextDuplicateCount), info, name => this.TextDuplicateCount = info.ReadIntProperty(name));
 
             // Deserialize next record optin
             this.DeserializeProperty(nameof(IsNextRecordEnable), info, name => this.IsNextRecordEnable = info.ReadBoolProperty(name));
@@ -528,6 +530,8 @@ namespace TalbeRia.Core.Diagrams.Items
                 // Only the view is released and the handler dropped. The query is kept so a later
                 // attach can rebuild the view.
                 this._dataSource.Unregister();
+                this._dataSource.Source.IsAvailableChanged -= this.OnDataSourceIsAvailableChanged;
+                this._dataSource.Source.DataChanged -= this.OnDataSourceDataChanged;
                 this._dataSource = null;
                 this._dataSourceHandler = null;
             }
@@ -551,13 +555,23 @@ namespace TalbeRia.Core.Diagrams.Items
         }
 
         /// <summary>
-        /// Appends copies of the current text joined by CRLF. For example, "A" with newCount 3
-        /// becomes "A\r\nA\r\nA". A newCount of 0 or 1 leaves the text unchanged. Each append goes
+        /// Appends copies of the single text joined by CRLF. For example, "A" with newCount 3
+        /// becomes "A\r\nA\r\nA". A newCount of 0 or 1 leaves a single copy. Each append goes
         /// through the Text setter, so a change notification is raised per copy.
         /// </summary>
         protected virtual void OnTextDuplicateCountChanged(int oldCount, int newCount)
         {
             string text = this.Text;
+            if (oldCount > 1 && text != null)
+            {
+                int length = (text.Length - ((oldCount - 1) * 2)) / oldCount;
+                if (length >= 0 && string.Join("\r\n", Enumerable.Repeat(text.Substring(0, length), oldCount)) == text)
+                {
+                    text = text.Substring(0, length);
+                }
+            }
+
+            this.Text = text;
             for (int i = 1; i < newCount; i++)
             {
                 this.Text = this.Text + "\r\n" + text;
