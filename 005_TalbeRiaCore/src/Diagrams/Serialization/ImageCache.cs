@@ -61,7 +61,6 @@ namespace TalbeRia.Core.Diagrams.Serialization
                 // Keys start at 0 and grow by one for each new distinct picture.
                 key = _imageCounter;
                 InsertImage(key, image);
-                _imageCounter++;
             }
 
             return key;
@@ -122,10 +121,9 @@ namespace TalbeRia.Core.Diagrams.Serialization
 
         private void InsertImage(int key, IBitmap bitmap)
         {
-            // The counter is set to the inserted key before RegisterImage increments it. After
-            // loading, it stays at the last Id read, not at the highest, so a later registration
-            // can reuse an existing key and throw.
-            _imageCounter = key;
+            // The counter is kept one past the highest key inserted, so a later registration
+            // always gets an unused key.
+            _imageCounter = Math.Max(_imageCounter, key + 1);
             _imageToPositionCache.Add(bitmap, key);
             _imageCache.Add(key, bitmap);
         }
