@@ -147,10 +147,10 @@ namespace TalbeRia.Core.Diagrams.Serialization
         /// <returns>The sub-property of underlying element read from stream.</returns>
         public T ReadSubitemProperty<T>(string name, IItemFactory<T> factory) where T : IXmlSerializable
         {
-            // This is the reverse of AddProperty: the wrapper must hold exactly one descendant
+            // This is the reverse of AddProperty: the wrapper must hold exactly one child
             // element, and SingleOrDefault throws on more than one. A missing wrapper makes
             // Element(name) null and throws.
-            var element = Element.Element(name).Descendants().SingleOrDefault();
+            var element = Element.Element(name).Elements().SingleOrDefault();
             var subPropertyInfo = new XmlSerializationInfo(mFactory, mSymbolFactory, element) { ImageCache = ImageCache };
 
             T result = subPropertyInfo.Deserialize(factory);
