@@ -3,6 +3,7 @@ namespace TalbeRia.GHSWizard.DataAccess
     using System;
     using System.Collections.Generic;
     using System.Linq;
+    using System.Threading;
     using System.Threading.Tasks;
 
     using TalbeRia.GHSWizard.DataAccess.Entities;
@@ -65,27 +66,27 @@ namespace TalbeRia.GHSWizard.DataAccess
         /// <summary>
         /// The task for <see cref="PrecautionaryStatement"/> texts per language.
         /// </summary>
-        private Dictionary<Language, Task> _precautionaryStatementTextsTasks;
+        private Dictionary<Language, Task> _precautionaryStatementTextsTasks = new Dictionary<Language, Task>();
 
         /// <summary>
         /// The task for <see cref="HazardStatement"/> texts per language.
         /// </summary>
-        private Dictionary<Language, Task> _hazardStatementTextsTasks;
+        private Dictionary<Language, Task> _hazardStatementTextsTasks = new Dictionary<Language, Task>();
 
         /// <summary>
         /// The task for <see cref="SignalWord"/> texts per language.
         /// </summary>
-        private Dictionary<Language, Task> _signalWordTextsTasks;
+        private Dictionary<Language, Task> _signalWordTextsTasks = new Dictionary<Language, Task>();
 
         /// <summary>
         /// The task for <see cref="HazardClass"/> texts per language.
         /// </summary>
-        private Dictionary<Language, Task> _hazardClassTextsTasks;
+        private Dictionary<Language, Task> _hazardClassTextsTasks = new Dictionary<Language, Task>();
 
         /// <summary>
         /// The task for <see cref="HazardCategory"/> texts per language.
         /// </summary>
-        private Dictionary<Language, Task> _hazardCategoryTextsTasks;
+        private Dictionary<Language, Task> _hazardCategoryTextsTasks = new Dictionary<Language, Task>();
 
         /// <summary>
         /// Initializes a new instance of the <see cref="GhsLocalizationProvider"/> class.
@@ -107,6 +108,17 @@ namespace TalbeRia.GHSWizard.DataAccess
             // part of the key.
             this._additionalPrecautionaryStatementTexts =
                 new Dictionary<Tuple<int, int>, IEnumerable<AdditionalPrecautionaryStatementText>>();
+        }
+
+        /// <summary>
+        /// Looks up the task of a language while holding the lock of the task dictionary.
+        /// </summary>
+        private static bool TryGetTask(Dictionary<Language, Task> tasks, Language language, out Task task)
+        {
+            lock (tasks)
+            {
+                return tasks.TryGetValue(language, out task);
+            }
         }
 
         /// <inheritdoc />
@@ -131,7 +143,7 @@ namespace TalbeRia.GHSWizard.DataAccess
 
             // start task if not yet started
             if (this._hazardClassTextsTasks == null
-                || !this._hazardClassTextsTasks.TryGetValue(language, out Task task))
+                || !TryGetTask(this._hazardClassTextsTasks, language, out Task task))
             {
                 // The task is stored per language below, so a second request for the same language
                 // that arrives while loading is running reuses this task instead of querying
@@ -155,7 +167,10 @@ namespace TalbeRia.GHSWizard.DataAccess
 
                         if (this._hazardClassTexts == null)
                         {
-                            this._hazardClassTexts = new Dictionary<Tuple<Language, int>, HazardClassText>();
+                            Interlocked.CompareExchange(
+                                ref this._hazardClassTexts,
+                                new Dictionary<Tuple<Language, int>, HazardClassText>(),
+                                null);
                         }
 
                         lock (this._hazardClassTexts)
@@ -178,9 +193,11 @@ namespace TalbeRia.GHSWizard.DataAccess
                             Priority.None);
 
                         // remove task for later reference
-                        this._hazardClassTextsTasks.Remove(language);
+                        lock (this._hazardClassTextsTasks)
+                        {
+                            this._hazardClassTextsTasks.Remove(language);
+                        }
                     });
-                // The task dictionary is created lazily, on the first request for any language.
                 if (this._hazardClassTextsTasks == null)
                 {
                     this._hazardClassTextsTasks = new Dictionary<Language, Task>();
@@ -188,13 +205,23 @@ namespace TalbeRia.GHSWizard.DataAccess
 
                 // Add throws if the language already has an entry, so the TryGetValue above is
                 // what keeps a language from being registered twice.
-                this._hazardClassTextsTasks.Add(language, task);
+                lock (this._hazardClassTextsTasks)
+                {
+                    this._hazardClassTextsTasks.Add(language, task);
+                }
             }
 
             // The indexer runs once loading has finished; if the hazard class has no text in this
             // language, it throws KeyNotFoundException and the returned task faults rather than
             // yielding null.
-            return task.ContinueWith(antc => this._hazardClassTexts[Tuple.Create(language, hazardClass.ID)]);
+            return task.ContinueWith(
+                antc =>
+                {
+                    lock (this._hazardClassTexts)
+                    {
+                        return this._hazardClassTexts[Tuple.Create(language, hazardClass.ID)];
+                    }
+                });
         }
 
         /// <inheritdoc />
@@ -217,7 +244,7 @@ namespace TalbeRia.GHSWizard.DataAccess
 
             // start task if not yet started
             if (this._signalWordTextsTasks == null
-                || !this._signalWordTextsTasks.TryGetValue(language, out Task task))
+                || !TryGetTask(this._signalWordTextsTasks, language, out Task task))
             {
                 // The task is registered per language below, so concurrent requests for the same
                 // language share one database load.
@@ -238,7 +265,10 @@ namespace TalbeRia.GHSWizard.DataAccess
 
                         if (this._signalWordTexts == null)
                         {
-                            this._signalWordTexts = new Dictionary<Tuple<Language, int>, SignalWordText>();
+                            Interlocked.CompareExchange(
+                                ref this._signalWordTexts,
+                                new Dictionary<Tuple<Language, int>, SignalWordText>(),
+                                null);
                         }
 
                         lock (this._signalWordTexts)
@@ -263,12 +293,22 @@ namespace TalbeRia.GHSWizard.DataAccess
                     this._signalWordTextsTasks = new Dictionary<Language, Task>();
                 }
 
-                this._signalWordTextsTasks.Add(language, task);
+                lock (this._signalWordTextsTasks)
+                {
+                    this._signalWordTextsTasks.Add(language, task);
+                }
             }
 
             // A signal word with no text in this language makes the returned task fault with
             // KeyNotFoundException.
-            return task.ContinueWith(antc => this._signalWordTexts[Tuple.Create(language, signalWord.ID)]);
+            return task.ContinueWith(
+                antc =>
+                {
+                    lock (this._signalWordTexts)
+                    {
+                        return this._signalWordTexts[Tuple.Create(language, signalWord.ID)];
+                    }
+                });
         }
 
         /// <inheritdoc />
@@ -292,7 +332,7 @@ namespace TalbeRia.GHSWizard.DataAccess
 
             // start task if not yet started
             if (this._hazardCategoryTextsTasks == null
-                || !this._hazardCategoryTextsTasks.TryGetValue(language, out Task task))
+                || !TryGetTask(this._hazardCategoryTextsTasks, language, out Task task))
             {
                 // Concurrent requests for the same language share this one task through the
                 // per-language task dictionary.
@@ -313,7 +353,10 @@ namespace TalbeRia.GHSWizard.DataAccess
 
                         if (this._hazardCategoryTexts == null)
                         {
-                            this._hazardCategoryTexts = new Dictionary<Tuple<Language, int>, HazardCategoryText>();
+                            Interlocked.CompareExchange(
+                                ref this._hazardCategoryTexts,
+                                new Dictionary<Tuple<Language, int>, HazardCategoryText>(),
+                                null);
                         }
 
                         lock (this._hazardCategoryTexts)
@@ -337,19 +380,32 @@ namespace TalbeRia.GHSWizard.DataAccess
                             Priority.None);
 
                         // remove task for later reference
-                        this._hazardCategoryTextsTasks.Remove(language);
+                        lock (this._hazardCategoryTextsTasks)
+                        {
+                            this._hazardCategoryTextsTasks.Remove(language);
+                        }
                     });
                 if (this._hazardCategoryTextsTasks == null)
                 {
                     this._hazardCategoryTextsTasks = new Dictionary<Language, Task>();
                 }
 
-                this._hazardCategoryTextsTasks.Add(language, task);
+                lock (this._hazardCategoryTextsTasks)
+                {
+                    this._hazardCategoryTextsTasks.Add(language, task);
+                }
             }
 
             // A hazard category with no text in this language makes the returned task fault with
             // KeyNotFoundException.
-            return task.ContinueWith(antc => this._hazardCategoryTexts[Tuple.Create(language, hazardCategory.ID)]);
+            return task.ContinueWith(
+                antc =>
+                {
+                    lock (this._hazardCategoryTexts)
+                    {
+                        return this._hazardCategoryTexts[Tuple.Create(language, hazardCategory.ID)];
+                    }
+                });
         }
 
         /// <inheritdoc />
@@ -375,7 +431,7 @@ namespace TalbeRia.GHSWizard.DataAccess
 
             // start task if not yet started
             if (this._precautionaryStatementTextsTasks == null
-                || !this._precautionaryStatementTextsTasks.TryGetValue(language, out Task task))
+                || !TryGetTask(this._precautionaryStatementTextsTasks, language, out Task task))
             {
                 // Concurrent requests for the same language share this one task through the
                 // per-language task dictionary.
@@ -397,8 +453,10 @@ namespace TalbeRia.GHSWizard.DataAccess
 
                         if (this._precautionaryStatementTexts == null)
                         {
-                            this._precautionaryStatementTexts =
-                                new Dictionary<Tuple<Language, int>, PrecautionaryStatementText>();
+                            Interlocked.CompareExchange(
+                                ref this._precautionaryStatementTexts,
+                                new Dictionary<Tuple<Language, int>, PrecautionaryStatementText>(),
+                                null);
                         }
 
                         lock (this._precautionaryStatementTexts)
@@ -422,21 +480,32 @@ namespace TalbeRia.GHSWizard.DataAccess
                             Priority.None);
 
                         // remove task for later reference
-                        this._precautionaryStatementTextsTasks.Remove(language);
+                        lock (this._precautionaryStatementTextsTasks)
+                        {
+                            this._precautionaryStatementTextsTasks.Remove(language);
+                        }
                     });
                 if (this._precautionaryStatementTextsTasks == null)
                 {
                     this._precautionaryStatementTextsTasks = new Dictionary<Language, Task>();
                 }
 
-                this._precautionaryStatementTextsTasks.Add(language, task);
+                lock (this._precautionaryStatementTextsTasks)
+                {
+                    this._precautionaryStatementTextsTasks.Add(language, task);
+                }
             }
 
             // A statement with no text in this language makes the returned task fault with
             // KeyNotFoundException.
             return task.ContinueWith(
-                antc => this._precautionaryStatementTexts[
-                    Tuple.Create(language, precautionaryStatement.PrecautionaryStatementID)]);
+                antc =>
+                {
+                    lock (this._precautionaryStatementTexts)
+                    {
+                        return this._precautionaryStatementTexts[Tuple.Create(language, precautionaryStatement.PrecautionaryStatementID)];
+                    }
+                });
         }
 
         /// <inheritdoc />
@@ -462,7 +531,7 @@ namespace TalbeRia.GHSWizard.DataAccess
 
             // start task if not yet started
             if (this._hazardStatementTextsTasks == null
-                || !this._hazardStatementTextsTasks.TryGetValue(language, out Task task))
+                || !TryGetTask(this._hazardStatementTextsTasks, language, out Task task))
             {
                 // Concurrent requests for the same language share this one task through the
                 // per-language task dictionary.
@@ -484,7 +553,10 @@ namespace TalbeRia.GHSWizard.DataAccess
 
                         if (this._hazardStatementTexts == null)
                         {
-                            this._hazardStatementTexts = new Dictionary<Tuple<Language, int>, HazardStatementText>();
+                            Interlocked.CompareExchange(
+                                ref this._hazardStatementTexts,
+                                new Dictionary<Tuple<Language, int>, HazardStatementText>(),
+                                null);
                         }
 
                         lock (this._hazardStatementTexts)
@@ -508,20 +580,32 @@ namespace TalbeRia.GHSWizard.DataAccess
                             Priority.None);
 
                         // remove task for later reference
-                        this._hazardStatementTextsTasks.Remove(language);
+                        lock (this._hazardStatementTextsTasks)
+                        {
+                            this._hazardStatementTextsTasks.Remove(language);
+                        }
                     });
                 if (this._hazardStatementTextsTasks == null)
                 {
                     this._hazardStatementTextsTasks = new Dictionary<Language, Task>();
                 }
 
-                this._hazardStatementTextsTasks.Add(language, task);
+                lock (this._hazardStatementTextsTasks)
+                {
+                    this._hazardStatementTextsTasks.Add(language, task);
+                }
             }
 
             // A hazard statement with no text in this language makes the returned task fault with
             // KeyNotFoundException.
             return task.ContinueWith(
-                antc => this._hazardStatementTexts[Tuple.Create(language, hazardStatement.HazardStatementID)]);
+                antc =>
+                {
+                    lock (this._hazardStatementTexts)
+                    {
+                        return this._hazardStatementTexts[Tuple.Create(language, hazardStatement.HazardStatementID)];
+                    }
+                });
         }
 
         /// <inheritdoc />
@@ -536,9 +620,13 @@ namespace TalbeRia.GHSWizard.DataAccess
             Tuple<int, int> key = Tuple.Create(
                 productPrecautionaryStatement.Product.ID,
                 productPrecautionaryStatement.PrecautionaryStatement.PrecautionaryStatementID);
-            if (this._additionalPrecautionaryStatementTexts.TryGetValue(
-                key,
-                out IEnumerable<AdditionalPrecautionaryStatementText> localizedContent))
+            IEnumerable<AdditionalPrecautionaryStatementText> localizedContent;
+            lock (this._additionalPrecautionaryStatementTexts)
+            {
+                this._additionalPrecautionaryStatementTexts.TryGetValue(key, out localizedContent);
+            }
+
+            if (localizedContent != null)
             {
                 // A cached entry always has at least one text, because empty results are never
                 // stored.
@@ -577,9 +665,10 @@ namespace TalbeRia.GHSWizard.DataAccess
                         {
                             lock (this._additionalPrecautionaryStatementTexts)
                             {
-                                // Add throws if another call has already stored the same key, so
-                                // the lock only guards the dictionary while the entry is written.
-                                this._additionalPrecautionaryStatementTexts.Add(key, texts);
+                                // An entry already stored by another call for the same key is
+                                // replaced; the lock only guards the dictionary while the entry is
+                                // written.
+                                this._additionalPrecautionaryStatementTexts[key] = texts;
                             }
                         }
 
