@@ -121,7 +121,7 @@ namespace TalbeRia.GHSWizard.Models
         {
             get { return _supply; }
             // Setting null throws when the option name is read. If the name does not match, the
-            // previous diamond count is kept.
+            // diamond count is reset to zero.
             set
             {
                 if (_supply == value)
@@ -136,6 +136,10 @@ namespace TalbeRia.GHSWizard.Models
                     // becomes 4. A name ending in " Raute" with no digits leaves the group empty,
                     // so int.Parse throws.
                     _supplyDiamondsCount = int.Parse(match.Groups[1].Value);
+                }
+                else
+                {
+                    _supplyDiamondsCount = 0;
                 }
             }
         }
