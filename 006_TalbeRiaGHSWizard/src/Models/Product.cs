@@ -95,7 +95,8 @@ namespace TalbeRia.GHSWizard.Models
             var list = validHazardStatements.Where(c => c.HazardStatement.HazardStatementCode.StartsWith("H2") == false)
                 .SelectMany(cat => cat.Pictograms).Distinct().ToList();
             foreach (var pictogram in physicalHazardClasses.SelectMany(c => c.Pictograms).Distinct())
-                list.Add(pictogram);
+                if (list.Contains(pictogram) == false)
+                    list.Add(pictogram);
 
             // Physical categories carrying GHS09 are added pictogram by pictogram so that each can
             // be skipped.
