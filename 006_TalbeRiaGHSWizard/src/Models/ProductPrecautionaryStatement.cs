@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Text;
@@ -130,6 +131,7 @@ namespace TalbeRia.GHSWizard.Models
             // texts are in place, because it needs both.
             return Task.WhenAll(setLanguageTask, setTextTask).ContinueWith(antc =>
             {
+               antc.GetAwaiter().GetResult();
                _fullPrecautionaryStatementText = GetPrecautionaryStatementText();
                RaisePropertyChanged("PrecautionaryStatement");
                RaisePropertyChanged(nameof(FullPrecautionaryStatementText));
@@ -166,8 +168,9 @@ namespace TalbeRia.GHSWizard.Models
             var format = sb.ToString();
 
             // Texts are matched to placeholders by PlaceholderIndex, not by the order they were
-            // added. string.Format throws if there are fewer texts than placeholders.
-            var args = _additionalText.OrderBy(c => c.PlaceholderIndex).Select(c => c.Text).ToArray();
+            // added. Placeholders without a text keep their "<!>" marker.
+            var args = _additionalText.OrderBy(c => c.PlaceholderIndex).Select(c => c.Text)
+                .Concat(Enumerable.Repeat(Properties.Strings.BlankSpace, Math.Max(0, i - _additionalText.Count))).ToArray();
             return string.Format(format, args);
         }
     }
