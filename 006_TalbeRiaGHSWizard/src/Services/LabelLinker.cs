@@ -62,11 +62,13 @@ namespace TalbeRia.GHSWizard.Services
 
         private List<PrecautionaryStatement> _knownPrecautionaryStatements;
 
+        private readonly Task _knownPrecautionaryStatementsLoad;
+
         public LabelLinker(IGhsRepository ghsRepo)
         {
             // The allowed list is loaded in the background and is not awaited. A fault in the
             // repository task surfaces here through task.Result, inside the continuation.
-            ghsRepo.GetPrecautionaryStatements()
+            _knownPrecautionaryStatementsLoad = ghsRepo.GetPrecautionaryStatements()
                 .ContinueWith(task => _knownPrecautionaryStatements = 
                         task.Result.Where(p => _allowedStatements.Contains(p.PrecautionaryStatementCode)).ToList());
         }
@@ -164,9 +166,10 @@ namespace TalbeRia.GHSWizard.Services
                         else
                         {
                             // This runs only after the constructor's continuation has filled the
-                            // list. Before that the field is null and this line throws. Each
+                            // list, because that load is awaited first. Each
                             // allowed code found inside the combined code has its own text wrapped
                             // in a run, so it can be formatted separately.
+                            await _knownPrecautionaryStatementsLoad;
                             var detailedTypes = _knownPrecautionaryStatements.Where(p => code.PrecautionaryStatement.PrecautionaryStatementCode.Contains(p.PrecautionaryStatementCode)).ToArray();
                             var altStatement = code.FullPrecautionaryStatementText;
 
