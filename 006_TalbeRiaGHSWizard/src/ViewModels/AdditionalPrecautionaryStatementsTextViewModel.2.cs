@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.ComponentModel;
 using System.Linq;
 using System.Runtime.CompilerServices;
+using System.Threading.Tasks;
 using System.Windows.Data;
 using TalbeRia.GHSWizard.Models;
 using TalbeRia.GHSWizard.Properties;
@@ -26,6 +27,9 @@ namespace TalbeRia.GHSWizard.ViewModels
         private readonly ICollectionView _details;
 
         private TextLanguage _language;
+
+        // Completes when the most recently started language load has finished; loads run one after another.
+        private Task _languageLoad = Task.FromResult(true);
 
         public ProductPrecautionaryStatementViewModel(ProductPrecautionaryStatement statement)
         {
@@ -108,44 +112,56 @@ namespace TalbeRia.GHSWizard.ViewModels
         /// </summary>
         private async void LanguageChanged(TextLanguage language)
         {
-            if (_statementPresenters.Any(c => c.Language == language))
+            var previousLoad = _languageLoad;
+            var currentLoad = new TaskCompletionSource<bool>();
+            _languageLoad = currentLoad.Task;
+            await previousLoad;
+
+            try
             {
-                // View model is already reloaded for language. Return without reload.
-                return;
+                if (_statementPresenters.Any(c => c.Language == language))
+                {
+                    // View model is already reloaded for language. Return without reload.
+                    return;
+                }
+
+                // A null language loads the default language text before the statement text is split.
+                await _statement.SetCurrentLanguage(language.Language ?? Models.Language.Default);
+
+                var tokenizer = new StringTokenizer(
+                    _statement.PrecautionaryStatement.PrecautionaryStatementText,
+                    "<!>");
+
+                // Counts only placeholders, so the index of a field matches the position of its
+                // additional text; for "A <!> B <!>" the two fields get indexes 0 and 1.
+                int requiredFieldIndex = 0;
+                foreach (var token in tokenizer.GetTokens())
+                {
+                    if (token.IsDelimiter)
+                    {
+                        var text = string.Empty;
+                        // Placeholders beyond the stored additional texts start empty instead of
+                        // throwing.
+                        if (_statement.AdditionalText != null && _statement.AdditionalText.Count() > requiredFieldIndex)
+                            text = _statement.AdditionalText.ElementAt(requiredFieldIndex).Text;
+
+                        _statementPresenters.Add(new RequiredFieldPresenter(language, requiredFieldIndex) { RequiredField = text });
+                        requiredFieldIndex++;
+                    }
+                    else
+                    {
+                        _statementPresenters.Add(new TextPresenter(language, token.Text));
+                    }
+                }
+
+                // Refresh runs after the awaited load, so the view shows the new language only once
+                // all of its presenters exist.
+                _details.Refresh();
             }
-
-            // A null language loads the default language text before the statement text is split.
-            await _statement.SetCurrentLanguage(language.Language ?? Models.Language.Default);
-
-            var tokenizer = new StringTokenizer(
-                _statement.PrecautionaryStatement.PrecautionaryStatementText,
-                "<!>");
-
-            // Counts only placeholders, so the index of a field matches the position of its
-            // additional text; for "A <!> B <!>" the two fields get indexes 0 and 1.
-            int requiredFieldIndex = 0;
-            foreach (var token in tokenizer.GetTokens())
+            finally
             {
-                if (token.IsDelimiter)
-                {
-                    var text = string.Empty;
-                    // Placeholders beyond the stored additional texts start empty instead of
-                    // throwing.
-                    if (_statement.AdditionalText != null && _statement.AdditionalText.Count() > requiredFieldIndex)
-                        text = _statement.AdditionalText.ElementAt(requiredFieldIndex).Text;
-
-                    _statementPresenters.Add(new RequiredFieldPresenter(language, requiredFieldIndex) { RequiredField = text });
-                    requiredFieldIndex++;
-                }
-                else
-                {
-                    _statementPresenters.Add(new TextPresenter(language, token.Text));
-                }
+                currentLoad.SetResult(true);
             }
-
-            // Refresh runs after the awaited load, so the view shows the new language only once
-            // all of its presenters exist.
-            _details.Refresh();
         }
     }
 
