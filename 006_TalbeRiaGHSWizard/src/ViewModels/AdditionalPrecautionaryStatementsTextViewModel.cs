@@ -33,6 +33,9 @@ namespace TalbeRia.GHSWizard.ViewModels
 					// new Language[1] holds one null element, so the list starts with an entry
 					// built from a null Language, followed by the loaded languages.
 					AvailableLanguages = new Language[1].Concat(x.Result).Select(c => new TextLanguage(c)).ToArray();
+					if (precautionaryStatements != null)
+						foreach (var statement in precautionaryStatements)
+							statement.Language = AvailableLanguages.First();
 					return AvailableLanguages;
 				},
 				TaskScheduler.FromCurrentSynchronizationContext());
@@ -80,9 +83,10 @@ namespace TalbeRia.GHSWizard.ViewModels
 			if (precautionaryStatements == null)
 				return;
 
-			// Every statement starts on the first language, the one built from null. This needs
-			// the languages to be loaded already, since First() on a null or empty
-			// AvailableLanguages throws.
+			// Every statement starts on the first language, the one built from null. If the
+			// languages are not loaded yet, the load continuation assigns it instead.
+			if (AvailableLanguages == null)
+				return;
 			foreach (var precautionaryStatement in precautionaryStatements)
 				precautionaryStatement.Language = AvailableLanguages.First();
 		}
