@@ -241,10 +241,10 @@ namespace TalbeRia.Infrastructure
             _logger.Log("Library folder moved, reconnecting database", Category.Info, Priority.None);
             // Rebuilding the loader reopens the database at the library's new location.
             _myLabelsLoader = new DbLabelLoader(_labelLibrary.OpenMyLabelsDatabase, false, _printerManagementService, _logger);
-            // This requires GetTopLevelDirectories to have completed first, since _myLabelsFolder
-            // is null until it does. Handing the new loader to the existing folder entry lets
+            // _myLabelsFolder is null until GetTopLevelDirectories has completed, in which case
+            // there is no folder entry to update. Handing the new loader to the existing folder entry lets
             // references already held to that folder keep working.
-            _myLabelsFolder.ChangeLoader(_myLabelsLoader);
+            _myLabelsFolder?.ChangeLoader(_myLabelsLoader);
         }
     }
 }
