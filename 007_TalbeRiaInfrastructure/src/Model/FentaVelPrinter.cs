@@ -106,6 +106,10 @@ namespace TalbeRia.Infrastructure.Model
                     if (printerPort.StartsWith("usb", StringComparison.InvariantCultureIgnoreCase))
                     {
                         status = NativeMethods.OpenPrinter(printerName) ? FentaVelPrinterStatus.Normal : FentaVelPrinterStatus.NotFound;
+                        if (status == FentaVelPrinterStatus.Normal)
+                        {
+                            NativeMethods.ClosePrinter();
+                        }
                     }
                     else
                     {
