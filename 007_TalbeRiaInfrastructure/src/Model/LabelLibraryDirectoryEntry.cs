@@ -128,12 +128,21 @@ namespace TalbeRia.Infrastructure.Model
             {
                 this.children = new ObservableCollection<IxtaVexLibraryItem>();
                 SetupChildren();
+                var loader = this.dataLoader;
 
                 // The continuation runs on the captured UI context so the observable collection is
                 // changed on its owning thread.
                 activeLoad = this.dataLoader.LoadDirectory(this)
                                             .ContinueWith((a) =>
                                             {
+                                                if (loader != this.dataLoader)
+                                                {
+                                                    return;
+                                                }
+                                                if (a.IsFaulted || a.IsCanceled)
+                                                {
+                                                    activeLoad = null;
+                                                }
                                                 this.children.AddRange(a.Result);
                                                 PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(nameof(Children)));
                                                 isLoaded = true;
@@ -149,8 +158,9 @@ namespace TalbeRia.Infrastructure.Model
         /// </summary>
         public void ChangeLoader(IxtaVexLoader newLoader)
         {
-            this.children.Clear();
+            this.children?.Clear();
             this.isLoaded = false;
+            this.activeLoad = null;
             this.dataLoader = newLoader;
             PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(nameof(Children)));
         }
