@@ -133,9 +133,9 @@ namespace TalbeRia.Infrastructure.Model
             meta._length = info.ReadDecimalProperty(TacLabelTemplate.LabelLengthKey);
             meta._orientation = (PageOrientation)info.ReadEnumProperty(typeof(PageOrientation), TacLabelTemplate.OrientationKey);
             // Element(...) returns null when the element is missing, so a template without a title
-            // or description throws here.
-            meta._title = data.Element(TacLabelTemplate.TitleKey).Value;
-            meta._description = data.Element(TacLabelTemplate.DescriptionKey).Value;
+            // or description gets an empty string here.
+            meta._title = data.Element(TacLabelTemplate.TitleKey)?.Value ?? string.Empty;
+            meta._description = data.Element(TacLabelTemplate.DescriptionKey)?.Value ?? string.Empty;
             // Any ghosted shape marks the template as a flow supply; without one it is static and
             // its length may then be changed.
             meta._type = ctx.Shapes.Any(c => TacDeserializationContext.IsGhosted(c)) ? SupplyType.Flow : SupplyType.Static;
