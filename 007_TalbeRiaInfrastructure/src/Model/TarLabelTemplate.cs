@@ -43,7 +43,7 @@ namespace TalbeRia.Infrastructure.Model
         public decimal? _labelLength;
         private PageOrientation _orientation;
         public override PageOrientation Orientation => _orientation;
-        public override SupplyType SupplyType => _supply.SensorType;
+        public override SupplyType SupplyType => _supply?.SensorType ?? default;
         public override decimal ActualWidth => _supply?.Dimensions.Width ?? 0;
         /// <summary>
         /// An explicit label length takes priority over the supply's length, and the value falls
@@ -155,7 +155,7 @@ namespace TalbeRia.Infrastructure.Model
 
             // Only the supply's default or alternate orientation is accepted, and a different
             // orientation leaves the current value unchanged.
-            if (newOrientation != Supply.DefaultOrientation && newOrientation != Supply.AlternateOrientation)
+            if (newOrientation != Supply?.DefaultOrientation && newOrientation != Supply?.AlternateOrientation)
                 return false;
 
             _orientation = newOrientation;
