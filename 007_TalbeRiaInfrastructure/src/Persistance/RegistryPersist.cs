@@ -55,7 +55,7 @@ namespace TalbeRia.Infrastructure.Persistance
         }
         public void InsertItem(string category, T item)
         {
-            var itemsList = GetItems(category)?.ToList();
+            var itemsList = GetItems(category)?.ToList() ?? throw Unreadable(category);
 
             itemsList.Add(item);
             UpdateValues(category, itemsList);
@@ -63,7 +63,7 @@ namespace TalbeRia.Infrastructure.Persistance
 
         public bool RemoveItem(string category, T item)
         {
-            var itemsList = GetItems(category)?.ToList();
+            var itemsList = GetItems(category)?.ToList() ?? throw Unreadable(category);
             
             // List.Remove matches by Equals and drops only the first match.
             bool isRemoved = itemsList.Remove(item);
@@ -81,7 +81,7 @@ namespace TalbeRia.Infrastructure.Persistance
         /// </summary>
         public bool UpdateItem(string category, T item)
         {
-            var itemsList = GetItems(category)?.ToList();
+            var itemsList = GetItems(category)?.ToList() ?? throw Unreadable(category);
 
             bool isRemoved = itemsList.Remove(item);
             if (isRemoved)
@@ -97,6 +97,11 @@ namespace TalbeRia.Infrastructure.Persistance
         {
             // DeleteValue throws when the category has no stored value.
             _regKey.DeleteValue(category);
+        }
+
+        private static SerializationException Unreadable(string category)
+        {
+            return new SerializationException("The stored value of category '" + category + "' cannot be read as " + typeof(T[]).Name + ".");
         }
 
         /// <summary>
