@@ -89,7 +89,7 @@ namespace TalbeRia.Infrastructure.Persistance
             var items = Query(section, item);
             if (section != null && items.Any())
             {
-                foreach (XElement element in items)
+                foreach (XElement element in items.ToList())
                 {
                     element.Remove();
                 }
@@ -108,7 +108,7 @@ namespace TalbeRia.Infrastructure.Persistance
             var items = Query(section, item);
             if (section != null && items.Any())
             {
-                foreach (XElement element in items)
+                foreach (XElement element in items.ToList())
                 {
                     element.Remove();
                 }
