@@ -322,11 +322,11 @@ namespace TalbeRia.Infrastructure
 					var tintFirstTwo = options.ToList();
 					if (tintFirstTwo.Count > 1)
 					{
-						tintFirstTwo.RemoveRange(0, 2);
+						tintFirstTwo.RemoveRange(0, blackOpaqueFirstFour.Count());
 					}
 					else
 					{
-						tintFirstTwo.RemoveAt(0);
+						tintFirstTwo.RemoveRange(0, blackOpaqueFirstFour.Count());
 					}
 
 					options = blackOpaqueFirstFour.Union(tintFirstTwo);
