@@ -210,6 +210,11 @@ namespace TalbeRia.Infrastructure
 
     private SupplyInfo SuggestTitledLabel(TacLabelTemplate labelInfo, SupplyCategory category, IEnumerable<SupplyInfo> supplies, string type)
     {
+      // Guards supplies still unset by the constructor continuation.
+      if (supplies == null)
+      {
+        return null;
+      }
       decimal width = labelInfo.ActualWidth;
       // Path.GetDirectoryName returns null for a root path, and Regex.Match throws on null.
       Match match = LongestSideRegex.Match(Path.GetDirectoryName(labelInfo.Filename));
@@ -242,8 +247,8 @@ namespace TalbeRia.Infrastructure
       // In landscape the width and length are swapped before the first match, so a 40 by 60
       // landscape template first looks for width 60 and length 40, then for width 40 and length
       // 60.
-      decimal l = ((labelInfo.Orientation == PageOrientation.Landscape) ? labelWidth : labelLength);
-      decimal num = ((labelInfo.Orientation == PageOrientation.Landscape) ? labelLength : labelWidth);
+      decimal l = ((labelInfo.Orientation == PageOrientation.Landscape) ? labelLength : labelWidth);
+      decimal num = ((labelInfo.Orientation == PageOrientation.Landscape) ? labelWidth : labelLength);
       IEnumerable<SupplyInfo> source = supplies.Where((SupplyInfo c) => c.Option?.Name == type);
       // Returns null when neither orientation matches; there is no fallback to the first supply of
       // the type.
@@ -303,7 +308,7 @@ namespace TalbeRia.Infrastructure
       }
       // Reached when the path matches neither kind; this reads the full category list, not the
       // filtered loose film list.
-      return looseFilmCategory.AvailableSupplies.FirstOrDefault();
+      return looseFilmCategory?.AvailableSupplies.FirstOrDefault();
     }
 
     private static bool IsContinuous(string s)
