@@ -80,6 +80,7 @@ namespace TalbeRia.Infrastructure.Utils
                 bw.Write(buffer, 0, (int)bytesRead);
             }
             bw.Flush();
+            ms.Position = 0;
             return ms;
         }
 
