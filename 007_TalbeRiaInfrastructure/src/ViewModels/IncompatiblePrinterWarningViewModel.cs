@@ -24,8 +24,8 @@ namespace TalbeRia.Infrastructure.ViewModels
 			IPrinterSettingsContext printerContext,
 			IAppSettingsService settingsService)
 		{
-			// The printer-change event replaces the list without applying the label filter, so
-			// unfiltered printers can appear until the next request.
+			// The printer-change event refreshes the list, filtered for the current label, while a
+			// warning is open.
 			eventAggregator.GetEvent<AvailablePrintersChanged>().Subscribe(OnPrintersChanged);
 			this.printService = printService;
 			this.printerContext = printerContext;
@@ -91,7 +91,14 @@ namespace TalbeRia.Infrastructure.ViewModels
 
 		private void OnPrintersChanged(IReadOnlyCollection<IxtaVexSuitePrinter> printers)
 		{
-			AvailablePrinters = printers;
+			if (targetLabel == null)
+			{
+				return;
+			}
+
+			AvailablePrinters = printers
+				.Where(p => p.IsLabelWithinBounds(targetLabel))
+				.ToArray();
 		}
 	}
 
