@@ -72,6 +72,7 @@ namespace TalbeRia.Infrastructure.ViewModels
         private string _printPrinterStatus;
         private IConfirmNavigationRequest _cancel;
         private IAppTracker _appTracker;
+        private Action<IxtaVexSuitePrinter> _pendingPrintRetry;
 
         public string PrinterStatus { get { return _printPrinterStatus; } set { SetProperty(ref _printPrinterStatus, value, "PrinterStatus"); } }
 
@@ -481,7 +482,9 @@ namespace TalbeRia.Infrastructure.ViewModels
                     //automatically print if printer availability changes
                     Action<IxtaVexSuitePrinter> tmp = null;
                     // One-shot handler that removes itself before retrying. Without that, every
-                    // later printer change would start another print.
+                    // later printer change would start another print. It replaces the one that a
+                    // cancelled printer choice left behind.
+                    _selectedPrinter.SelectedPrinterChanged -= _pendingPrintRetry;
                     tmp = (p) =>
                     {
                         //unregister
@@ -490,6 +493,7 @@ namespace TalbeRia.Infrastructure.ViewModels
                         //repeat print again
                         Print();
                     };
+                    _pendingPrintRetry = tmp;
                     _selectedPrinter.SelectedPrinterChanged += tmp;
 
                     //issue select printer screen
@@ -556,8 +560,14 @@ namespace TalbeRia.Infrastructure.ViewModels
             {
                 //set IsPrinting property
                 IsPrinting = true;
-                await printTask;
-                IsPrinting = false;
+                try
+                {
+                    await printTask;
+                }
+                finally
+                {
+                    IsPrinting = false;
+                }
             }, pageRange));
         }
 
