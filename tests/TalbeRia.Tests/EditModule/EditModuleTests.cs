@@ -115,6 +115,22 @@ namespace TalbeRia.Tests.EditModule
         }
 
         [Fact]
+        public void AStoredEntryOfAnUnknownTypeLeavesTheHistoryUsable()
+        {
+            using (new HistoryScope())
+            {
+                new RegistryPersist<ItemTimestamp>("2017").InsertItem(SerializationCategories.Symbols, new ItemTimestamp("@3", "Unknown"));
+                var history = OpenHistory();
+
+                Assert.Empty(history.GetRecentView(SerializationCategories.Symbols));
+                Record(history, DatabaseSymbolInfo.FromDatabase(7, "GHS02", "GHS", "<svg/>"), SerializationCategories.Symbols);
+
+                Assert.Single(history.GetPopularView(SerializationCategories.Symbols));
+                Assert.Equal(2, new RegistryPersist<ItemTimestamp>("2017").GetItems(SerializationCategories.Symbols).Count);
+            }
+        }
+
+        [Fact]
         public void ABarcodeReadsASequenceWithLeadingZeroesAndThenACsvColumn()
         {
             var context = SynchronizationContext.Current;
