@@ -155,5 +155,18 @@ namespace TalbeRia.Tests.Core
             ribbon.Value = Color.Blue;
             Assert.Equal(Color.Blue, model.TextColor);
         }
+
+        [Fact]
+        public void AParagraphBoundToACsvWithNoRecordsShowsTheFallbackText()
+        {
+            var csv = new CsvDataSource { Name = "d", HasHeaders = true, DataProvider = new CsvDataSource.TextCsvDataProvider("v\n") };
+            var graph = GraphWith(csv);
+            graph.GetOrCreateField(CommonFields.RibbonField, f => f.Value = Color.Red);
+            var paragraph = Place(new TestParagraph(), 0, 0);
+            graph.AddItem(paragraph);
+
+            paragraph.ChangeDataSource(csv.CreateViewBuilder().SelectColumn("v").Build());
+            Assert.Equal("1", ((RunModel)paragraph.DocumentSource.Paragraphs.Single().Inlines.Single()).Text);
+        }
     }
 }

@@ -42,5 +42,31 @@ namespace TalbeRia.Tests.Core
             binding.Field.Value = Color.Blue;
             Assert.Equal(Color.Blue, back.TextColor);
         }
+
+        [Fact]
+        public void ParagraphMarkupLoadsItsRunsOnceAndCanBeCleared()
+        {
+            var document = new TestDocument();
+            var paragraph = document.CreateParagraph();
+            paragraph.InlineSource = "a<b>B</b>c";
+            document.AddParagraph(paragraph);
+            var info = new XmlSerializationInfo(null, null, new XElement(document.ElementName));
+            document.Serialize(info);
+
+            string[] LoadedRuns(XElement saved)
+            {
+                var loaded = new TestDocument();
+                loaded.Deserialize(new XmlSerializationInfo(null, null, saved));
+                return loaded.Paragraphs.Single().Inlines.Cast<RunModel>().Select(r => r.Text).ToArray();
+            }
+            Assert.Equal(new[] { "a", "B", "c" }, LoadedRuns(XElement.Parse(info.Element.ToString())));
+            // Markup saved without its runs still gives them.
+            var markupOnly = XElement.Parse(info.Element.ToString());
+            markupOnly.Descendants("Run").Remove();
+            Assert.Equal(new[] { "a", "B", "c" }, LoadedRuns(markupOnly));
+
+            paragraph.InlineSource = null;
+            Assert.Empty(paragraph.Inlines);
+        }
     }
 }

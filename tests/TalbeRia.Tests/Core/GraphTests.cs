@@ -56,6 +56,21 @@ namespace TalbeRia.Tests.Core
         }
 
         [Fact]
+        public void UndoingAChainOfZOrderMovesRestoresTheOrder()
+        {
+            var graph = NewGraph();
+            var items = new IDiagramItem[] { Place(new TestGeometry(), 0, 0), Place(new TestGeometry(), 20, 0), Place(new TestGeometry(), 40, 0) };
+            foreach (var item in items)
+                graph.AddItem(item);
+            var layer = graph.Layers.TopLayer;
+
+            var toTop = new UndoableCommandsChain("To top", layer.BringToTop(items[1]), layer.BringToTop(items[0]));
+            Assert.Equal(new[] { items[2], items[1], items[0] }, layer.LogicalItems.OrderBy(c => c.ZIndex));
+            toTop.Undo();
+            Assert.Equal(items, layer.LogicalItems.OrderBy(c => c.ZIndex));
+        }
+
+        [Fact]
         public void GraphRefusesWhatItCannotHold()
         {
             var graph = NewGraph();

@@ -94,6 +94,20 @@ namespace TalbeRia.Tests.Core
         }
 
         [Fact]
+        public void TextCopiesFollowTheCountAndStayAsTheyWereAfterLoading()
+        {
+            var graph = NewGraph();
+            var text = Place(new TestText { Text = "A" }, 0, 0);
+            graph.AddItem(text);
+            text.TextDuplicateCount = 3;
+            text.TextDuplicateCount = 2;
+            Assert.Equal("A\r\nA", text.Text);
+
+            var loaded = (TestText)Load(Save(graph)).Layers.Single().LogicalItems.Single();
+            Assert.Equal("A\r\nA", loaded.Text);
+        }
+
+        [Fact]
         public void InvertedColoursFollowTheLabelFieldsAndStayBoundAfterLoading()
         {
             var graph = NewGraph();
