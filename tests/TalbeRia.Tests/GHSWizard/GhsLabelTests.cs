@@ -40,6 +40,11 @@ namespace TalbeRia.Tests.GHSWizard
                     "Dispose of contents/container to a licensed chemical waste contractor.<p:Break />;",
                     Text(linker, "ExtractPrecautionaryStatementsAsync", sodiumHydroxide));
 
+                // A linker made just now, before its statements have loaded, sets the same runs apart.
+                using (var later = new GhsWizardTestContainer(ghs))
+                    Assert.Equal(Text(linker, "ExtractPrecautionaryStatementsAsync", sodiumHydroxide),
+                        Text(new LabelLinker(later.Repository), "ExtractPrecautionaryStatementsAsync", sodiumHydroxide));
+
                 // Without hazards the label says so.
                 var water = Product.CreateNew();
                 water.Name = "Water";
