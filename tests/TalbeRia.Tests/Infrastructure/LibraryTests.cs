@@ -1,9 +1,12 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Threading.Tasks;
 using Prism.Events;
 using Prism.Logging;
 using TalbeRia.Infrastructure;
+using TalbeRia.Infrastructure.Library;
 using TalbeRia.Infrastructure.Model;
 using TalbeRia.Tests.GHSWizard;
 using Unity;
@@ -53,6 +56,34 @@ namespace TalbeRia.Tests.Infrastructure
                     Directory.Delete(root, true);
                 }
             }
+        }
+
+        [Fact]
+        public void AFolderNotYetOpenedTakesTheLoaderOfAMovedLibrary()
+        {
+            // As a loader makes the folders of the tree; their children are read when the tree
+            // opens them.
+            var folder = new LabelLibraryDirectoryEntry("Saved Labels", null, false, new UnusedLoader(), 1);
+            var changes = new List<string>();
+            folder.PropertyChanged += (sender, e) => changes.Add(e.PropertyName);
+
+            folder.ChangeLoader(new UnusedLoader());
+
+            Assert.False(folder.IsLoaded);
+            Assert.Equal(new[] { nameof(LabelLibraryDirectoryEntry.Children) }, changes);
+        }
+
+        private class UnusedLoader : IxtaVexLoader
+        {
+            public Task<IReadOnlyCollection<LabelLibraryDirectoryEntry>> GetTopLevelDirectories() => throw new NotSupportedException();
+
+            public Task<IReadOnlyCollection<IxtaVexLibraryItem>> LoadDirectory(LabelLibraryDirectoryEntry directory) => throw new NotSupportedException();
+
+            public Task<LabelLibraryTemplateEntry> LoadTemplate(LabelLibraryTemplateEntry template) => throw new NotSupportedException();
+
+            public Task<IReadOnlyCollection<LabelLibraryTemplateEntry>> FindTemplates(string name, LabelLibraryDirectoryEntry inFolder) => throw new NotSupportedException();
+
+            public Task<IReadOnlyCollection<LabelLibraryTemplateEntry>> GetAllTemplates(LabelLibraryDirectoryEntry inFolder) => throw new NotSupportedException();
         }
     }
 }

@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Runtime.Serialization;
 using System.Threading;
 using Microsoft.Win32;
 using Prism.Events;
@@ -81,6 +82,26 @@ namespace TalbeRia.Tests.Infrastructure
             finally
             {
                 root.Delete(true);
+            }
+        }
+
+        [Fact]
+        public void StoredUpdatesThatCannotBeReadCountAsNoneAndStoringOneNamesTheirChannel()
+        {
+            // As a value written for another version of the Update type would be.
+            var key = "TalbeRia.Tests.Updates." + Guid.NewGuid().ToString("N");
+            var persist = new RegistryPersist<Update>(key);
+            try
+            {
+                Registry.CurrentUser.OpenSubKey(key, true).SetValue("stable", new byte[] { 1, 2, 3 }, RegistryValueKind.Binary);
+
+                // UpdateService.SwitchChannel, which its constructor calls, takes null as none.
+                Assert.Null(persist.GetItems("stable"));
+                Assert.Contains("'stable'", Assert.Throws<SerializationException>(() => persist.InsertItem("stable", null)).Message);
+            }
+            finally
+            {
+                Registry.CurrentUser.DeleteSubKeyTree(key, false);
             }
         }
 
