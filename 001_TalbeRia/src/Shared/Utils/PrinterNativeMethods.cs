@@ -1,37 +1,37 @@
 using System;
 using System.Runtime.InteropServices;
 
-namespace OZfnaPiw67g9U12imf
+namespace TalbeRia.Shared.Utils
 {
     /// <summary>
     /// The Win32 functions behind PrinterSettingsExtensions: global memory handles (kernel32)
     /// and the printer driver's device mode and default printer (winspool).
     /// </summary>
-    internal static class eqll9yOW5ist5VFcDl
+    internal static class PrinterNativeMethods
     {
         /// <summary>
         /// GlobalLock: the address of the memory behind a global handle.
         /// </summary>
         [DllImport("kernel32.dll", EntryPoint = "GlobalLock")]
-        internal static extern IntPtr sis8NljOo(IntPtr hMem);
+        internal static extern IntPtr GlobalLock(IntPtr hMem);
 
         /// <summary>
         /// GlobalUnlock.
         /// </summary>
         [DllImport("kernel32.dll", EntryPoint = "GlobalUnlock")]
-        internal static extern bool ptQworkhs(IntPtr hMem);
+        internal static extern bool GlobalUnlock(IntPtr hMem);
 
         /// <summary>
         /// GlobalFree.
         /// </summary>
         [DllImport("kernel32.dll", EntryPoint = "GlobalFree")]
-        internal static extern IntPtr Kk0Qnuucj(IntPtr hMem);
+        internal static extern IntPtr GlobalFree(IntPtr hMem);
 
         /// <summary>
         /// SetDefaultPrinter: makes the named queue the user's default printer.
         /// </summary>
         [DllImport("winspool.drv", EntryPoint = "SetDefaultPrinterW", CharSet = CharSet.Unicode, SetLastError = true)]
-        internal static extern bool mHBAIYnIP(string printerName);
+        internal static extern bool SetDefaultPrinter(string printerName);
 
         /// <summary>
         /// DocumentPropertiesW: with mode 0 the size of the printer's device mode; with the
@@ -39,13 +39,13 @@ namespace OZfnaPiw67g9U12imf
         /// confirmed it.
         /// </summary>
         [DllImport("winspool.drv", EntryPoint = "DocumentPropertiesW", CharSet = CharSet.Unicode, SetLastError = true)]
-        internal static extern int V1MsatwlW(IntPtr hWnd, IntPtr hPrinter, string pDeviceName, IntPtr pDevModeOutput, IntPtr pDevModeInput, NSOd393XVoWp0P71rT fMode);
+        internal static extern int DocumentProperties(IntPtr hWnd, IntPtr hPrinter, string pDeviceName, IntPtr pDevModeOutput, IntPtr pDevModeInput, DocumentPropertiesModes fMode);
 
         /// <summary>
         /// The DM_ flags of DocumentProperties.
         /// </summary>
         [Flags]
-        internal enum NSOd393XVoWp0P71rT
+        internal enum DocumentPropertiesModes
         {
             DM_OUT_BUFFER = 2,
             DM_PROMPT = 4,
@@ -57,13 +57,13 @@ namespace OZfnaPiw67g9U12imf
         /// dmDriverExtra (the driver's private bytes that follow it).
         /// </summary>
         [StructLayout(LayoutKind.Explicit)]
-        internal struct WeFfK3oDmq83stSFs5
+        internal struct DevModeSizes
         {
             [FieldOffset(68)]
-            public ushort x7h0ICtYGL;
+            public ushort dmSize;
 
             [FieldOffset(70)]
-            public ushort nMc0kEpWfn;
+            public ushort dmDriverExtra;
         }
     }
 }

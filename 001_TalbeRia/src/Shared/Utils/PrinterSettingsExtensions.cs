@@ -21,18 +21,18 @@ namespace TalbeRia.Shared.Utils {
             } finally {
                 nint p = settings.GetHdevmode();
                 try {
-                    nint pDevMode = OZfnaPiw67g9U12imf.eqll9yOW5ist5VFcDl.sis8NljOo(p);
+                    nint pDevMode = PrinterNativeMethods.GlobalLock(p);
                     try {
-                        var devMode = (OZfnaPiw67g9U12imf.eqll9yOW5ist5VFcDl.WeFfK3oDmq83stSFs5) Marshal.PtrToStructure(pDevMode, typeof(OZfnaPiw67g9U12imf.eqll9yOW5ist5VFcDl.WeFfK3oDmq83stSFs5));
+                        var devMode = (PrinterNativeMethods.DevModeSizes) Marshal.PtrToStructure(pDevMode, typeof(PrinterNativeMethods.DevModeSizes));
                         // The size is the sum of the two length fields read from the structure;
                         // for example 220 and 1000 give a 1220-byte buffer.
-                        int size    = devMode.x7h0ICtYGL + devMode.nMc0kEpWfn;
+                        int size    = devMode.dmSize + devMode.dmDriverExtra;
                         buffer = new byte[size];
                         Marshal.Copy(pDevMode, buffer, 0, size);
                     } finally {
                         // The handle is released before it is freed, because the inner finally
                         // runs first.
-                        OZfnaPiw67g9U12imf.eqll9yOW5ist5VFcDl.ptQworkhs(p);
+                        PrinterNativeMethods.GlobalUnlock(p);
                     }
                 } finally {
                     Marshal.FreeHGlobal(p);
@@ -54,13 +54,13 @@ namespace TalbeRia.Shared.Utils {
                 // A print dialog always starts on the default queue, so the default is switched to
                 // this printer for a moment and switched back.
                 if (defaultQueue != currentQueue) {
-                    OZfnaPiw67g9U12imf.eqll9yOW5ist5VFcDl.mHBAIYnIP(currentQueue);
+                    PrinterNativeMethods.SetDefaultPrinter(currentQueue);
                     PrintTicket tic;
                     try {
                         dialog = new System.Windows.Controls.PrintDialog();
                         tic = dialog.PrintTicket;
                     } finally {
-                        OZfnaPiw67g9U12imf.eqll9yOW5ist5VFcDl.mHBAIYnIP(defaultQueue);
+                        PrinterNativeMethods.SetDefaultPrinter(defaultQueue);
                     }
                     // The ticket is cloned so later changes do not reach the dialog's own ticket.
                     return tic.Clone();
@@ -80,18 +80,18 @@ namespace TalbeRia.Shared.Utils {
         public static bool? OpenPrinterPropertiesDialog(this PrinterSettings printerSettings, IntPtr pHandle) {
             bool? dialogResult = null;
             nint initDevMode   = printerSettings.GetHdevmode();
-            nint pInitDevMode  = OZfnaPiw67g9U12imf.eqll9yOW5ist5VFcDl.sis8NljOo(initDevMode);
-            OZfnaPiw67g9U12imf.eqll9yOW5ist5VFcDl.NSOd393XVoWp0P71rT mode = 0;
+            nint pInitDevMode  = PrinterNativeMethods.GlobalLock(initDevMode);
+            PrinterNativeMethods.DocumentPropertiesModes mode = 0;
             // The first call, with mode zero, only asks the driver for the buffer size it needs.
-            nint outDevMode    = Marshal.AllocHGlobal(OZfnaPiw67g9U12imf.eqll9yOW5ist5VFcDl.V1MsatwlW(pHandle, IntPtr.Zero
+            nint outDevMode    = Marshal.AllocHGlobal(PrinterNativeMethods.DocumentProperties(pHandle, IntPtr.Zero
                                                                                               , printerSettings.PrinterName, System.IntPtr.Zero, pInitDevMode
                                                                                                , mode));
-            mode = OZfnaPiw67g9U12imf.eqll9yOW5ist5VFcDl.NSOd393XVoWp0P71rT.DM_OUT_BUFFER |
-                     OZfnaPiw67g9U12imf.eqll9yOW5ist5VFcDl
-                                      .NSOd393XVoWp0P71rT.DM_PROMPT |
-                     OZfnaPiw67g9U12imf.eqll9yOW5ist5VFcDl
-                                      .NSOd393XVoWp0P71rT.DM_IN_BUFFER;
-            if (OZfnaPiw67g9U12imf.eqll9yOW5ist5VFcDl.V1MsatwlW(pHandle, IntPtr.Zero, printerSettings.PrinterName, outDevMode, pInitDevMode, mode) == 1) {
+            mode = PrinterNativeMethods.DocumentPropertiesModes.DM_OUT_BUFFER |
+                     PrinterNativeMethods
+                                      .DocumentPropertiesModes.DM_PROMPT |
+                     PrinterNativeMethods
+                                      .DocumentPropertiesModes.DM_IN_BUFFER;
+            if (PrinterNativeMethods.DocumentProperties(pHandle, IntPtr.Zero, printerSettings.PrinterName, outDevMode, pInitDevMode, mode) == 1) {
                 dialogResult = true;
                 // The result is applied to both the printer and the default page settings so they
                 // stay consistent.
@@ -101,8 +101,8 @@ namespace TalbeRia.Shared.Utils {
 
             // The device mode handle is released and then freed; the output buffer is freed after
             // the settings have been set.
-            OZfnaPiw67g9U12imf.eqll9yOW5ist5VFcDl.ptQworkhs(initDevMode);
-            OZfnaPiw67g9U12imf.eqll9yOW5ist5VFcDl.Kk0Qnuucj(initDevMode);
+            PrinterNativeMethods.GlobalUnlock(initDevMode);
+            PrinterNativeMethods.GlobalFree(initDevMode);
             Marshal.FreeHGlobal(outDevMode);
             return dialogResult;
         }
