@@ -2032,54 +2032,54 @@ namespace TalbeRia.App.Properties {
         /// <summary>
         ///   Looks up a localized string similar to Cancel.
         /// </summary>
-        public static string NountProjectSymbolView_Button_Cancel {
+        public static string NounProjectSymbolView_Button_Cancel {
             get {
-                return ResourceManager.GetString("NountProjectSymbolView_Button_Cancel", resourceCulture);
+                return ResourceManager.GetString("NounProjectSymbolView_Button_Cancel", resourceCulture);
             }
         }
         
         /// <summary>
         ///   Looks up a localized string similar to Insert.
         /// </summary>
-        public static string NountProjectSymbolView_Button_Insert {
+        public static string NounProjectSymbolView_Button_Insert {
             get {
-                return ResourceManager.GetString("NountProjectSymbolView_Button_Insert", resourceCulture);
+                return ResourceManager.GetString("NounProjectSymbolView_Button_Insert", resourceCulture);
             }
         }
         
         /// <summary>
         ///   Looks up a localized string similar to Search.
         /// </summary>
-        public static string NountProjectSymbolView_Button_Search {
+        public static string NounProjectSymbolView_Button_Search {
             get {
-                return ResourceManager.GetString("NountProjectSymbolView_Button_Search", resourceCulture);
+                return ResourceManager.GetString("NounProjectSymbolView_Button_Search", resourceCulture);
             }
         }
         
         /// <summary>
         ///   Looks up a localized string similar to No results.
         /// </summary>
-        public static string NountProjectSymbolView_Empty {
+        public static string NounProjectSymbolView_Empty {
             get {
-                return ResourceManager.GetString("NountProjectSymbolView_Empty", resourceCulture);
+                return ResourceManager.GetString("NounProjectSymbolView_Empty", resourceCulture);
             }
         }
         
         /// <summary>
         ///   Looks up a localized string similar to Symbol keyword.
         /// </summary>
-        public static string NountProjectSymbolView_SearchWatermark {
+        public static string NounProjectSymbolView_SearchWatermark {
             get {
-                return ResourceManager.GetString("NountProjectSymbolView_SearchWatermark", resourceCulture);
+                return ResourceManager.GetString("NounProjectSymbolView_SearchWatermark", resourceCulture);
             }
         }
         
         /// <summary>
         ///   Looks up a localized string similar to Noun Project Symbols.
         /// </summary>
-        public static string NountProjectSymbolView_Title {
+        public static string NounProjectSymbolView_Title {
             get {
-                return ResourceManager.GetString("NountProjectSymbolView_Title", resourceCulture);
+                return ResourceManager.GetString("NounProjectSymbolView_Title", resourceCulture);
             }
         }
         

@@ -53,7 +53,7 @@ namespace TalbeRia.Tests.EditModule
 
         public class SearchRunner : MarshalByRefObject
         {
-            private readonly NountProjectSymbolViewModel viewModel;
+            private readonly NounProjectSymbolViewModel viewModel;
             private readonly RecordingLogger logger = new RecordingLogger();
 
             public SearchRunner()
@@ -63,7 +63,7 @@ namespace TalbeRia.Tests.EditModule
                 var container = new UnityContainer();
                 container.RegisterInstance<INounProjectService>(new NounProjectService("YOUR_NOUN_PROJECT_API_KEY", "YOUR_NOUN_PROJECT_API_SECRET"));
                 container.RegisterInstance<ILoggerFacade>(logger);
-                viewModel = container.Resolve<NountProjectSymbolViewModel>();
+                viewModel = container.Resolve<NounProjectSymbolViewModel>();
                 viewModel.Notification = new SymbolSelectInteractionRequest();
             }
 

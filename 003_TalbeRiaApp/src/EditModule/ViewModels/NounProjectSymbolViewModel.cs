@@ -13,7 +13,7 @@ using System.Windows.Input;
 
 namespace TalbeRia.App.EditModule.ViewModels
 {
-    public class NountProjectSymbolViewModel : CancellableNotificationViewModelBase<SymbolSelectInteractionRequest>
+    public class NounProjectSymbolViewModel : CancellableNotificationViewModelBase<SymbolSelectInteractionRequest>
     {
         private readonly INounProjectService nounProjectService;
         private readonly ILoggerFacade logger;
@@ -28,7 +28,7 @@ namespace TalbeRia.App.EditModule.ViewModels
         private SymbolInfo symbol;
 
 
-        public NountProjectSymbolViewModel(INounProjectService nounProjectService, ILoggerFacade logger)
+        public NounProjectSymbolViewModel(INounProjectService nounProjectService, ILoggerFacade logger)
         {
             this.nounProjectService = nounProjectService;
             this.logger = logger;

@@ -3,20 +3,20 @@ using System.Windows;
 namespace TalbeRia.App.EditModule.Views
 {
     /// <summary>
-    /// Interaction logic for NountProjectSymbolView.xaml
+    /// Interaction logic for NounProjectSymbolView.xaml
     /// </summary>
-    public partial class NountProjectSymbolView
+    public partial class NounProjectSymbolView
     {
-        public NountProjectSymbolView()
+        public NounProjectSymbolView()
         {
             InitializeComponent();
 
             // Focus is set on Loaded because the box cannot take focus before it is in the visual
             // tree.
-            Loaded += NountSymbolView_Loaded;
+            Loaded += NounProjectSymbolView_Loaded;
         }
 
-        private void NountSymbolView_Loaded(object sender, RoutedEventArgs e)
+        private void NounProjectSymbolView_Loaded(object sender, RoutedEventArgs e)
         {
             symbolBox.Focus();
         }
