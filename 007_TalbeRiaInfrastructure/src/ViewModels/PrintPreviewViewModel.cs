@@ -480,21 +480,21 @@ namespace TalbeRia.Infrastructure.ViewModels
                 if (_printService.AvailablePrinters != null && _printService.AvailablePrinters.Count != 0 && SelectedPrinter == null)
                 {
                     //automatically print if printer availability changes
-                    Action<IxtaVexSuitePrinter> tmp = null;
+                    Action<IxtaVexSuitePrinter> retryPrint = null;
                     // One-shot handler that removes itself before retrying. Without that, every
                     // later printer change would start another print. It replaces the one that a
                     // cancelled printer choice left behind.
                     _selectedPrinter.SelectedPrinterChanged -= _pendingPrintRetry;
-                    tmp = (p) =>
+                    retryPrint = (p) =>
                     {
                         //unregister
-                        _selectedPrinter.SelectedPrinterChanged -= tmp;
+                        _selectedPrinter.SelectedPrinterChanged -= retryPrint;
 
                         //repeat print again
                         Print();
                     };
-                    _pendingPrintRetry = tmp;
-                    _selectedPrinter.SelectedPrinterChanged += tmp;
+                    _pendingPrintRetry = retryPrint;
+                    _selectedPrinter.SelectedPrinterChanged += retryPrint;
 
                     //issue select printer screen
                     OpenPrinterSelectPopup();
