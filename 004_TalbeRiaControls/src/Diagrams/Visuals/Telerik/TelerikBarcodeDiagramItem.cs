@@ -54,7 +54,7 @@ namespace TalbeRia.Controls.Diagrams.Visuals.Telerik
             if (_telerikBarcode == null)
                 return;
 
-            _telerikBarcode.Foreground = (System.Windows.Media.Brush)newForeground.ToNativeBrush();
+            _telerikBarcode.Foreground = newForeground.ToNativeBrush();
         }
 
         protected override FrameworkElement CreateVisual()
@@ -106,7 +106,7 @@ namespace TalbeRia.Controls.Diagrams.Visuals.Telerik
                 if (_text != null)
                     _telerikBarcode.Text = _text;
                 if (_foreground.HasValue)
-                    _telerikBarcode.Foreground = (System.Windows.Media.Brush)_foreground.Value.ToNativeBrush();
+                    _telerikBarcode.Foreground = _foreground.Value.ToNativeBrush();
             }
 
             (_visual as ContentPresenter).Content = _telerikBarcode;
