@@ -1,5 +1,5 @@
 // Stand-in for Telerik UI for WPF: TxtFormatProvider (Telerik.Windows.Documents.FormatProviders.Txt),
-// which writes the whole text of a RadDocument as plain text, each paragraph ending with a new line.
+// which writes the whole text of a RadDocument as plain text, a new line between paragraphs.
 using System.Linq;
 using Telerik.Windows.Documents.Model;
 
