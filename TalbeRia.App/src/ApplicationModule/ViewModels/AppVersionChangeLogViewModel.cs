@@ -86,8 +86,8 @@ namespace TalbeRia.App.ApplicationModule.ViewModels
                 // XElement.Load throws if the resource stream is missing or the XML is malformed.
                 XElement xelement = XElement.Load(releaseStream);
 
-                // The cast to bool throws when the attribute value is not a valid boolean and
-                // yields false when the attribute is absent.
+                // The cast to bool? throws when the attribute value is not a valid boolean and
+                // yields null, so no match, when the attribute is absent.
                 var latestRelease = xelement.Descendants(Analytics.Release)
                                         .Where(item => (bool?)item.Attribute(Analytics.Latest) == true)
                                         .FirstOrDefault();
