@@ -142,8 +142,7 @@ namespace TalbeRia.GHSWizard.DataAccess
             }
 
             // start task if not yet started
-            if (this._hazardClassTextsTasks == null
-                || !TryGetTask(this._hazardClassTextsTasks, language, out Task task))
+            if (!TryGetTask(this._hazardClassTextsTasks, language, out Task task))
             {
                 // The task is stored per language below, so a second request for the same language
                 // that arrives while loading is running reuses this task instead of querying
@@ -198,11 +197,6 @@ namespace TalbeRia.GHSWizard.DataAccess
                             this._hazardClassTextsTasks.Remove(language);
                         }
                     });
-                if (this._hazardClassTextsTasks == null)
-                {
-                    this._hazardClassTextsTasks = new Dictionary<Language, Task>();
-                }
-
                 // Add throws if the language already has an entry, so the TryGetValue above is
                 // what keeps a language from being registered twice.
                 lock (this._hazardClassTextsTasks)
@@ -243,8 +237,7 @@ namespace TalbeRia.GHSWizard.DataAccess
             }
 
             // start task if not yet started
-            if (this._signalWordTextsTasks == null
-                || !TryGetTask(this._signalWordTextsTasks, language, out Task task))
+            if (!TryGetTask(this._signalWordTextsTasks, language, out Task task))
             {
                 // The task is registered per language below, so concurrent requests for the same
                 // language share one database load.
@@ -288,11 +281,6 @@ namespace TalbeRia.GHSWizard.DataAccess
                             Category.Debug,
                             Priority.None);
                     });
-                if (this._signalWordTextsTasks == null)
-                {
-                    this._signalWordTextsTasks = new Dictionary<Language, Task>();
-                }
-
                 lock (this._signalWordTextsTasks)
                 {
                     this._signalWordTextsTasks.Add(language, task);
@@ -331,8 +319,7 @@ namespace TalbeRia.GHSWizard.DataAccess
             }
 
             // start task if not yet started
-            if (this._hazardCategoryTextsTasks == null
-                || !TryGetTask(this._hazardCategoryTextsTasks, language, out Task task))
+            if (!TryGetTask(this._hazardCategoryTextsTasks, language, out Task task))
             {
                 // Concurrent requests for the same language share this one task through the
                 // per-language task dictionary.
@@ -385,11 +372,6 @@ namespace TalbeRia.GHSWizard.DataAccess
                             this._hazardCategoryTextsTasks.Remove(language);
                         }
                     });
-                if (this._hazardCategoryTextsTasks == null)
-                {
-                    this._hazardCategoryTextsTasks = new Dictionary<Language, Task>();
-                }
-
                 lock (this._hazardCategoryTextsTasks)
                 {
                     this._hazardCategoryTextsTasks.Add(language, task);
@@ -430,8 +412,7 @@ namespace TalbeRia.GHSWizard.DataAccess
             }
 
             // start task if not yet started
-            if (this._precautionaryStatementTextsTasks == null
-                || !TryGetTask(this._precautionaryStatementTextsTasks, language, out Task task))
+            if (!TryGetTask(this._precautionaryStatementTextsTasks, language, out Task task))
             {
                 // Concurrent requests for the same language share this one task through the
                 // per-language task dictionary.
@@ -485,11 +466,6 @@ namespace TalbeRia.GHSWizard.DataAccess
                             this._precautionaryStatementTextsTasks.Remove(language);
                         }
                     });
-                if (this._precautionaryStatementTextsTasks == null)
-                {
-                    this._precautionaryStatementTextsTasks = new Dictionary<Language, Task>();
-                }
-
                 lock (this._precautionaryStatementTextsTasks)
                 {
                     this._precautionaryStatementTextsTasks.Add(language, task);
@@ -530,8 +506,7 @@ namespace TalbeRia.GHSWizard.DataAccess
             }
 
             // start task if not yet started
-            if (this._hazardStatementTextsTasks == null
-                || !TryGetTask(this._hazardStatementTextsTasks, language, out Task task))
+            if (!TryGetTask(this._hazardStatementTextsTasks, language, out Task task))
             {
                 // Concurrent requests for the same language share this one task through the
                 // per-language task dictionary.
@@ -585,11 +560,6 @@ namespace TalbeRia.GHSWizard.DataAccess
                             this._hazardStatementTextsTasks.Remove(language);
                         }
                     });
-                if (this._hazardStatementTextsTasks == null)
-                {
-                    this._hazardStatementTextsTasks = new Dictionary<Language, Task>();
-                }
-
                 lock (this._hazardStatementTextsTasks)
                 {
                     this._hazardStatementTextsTasks.Add(language, task);
