@@ -320,14 +320,7 @@ namespace TalbeRia.Infrastructure
 						o => o.ID == 50 || o.ID == 51).Reverse();
 
 					var tintFirstTwo = options.ToList();
-					if (tintFirstTwo.Count > 1)
-					{
-						tintFirstTwo.RemoveRange(0, blackOpaqueFirstFour.Count());
-					}
-					else
-					{
-						tintFirstTwo.RemoveRange(0, blackOpaqueFirstFour.Count());
-					}
+					tintFirstTwo.RemoveRange(0, blackOpaqueFirstFour.Count());
 
 					options = blackOpaqueFirstFour.Union(tintFirstTwo);
 				}
