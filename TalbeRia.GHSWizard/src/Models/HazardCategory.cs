@@ -87,19 +87,20 @@ namespace TalbeRia.GHSWizard.Models
 		}
 
 		/// <summary>
-		/// The class and signal word are switched without awaiting, so the returned task completes
-		/// only when this category's own text has loaded. HazardClass must be set, or the call
-		/// throws; SignalWord may be null. HazardStatement is not switched here.
+		/// The class and signal word are switched too, and the returned task completes only when
+		/// their texts and this category's own text have loaded, so a caller that waits for it
+		/// sees all three switched. HazardClass must be set, or the call throws; SignalWord may be
+		/// null. HazardStatement is not switched here.
 		/// </summary>
 		public Task SetCurrentLanguage(Language language)
 		{
 			if (CurrentLanguage == language)
 				return Task.CompletedTask;
 
-		    _hazardClass.SetCurrentLanguage(language);
-		    _signalWord?.SetCurrentLanguage(language);
+		    var hazardClassTask = _hazardClass.SetCurrentLanguage(language);
+		    var signalWordTask = _signalWord?.SetCurrentLanguage(language) ?? Task.CompletedTask;
 
-		    return LocalizationProvider.GetLocalizedContent(language, this)
+		    var categoryTask = LocalizationProvider.GetLocalizedContent(language, this)
 		        .ContinueWith(antc =>
 		        {
 		            _hazardCategoryText = antc.Result;
@@ -108,6 +109,7 @@ namespace TalbeRia.GHSWizard.Models
 		            RaisePropertyChanged(nameof(CategoryName));
 		            RaisePropertyChanged(nameof(CurrentLanguage));
 		        });
+		    return Task.WhenAll(hazardClassTask, signalWordTask, categoryTask);
         }
 
 		/// <summary>
