@@ -1,7 +1,11 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Runtime.Remoting.Messaging;
+using System.Runtime.Remoting.Proxies;
 using System.Threading;
+using System.Threading.Tasks;
 using Microsoft.Win32;
 using Prism.Events;
 using Prism.Interactivity.InteractionRequest;
@@ -128,6 +132,35 @@ namespace TalbeRia.Tests.EditModule
                 Assert.Single(history.GetPopularView(SerializationCategories.Symbols));
                 Assert.Equal(2, new RegistryPersist<ItemTimestamp>("2017").GetItems(SerializationCategories.Symbols).Count);
             }
+        }
+
+        /// <summary>
+        /// The printer service while the symbol catalogue is still loading: its symbols never come.
+        /// </summary>
+        private sealed class SymbolsStillLoading : RealProxy
+        {
+            public SymbolsStillLoading()
+                : base(typeof(IPrinterManagementService))
+            {
+            }
+
+            public override IMessage Invoke(IMessage msg)
+            {
+                var call = (IMethodCallMessage)msg;
+                var symbols = new TaskCompletionSource<IReadOnlyCollection<DatabaseSymbolInfo>>().Task;
+                return new ReturnMessage(symbols, null, 0, call.LogicalCallContext, call);
+            }
+        }
+
+        [Fact]
+        public void TheSymbolDialogOpensBeforeTheSymbolsHaveLoaded()
+        {
+            var viewModel = new SymbolViewModel((IPrinterManagementService)new SymbolsStillLoading().GetTransparentProxy());
+
+            viewModel.Notification = new SymbolSelectInteractionRequest();
+
+            Assert.Null(viewModel.SelectedCategory);
+            Assert.Null(viewModel.Symbols);
         }
 
         [Fact]

@@ -172,7 +172,7 @@ namespace TalbeRia.App.EditModule.ViewModels
         /// </summary>
         private void ResetUI()
         {
-            SelectedCategory = SymbolCategories.FirstOrDefault();
+            SelectedCategory = SymbolCategories?.FirstOrDefault();
             SearchText = string.Empty;
             SelectedSymbol = null;
             SelectedSearchContext = SearchContext.All;
