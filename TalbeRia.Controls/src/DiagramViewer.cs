@@ -177,7 +177,6 @@ namespace TalbeRia.Controls
                 {
                     var renderPage = RenderPage(docPaginator.GetPage(i));
 
-                    WriteVectorImage(renderPage);
                     var source = CreateBitmapFromRenderTargetBitmap(renderPage);
 
                     Paragraph paragraph = new Paragraph();
