@@ -18,15 +18,18 @@ namespace TalbeRia.Controls
     public static class DiagramViewerUtils
     {
         /// <summary>
-        /// With no printer given, the print dialog is shown and its queue used even if the dialog
-        /// was cancelled.
+        /// With no printer given, the print dialog is shown and its queue used; a cancelled dialog
+        /// prints nothing.
         /// </summary>
         public static Task Print(this DiagramViewer diagram, string documentName, PrintQueue printer, PrintTicket ticket, PageRange? range = default(PageRange?))
         {
             if (printer == null)
             {
                 var printDialog = new System.Windows.Controls.PrintDialog();
-                printDialog.ShowDialog();
+                if (printDialog.ShowDialog() != true)
+                {
+                    return Task.CompletedTask;
+                }
 
                 printer = printDialog.PrintQueue;
             }
