@@ -151,8 +151,6 @@ namespace TalbeRia.Core.Diagrams
         /// <param name="valueSelect">Delegate that returns the value of the property to be serialized</param>
         protected void SerializeProperty<TValue>(string name, XmlSerializationInfo info, bool isValueSet, Func<TValue> valueSelect)
         {
-            // Properties never set since construction are left out of the output entirely.
-            if (!isValueSet) return;
             // Determine if the value being read is a field
             if (_registeredFieldExpressions.TryGetValue(name, out FieldExpressionBase expression))
             {
@@ -164,6 +162,9 @@ namespace TalbeRia.Core.Diagrams
                     return;
                 }
             }
+            // Plain values never set since construction are left out of the output entirely; a
+            // saved binding is written above even while the plain value is still the default.
+            if (!isValueSet) return;
             // If any of the above conditions are not met, then we simply store the normal value
             info.GetType().GetRuntimeMethod(nameof(XmlSerializationInfo.AddProperty), new[] { typeof(string), typeof(TValue) }).Invoke(info, new object[] { name, valueSelect() });
         }

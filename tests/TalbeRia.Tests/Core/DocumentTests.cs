@@ -44,6 +44,22 @@ namespace TalbeRia.Tests.Core
         }
 
         [Fact]
+        public void AColourBoundBeforeTheRibbonHasOneKeepsItsBindingWhenSaved()
+        {
+            var document = new TestDocument();
+            var paragraph = document.CreateParagraph();
+            paragraph.BindPropertyToField(PropertyNames.Foreground, new Field(CommonFields.RibbonField, null) { ShouldSerialize = true });
+            document.AddParagraph(paragraph);
+
+            var info = new XmlSerializationInfo(null, null, new XElement(document.ElementName));
+            document.Serialize(info);
+            var loaded = new TestDocument();
+            loaded.Deserialize(new XmlSerializationInfo(null, null, XElement.Parse(info.Element.ToString())));
+
+            Assert.Equal(CommonFields.RibbonField, loaded.Paragraphs.Single().GetPropertyBinding(PropertyNames.Foreground)?.Field.Name);
+        }
+
+        [Fact]
         public void ParagraphMarkupLoadsItsRunsOnceAndCanBeCleared()
         {
             var document = new TestDocument();

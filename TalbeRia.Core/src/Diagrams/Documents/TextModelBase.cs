@@ -139,13 +139,13 @@ namespace TalbeRia.Core.Diagrams.Documents
         /// <inheritdoc />
         public virtual void Serialize(XmlSerializationInfo info)
         {
-            // Each property is written only when it differs from its default. On load, an absent
-            // property keeps the field default: null colour, null family, NaN size, or false for
-            // the flags.
+            // Each property is written only when it differs from its default or is bound to a saved
+            // field. On load, an absent property keeps the field default: null colour, null family,
+            // NaN size, or false for the flags.
             this.SerializeProperty("TextColor", info, this.TextColor.HasValue, () => this.TextColor.Value);
             this.SerializeProperty("FontFamily", info, !string.IsNullOrEmpty(this.FontFamily), () => this.FontFamily);
             this.SerializeProperty("FontSize", info, !float.IsNaN(this.FontSize), () => this.FontSize);
-            // The style flags are written only when true, so a false flag is simply absent from
+            // Unbound style flags are written only when true, so a false flag is simply absent from
             // the XML.
             this.SerializeProperty("IsBold", info, this.IsBold, () => this.IsBold);
             this.SerializeProperty("IsItalic", info, this.IsItalic, () => this.IsItalic);
