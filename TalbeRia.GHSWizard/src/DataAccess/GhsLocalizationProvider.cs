@@ -110,17 +110,6 @@ namespace TalbeRia.GHSWizard.DataAccess
                 new Dictionary<Tuple<int, int>, IEnumerable<AdditionalPrecautionaryStatementText>>();
         }
 
-        /// <summary>
-        /// Looks up the task of a language while holding the lock of the task dictionary.
-        /// </summary>
-        private static bool TryGetTask(Dictionary<Language, Task> tasks, Language language, out Task task)
-        {
-            lock (tasks)
-            {
-                return tasks.TryGetValue(language, out task);
-            }
-        }
-
         /// <inheritdoc />
         public Task<HazardClassText> GetLocalizedContent(Language language, HazardClass hazardClass)
         {
@@ -141,8 +130,11 @@ namespace TalbeRia.GHSWizard.DataAccess
                 }
             }
 
-            // start task if not yet started
-            if (!TryGetTask(this._hazardClassTextsTasks, language, out Task task))
+            // start task if not yet started; the check and the start hold the task dictionary's
+            // lock, so two requests for the same language cannot both start a load
+            Task task;
+            lock (this._hazardClassTextsTasks)
+            if (!this._hazardClassTextsTasks.TryGetValue(language, out task))
             {
                 // The task is stored per language below, so a second request for the same language
                 // that arrives while loading is running reuses this task instead of querying
@@ -236,8 +228,11 @@ namespace TalbeRia.GHSWizard.DataAccess
                 }
             }
 
-            // start task if not yet started
-            if (!TryGetTask(this._signalWordTextsTasks, language, out Task task))
+            // start task if not yet started; the check and the start hold the task dictionary's
+            // lock, so two requests for the same language cannot both start a load
+            Task task;
+            lock (this._signalWordTextsTasks)
+            if (!this._signalWordTextsTasks.TryGetValue(language, out task))
             {
                 // The task is registered per language below, so concurrent requests for the same
                 // language share one database load.
@@ -318,8 +313,11 @@ namespace TalbeRia.GHSWizard.DataAccess
                 }
             }
 
-            // start task if not yet started
-            if (!TryGetTask(this._hazardCategoryTextsTasks, language, out Task task))
+            // start task if not yet started; the check and the start hold the task dictionary's
+            // lock, so two requests for the same language cannot both start a load
+            Task task;
+            lock (this._hazardCategoryTextsTasks)
+            if (!this._hazardCategoryTextsTasks.TryGetValue(language, out task))
             {
                 // Concurrent requests for the same language share this one task through the
                 // per-language task dictionary.
@@ -411,8 +409,11 @@ namespace TalbeRia.GHSWizard.DataAccess
                 }
             }
 
-            // start task if not yet started
-            if (!TryGetTask(this._precautionaryStatementTextsTasks, language, out Task task))
+            // start task if not yet started; the check and the start hold the task dictionary's
+            // lock, so two requests for the same language cannot both start a load
+            Task task;
+            lock (this._precautionaryStatementTextsTasks)
+            if (!this._precautionaryStatementTextsTasks.TryGetValue(language, out task))
             {
                 // Concurrent requests for the same language share this one task through the
                 // per-language task dictionary.
@@ -505,8 +506,11 @@ namespace TalbeRia.GHSWizard.DataAccess
                 }
             }
 
-            // start task if not yet started
-            if (!TryGetTask(this._hazardStatementTextsTasks, language, out Task task))
+            // start task if not yet started; the check and the start hold the task dictionary's
+            // lock, so two requests for the same language cannot both start a load
+            Task task;
+            lock (this._hazardStatementTextsTasks)
+            if (!this._hazardStatementTextsTasks.TryGetValue(language, out task))
             {
                 // Concurrent requests for the same language share this one task through the
                 // per-language task dictionary.

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
@@ -55,7 +56,7 @@ namespace TalbeRia.GHSWizard.DataAccess
             this.printerManagementService = printerManagementService;
             this.localizationProvider = localizationProvider;
 
-            this.products = new Dictionary<int, viewModels.Product>();
+            this.products = new ConcurrentDictionary<int, viewModels.Product>();
         }
         #endregion
 
@@ -428,9 +429,9 @@ namespace TalbeRia.GHSWizard.DataAccess
 
                     await product.SetCurrentLanguage(viewModels.Language.Default);
 
-                    // Dictionary.Add throws if another caller cached the same id first, since two
-                    // callers can miss the cache together and both load the product.
-                    products.Add(id, product);
+                    // Two callers can miss the cache together and both load the product; the
+                    // later one replaces the earlier in the cache.
+                    products[id] = product;
 
                     return product;
                 });
@@ -494,21 +495,26 @@ namespace TalbeRia.GHSWizard.DataAccess
             {
                 Thread.CurrentThread.CurrentUICulture = Thread.CurrentThread.CurrentCulture = DefaultCulture;
 
-                // Looks the product up by its current ID. No row means insert, and an existing row
-                // means update.
-                var dataItem = GetProductDataItem(product.ID);
-
-                bool affected = false;
-
-                if (dataItem == null)
+                // The whole lookup and write holds My Chemicals, so two saves cannot both take the
+                // same new id and no search or load reads the context meanwhile.
+                lock (myChemicalsDb)
                 {
-                    var item = InsertProduct(product);
-                    affected = item != null;
-                    return new EntityChange<viewModels.Product>(EntityChangeAction.Add, item, affected); // inserted
-                }
+                    // Looks the product up by its current ID. No row means insert, and an existing
+                    // row means update.
+                    var dataItem = GetProductDataItem(product.ID);
+
+                    bool affected = false;
+
+                    if (dataItem == null)
+                    {
+                        var item = InsertProduct(product);
+                        affected = item != null;
+                        return new EntityChange<viewModels.Product>(EntityChangeAction.Add, item, affected); // inserted
+                    }
                 
-                affected = StoreProduct(product, dataItem); // product is ok to be used for updated event
-                return new EntityChange<viewModels.Product>(EntityChangeAction.Update, product, affected); // updated
+                    affected = StoreProduct(product, dataItem); // product is ok to be used for updated event
+                    return new EntityChange<viewModels.Product>(EntityChangeAction.Update, product, affected); // updated
+                }
             });
 
             // The change event runs on the synchronization context of the calling thread, so
@@ -757,7 +763,8 @@ namespace TalbeRia.GHSWizard.DataAccess
         private ProductDTO GetProductDataItem(int id)
         {
             IProductDb db = id >= 10000 ? (IProductDb)myChemicalsDb : ghsDb;
-            return db.Products.GetById(id);
+            lock (db)
+                return db.Products.GetById(id);
         }
         private SupplierDTO GetSupplierDataItem(int id)
         {

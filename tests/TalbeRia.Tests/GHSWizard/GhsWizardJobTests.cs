@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Threading;
+using System.Threading.Tasks;
 using Prism.Events;
 using Prism.Interactivity.InteractionRequest;
 using Prism.Regions;
@@ -100,6 +101,38 @@ namespace TalbeRia.Tests.GHSWizard
                 // The statement is shown with the product's text in its placeholder.
                 Assert.Equal("In case of fire: Use alcohol-resistant foam to extinguish.", confirm.ProductPrecautionaryStatements.Last().FullPrecautionaryStatementText);
                 Assert.False(confirm.EditCommand.CanExecute(null));
+            }
+        }
+
+        [Fact]
+        public void ProductsLoadedOrSavedAtTheSameTimeDoNotCollide()
+        {
+            using (var ghs = new GhsWizardTestContainer())
+            {
+                var repo = ghs.Repository;
+                // Two steps ask for the same product before either has it cached.
+                var loads = new[] { repo.GetProductById(3), repo.GetProductById(3) };
+                Assert.All(loads, load => Assert.Equal(3, load.Result.ID));
+
+                var supplier = repo.GetSuppliers().Result.Single(s => s.Id == 2);
+                Product New(string name)
+                {
+                    var product = Product.CreateNew();
+                    product.Name = product.Identifier = name;
+                    product.Supplier = supplier;
+                    return product;
+                }
+
+                // Two new products are saved while a search holds My Chemicals.
+                Task<EntityChange<Product>> first, second;
+                lock (ghs.Resolve<IMyChemicalsManager>().GetContext())
+                {
+                    first = repo.StoreProduct(New("A"));
+                    second = repo.StoreProduct(New("B"));
+                    Assert.False(Task.WhenAny(first, second).Wait(500));
+                }
+
+                Assert.Equal(new[] { 10000, 10001 }, new[] { first.Result.Entity.ID, second.Result.Entity.ID }.OrderBy(id => id));
             }
         }
 
