@@ -101,9 +101,8 @@ namespace TalbeRia.Infrastructure.Library
         }
 
         /// <summary>
-        /// Returns true when the saved-labels folder exists or was just created. It only builds the
-        /// index and watcher when the folder already existed, and returns false when that index
-        /// cannot be opened.
+        /// Returns true when the saved-labels folder exists or was just created, with its index and
+        /// watcher built, and returns false when that index cannot be opened.
         /// </summary>
         public bool TryCreateDefaultLibraryFolder()
         {
@@ -141,8 +140,8 @@ namespace TalbeRia.Infrastructure.Library
                     return false;
                 }
 
-                // The folder is created, but the index and watcher are not built on this path.
-                return true;
+                // The folder now exists, so the first branch builds its index and watcher.
+                return TryCreateDefaultLibraryFolder();
             }
         }
 

@@ -18,14 +18,17 @@ namespace TalbeRia.Tests.Infrastructure
     [Collection("Settings file")]
     public class LibraryTests
     {
-        [Fact]
-        public void ASecondStartReportsTheLibraryAsNotCreatedAndAMovedFolderIsTakenWithoutAnError()
+        [Theory]
+        [InlineData(true)]
+        [InlineData(false)]
+        public void AStartReportsTheLibraryAsNotCreatedAndAMovedFolderIsTakenWithoutAnError(bool folderFromAnEarlierStart)
         {
             using (new SettingsFileScope())
             {
                 string root = Path.Combine(Path.GetTempPath(), "TalbeRia library " + Guid.NewGuid());
                 string saved = Path.Combine(root, "Saved Labels"), moved = Path.Combine(root, "Moved");
-                Directory.CreateDirectory(saved);
+                if (folderFromAnEarlierStart)
+                    Directory.CreateDirectory(saved);
                 try
                 {
                     // As the bootstrapper and InfrastructureModule register them; the printer
@@ -41,8 +44,9 @@ namespace TalbeRia.Tests.Infrastructure
                     var settings = container.Resolve<IAppSettingsService>();
                     settings.UpdateSettings(new ApplicationSettings.ApplicationSettingsBuilder().CopyFrom(settings.GetSettings()).SetSavedLabelsLocation(saved).Build());
 
-                    // The folder is there from the first start; its index's connection string is
-                    // hidden, so Bootstrapper.Run gets false and tells the start screen.
+                    // The folder is there from an earlier start, or made now; either way its index is
+                    // opened, and its connection string is hidden, so Bootstrapper.Run gets false
+                    // and tells the start screen.
                     Assert.False(((LabelLibraryService)container.Resolve<IxtaVexLibraryService>()).TryCreateLibrary());
 
                     // The settings dialog moves the saved labels.
