@@ -110,6 +110,25 @@ namespace TalbeRia.Tests.Core
         }
 
         [Fact]
+        public void TheSelectionFollowsTheItemsAnUndoGivesItBack()
+        {
+            var graph = NewGraph();
+            var a = Place(new TestGeometry(), 0, 0);
+            var b = Place(new TestGeometry(), 50, 0);
+            graph.AddItem(a);
+            graph.AddItem(b);
+            var selection = graph.SelectionService.Selection;
+
+            graph.SelectionService.Select(a);
+            graph.UndoRedoService.Execute((IUndoableCommand)graph.ManipulationService.CreateMoveCommand(selection, new PointF(20, 30), true, false));
+            graph.SelectionService.Select(b);
+            graph.UndoRedoService.Undo();
+            Assert.Same(a, selection.Single());
+            Place(a, 70, 20);
+            Assert.Equal(new RectangleF(70, 20, 10, 10), selection.Bounds);
+        }
+
+        [Fact]
         public void RotatingAGroupTwiceThenUndoingRestoresTheFirstAngle()
         {
             var graph = NewGraph();

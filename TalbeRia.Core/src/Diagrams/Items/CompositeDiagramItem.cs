@@ -827,10 +827,17 @@ namespace TalbeRia.Core.Diagrams.Items
 					using (((ICollectionDeferrable)this).DeferCollectionChanged(
 						new NotifyCollectionChangedEventArgs(NotifyCollectionChangedAction.Reset)))
 					{
+						// A Reset carries no old or new items, so the child subscriptions are moved
+						// here rather than in NotifyCollectionChanged.
+						foreach (var child in children)
+						{
+							child.PropertyChanged -= OnChildPropertyChanged;
+						}
 						this.children.Clear();
 						foreach (var item in state.Children)
 						{
 							children.Add(item.Item);
+							item.Item.PropertyChanged += OnChildPropertyChanged;
 						}
 					}
 					restoringState = false;
