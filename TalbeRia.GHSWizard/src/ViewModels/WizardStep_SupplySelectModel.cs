@@ -154,6 +154,11 @@ namespace TalbeRia.GHSWizard.ViewModels
         private Brush _surfaceBackground;
 
         /// <summary>
+        /// Zählt die Etikettenanfragen; nur die Antwort der letzten wird übernommen.
+        /// </summary>
+        private int _labelRequest;
+
+        /// <summary>
         /// Konstruktor. Initialisiert ein neues Datenmodell für die Steuerung der Vorschaudaten und die Seitennavigation innerhalb des Etikettenassistenten.
         /// </summary>
         /// <param name="regionManager">Der RegionManager für die Weiterleitung zwischen den Seiten im Assistenten.</param>
@@ -531,22 +536,23 @@ namespace TalbeRia.GHSWizard.ViewModels
         private void OnSetSupply(GhsSupply currentLabel, Product currentProduct)
         {
             // Background and template are requested in parallel, and either may finish first. A
-            // missing background falls back to white.
+            // missing background falls back to white. Only the latest request's results are
+            // applied, so an older request finishing later does not overwrite a newer label.
+            var request = ++_labelRequest;
             _labelManagementService.GetLabelBackground(currentLabel.Supply, currentLabel.Orientation.Orientation).ContinueWith(t =>
              {
                  Brush labelBackground = t.Result ?? Brushes.White;
-                 SurfaceBackground = labelBackground;
+                 if (request == _labelRequest)
+                     SurfaceBackground = labelBackground;
                  return labelBackground;
              }, TaskScheduler.FromCurrentSynchronizationContext());
 
             _labelService.CreateLabelTemplate(currentLabel, currentProduct).ContinueWith(t =>
             {
                 // A null template leaves the previous label and document in place.
-                if (t.Result == null)
+                if (t.Result == null || request != _labelRequest)
                     return;
 
-                // If selections change quickly, an older request finishing later overwrites a
-                // newer label, because nothing orders the results.
                 _label = t.Result;
                 Document = _label.DiagramDocument;
             }, TaskScheduler.FromCurrentSynchronizationContext());
