@@ -51,12 +51,12 @@ namespace TalbeRia.Controls.Diagrams.Visuals
 				_activeEditor = CreateEditor();
 
 				_editAdorner = new EditAdorner(this, _activeEditor);
-				// The adorner layer is looked up once; if the control is not yet in a tree with
-				// one, the later Add has nothing to add to.
-				_adornerLayer = AdornerLayer.GetAdornerLayer(this);
 			}
 
-			_adornerLayer.Add(_editAdorner);
+			// The adorner layer is looked up on each entry, so a control that was not yet in a tree
+			// with one finds it later; while there is none the editor is not shown.
+			_adornerLayer = AdornerLayer.GetAdornerLayer(this);
+			_adornerLayer?.Add(_editAdorner);
 		}
 
 		protected virtual void HideEditAdorner()
@@ -64,7 +64,7 @@ namespace TalbeRia.Controls.Diagrams.Visuals
 			if (_editAdorner == null)
 				return;
 
-			_adornerLayer.Remove(_editAdorner);
+			_adornerLayer?.Remove(_editAdorner);
 		}
 
         #endregion

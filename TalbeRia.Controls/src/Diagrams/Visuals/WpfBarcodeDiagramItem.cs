@@ -128,15 +128,12 @@ namespace TalbeRia.Controls.Diagrams.Visuals
             // shows nothing.
             if (Source is SingleValueBarcodeDataSource)
             {
-                // Editor, overlay and adorner layer are made once and reused on each later entry
-                // into edit mode.
+                // Editor and overlay are made once and reused on each later entry into edit mode.
                 if (_editAdorner == null)
                 {
                     _activeEditor = CreateEditor();
 
                     _editAdorner = new EditAdorner(Visual, _activeEditor);
-                    
-                    _adornerLayer = AdornerLayer.GetAdornerLayer(Visual);
                 }
 
                 // Reloads the editor from Text, since Text may have changed while the overlay was
@@ -146,7 +143,10 @@ namespace TalbeRia.Controls.Diagrams.Visuals
                     ((_activeEditor as Viewbox).Child as TextBox).Text = Text;
                 }
 
-                _adornerLayer.Add(_editAdorner);
+                // The adorner layer is looked up on each entry, so a visual that was not yet in a
+                // tree with one finds it later; while there is none the editor is not shown.
+                _adornerLayer = AdornerLayer.GetAdornerLayer(Visual);
+                _adornerLayer?.Add(_editAdorner);
             }
         }
 
@@ -190,7 +190,7 @@ namespace TalbeRia.Controls.Diagrams.Visuals
             if(_editAdorner == null)
                 return;
 
-            _adornerLayer.Remove(_editAdorner);
+            _adornerLayer?.Remove(_editAdorner);
         }
         #endregion
 
