@@ -101,7 +101,8 @@ namespace TalbeRia.Controls.Diagrams.Visuals.Telerik
 		{
 			this.TransformOrTransfer(span =>
 			{
-				span.FontSize = newFontSize;
+				// The model's size is in points; the span takes DIPs, as the paragraph's style does.
+				span.FontSize = global::Telerik.Windows.Documents.Media.Unit.PointToDip(newFontSize);
 			});
 		}
 
