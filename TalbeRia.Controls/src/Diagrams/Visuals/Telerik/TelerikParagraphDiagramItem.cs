@@ -228,6 +228,14 @@ namespace TalbeRia.Controls.Diagrams.Visuals.Telerik
 		protected override void OnTextDuplicateCountChanged(int oldCount, int newCount)
 		{
 			var oldText = _document.Selection.GetSelectedText().TrimEnd(Environment.NewLine.ToCharArray());
+			// Text made for oldCount holds that many copies, each followed by two spaces; one copy
+			// is taken back, so the new count is not applied to the copies already there.
+			if (oldCount > 0)
+			{
+				var length = oldText.Length / oldCount - 2;
+				if (length >= 0 && string.Concat(Enumerable.Repeat(oldText.Substring(0, length) + "  ", oldCount)) == oldText)
+					oldText = oldText.Substring(0, length);
+			}
 
 			var text = string.Empty;
 			for (var i = 0; i < newCount; i++)
