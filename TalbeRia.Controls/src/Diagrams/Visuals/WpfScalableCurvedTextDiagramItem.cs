@@ -205,8 +205,7 @@ namespace TalbeRia.Controls.Diagrams.Visuals
 
       if (info.ContainsProperty("FontSize"))
       {
-        // The Tac format stores the size as a float, so fractions are kept; the XML reader below
-        // reads an int, so 12.5 cannot come back unchanged from XML.
+        // The Tac format stores the size as a float, so fractions are kept, as in XML below.
         this.FontSize = info.ReadFloatProperty("FontSize");
       }
     }
@@ -216,7 +215,7 @@ namespace TalbeRia.Controls.Diagrams.Visuals
       base.Deserialize(info);
       this.DeserializeProperty("FontSize", info, name =>
       {
-        this.FontSize = info.ReadIntProperty(name);
+        this.FontSize = info.ReadDoubleProperty(name);
       });
     }
 
