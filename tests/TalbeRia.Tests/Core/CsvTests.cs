@@ -79,7 +79,8 @@ namespace TalbeRia.Tests.Core
                 graph.AddItem(text);
                 text.ChangeDataSource(csv.CreateViewBuilder().SelectColumn(column).Build());
 
-                var loadedGraph = SerializationTests.Load(SerializationTests.Save(graph));
+                // Saved, opened and saved again as it was opened.
+                var loadedGraph = SerializationTests.Load(SerializationTests.Save(SerializationTests.Load(SerializationTests.Save(graph))));
                 var loaded = (CsvDataSource)loadedGraph.DataSources.Single();
                 Assert.Equal("x, \"q\"", ((TestText)loadedGraph.Layers.Single().LogicalItems.Single()).Text);
 

@@ -362,11 +362,9 @@ namespace TalbeRia.Core.Diagrams.Data.Csv
             {
                 // reduced columns
                 string[] columnNames = this.views.Select(c => c.ColumnName).Distinct().ToArray();
-                // Reduced mode writes nothing when no view uses a column or the views use every
-                // column in file order. This comparison reads this.columns directly, so it relies
-                // on columns_internal having filled the cache; if it is still null, SequenceEqual
-                // throws.
-                if (columnNames.Length == 0 || this.columns.SequenceEqual(columnNames))
+                // Reduced mode writes nothing when no view uses a column. Views that use every
+                // column still get them written below, with the header row the load expects.
+                if (columnNames.Length == 0)
                 {
                     // nothing to reduce
                     return;
