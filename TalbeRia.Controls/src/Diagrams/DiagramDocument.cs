@@ -111,8 +111,9 @@ namespace TalbeRia.Controls.Diagrams
 
         /// <summary>
         /// When any top-layer item has next-record enabled and one has a data source, the page
-        /// count comes from the record count. Otherwise it comes from the responses to a page-count message, taking the
-        /// largest. With no responses it is 1. The result is also stored in PageCount.
+        /// count comes from the record count. Otherwise it comes from the responses to a page-count
+        /// message, taking the largest. With no responses it is 1. The result is also stored in
+        /// PageCount.
         /// </summary>
         public Task<long> ComputePageCount()
         {
@@ -120,12 +121,11 @@ namespace TalbeRia.Controls.Diagrams
             if(nextRecordTargets != null && nextRecordTargets.Count() > 0)
             {
                 var nextEnabledCount = nextRecordTargets.Count(x => x.IsNextRecordEnable);
-                if (nextEnabledCount > 0 && nextRecordTargets.Any(x => (x as IDataSourceTarget).DataSource != null))
+                // Every next-record target is also an IDataSourceTarget. Without one that has a
+                // data source, the count comes from the page-count message below.
+                var source = (nextRecordTargets.FirstOrDefault(x => (x as IDataSourceTarget).DataSource != null) as IDataSourceTarget);
+                if (nextEnabledCount > 0 && source != null)
                 {
-                    // Every next-record target is also an IDataSourceTarget, and the check above
-                    // makes sure one has a data source; without one the count comes from the
-                    // page-count message below.
-                    var source = (nextRecordTargets.FirstOrDefault(x => (x as IDataSourceTarget).DataSource != null) as IDataSourceTarget);
                     var dataSourceRecordCount = source.DataSource.Count();
                     // Each page uses one record plus one more per next-record item, and a short
                     // last group still gets its page. For example, 10 records with 2 enabled items
