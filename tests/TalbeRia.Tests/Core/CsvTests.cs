@@ -27,6 +27,10 @@ namespace TalbeRia.Tests.Core
 
                 Assert.Equal(new[] { "code", "name" }, csv.GetColumns().Result);
                 Assert.Equal(2, csv.GetLength().Result);
+                // Read with another separator, every row is one whole field.
+                csv.ValueSeparator = ';';
+                Assert.Equal(3, csv.GetLength().Result);
+                csv.ValueSeparator = ',';
 
                 // The preview adds its rows on the caller's synchronization context, as on the UI thread.
                 SynchronizationContext.SetSynchronizationContext(new SynchronizationContext());
@@ -63,10 +67,11 @@ namespace TalbeRia.Tests.Core
         }
 
         [Theory]
-        [InlineData(CsvEmbedMode.Full, true)]
-        [InlineData(CsvEmbedMode.Partial, false)]
-        [InlineData(CsvEmbedMode.None, false)]
-        public void SavedLabelKeepsItsCsvData(CsvEmbedMode mode, bool hasHeaders)
+        [InlineData(CsvEmbedMode.Full, true, false)]
+        [InlineData(CsvEmbedMode.Partial, false, false)]
+        [InlineData(CsvEmbedMode.None, false, false)]
+        [InlineData(CsvEmbedMode.Full, false, true)]
+        public void SavedLabelKeepsItsCsvData(CsvEmbedMode mode, bool hasHeaders, bool referencedAfterOpening)
         {
             var path = Path.GetTempFileName();
             try
@@ -79,8 +84,11 @@ namespace TalbeRia.Tests.Core
                 graph.AddItem(text);
                 text.ChangeDataSource(csv.CreateViewBuilder().SelectColumn(column).Build());
 
-                // Saved, opened and saved again as it was opened.
-                var loadedGraph = SerializationTests.Load(SerializationTests.Save(SerializationTests.Load(SerializationTests.Save(graph))));
+                // Saved, opened and saved again as it was opened, or with its embedded text set to be referenced.
+                var opened = SerializationTests.Load(SerializationTests.Save(graph));
+                if (referencedAfterOpening)
+                    ((CsvDataSource)opened.DataSources.Single()).EmbedMode = CsvEmbedMode.None;
+                var loadedGraph = SerializationTests.Load(SerializationTests.Save(opened));
                 var loaded = (CsvDataSource)loadedGraph.DataSources.Single();
                 Assert.Equal("x, \"q\"", ((TestText)loadedGraph.Layers.Single().LogicalItems.Single()).Text);
 

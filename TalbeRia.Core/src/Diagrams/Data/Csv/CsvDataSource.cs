@@ -70,6 +70,7 @@ namespace TalbeRia.Core.Diagrams.Data.Csv
                 }
 
                 this.valueSeparator = value;
+                this.OnRowsChanged();
                 this.OnColumnsChanged();
             }
         }
@@ -135,8 +136,8 @@ namespace TalbeRia.Core.Diagrams.Data.Csv
                 return -1;
             }
 
-            // The count is cached until HasHeaders or the provider changes (see OnRowsChanged). A
-            // change of separator resets only the columns, not this cached count.
+            // The count is cached until the separator, HasHeaders or the provider changes (see
+            // OnRowsChanged).
             if (this.length != -1)
             {
                 return this.length;
@@ -351,6 +352,11 @@ namespace TalbeRia.Core.Diagrams.Data.Csv
                 if (this.DataProvider is FileCsvDataProvider fileDataProvider)
                 {
                     info.AddContent("file:" + fileDataProvider.Filename);
+                }
+                else
+                {
+                    // Text that was opened embedded has no file to refer to, so it stays embedded.
+                    info.AddContent(this.DataProvider.GetContent());
                 }
             }
             else if (this.EmbedMode == CsvEmbedMode.Full)
