@@ -162,10 +162,10 @@ namespace TalbeRia.Infrastructure.Persistance
         private IEnumerable<XElement> Query(XElement section, T item)
         {
             // The match key comes from the first line of item.ToString() that contains "Alias",
-            // taking the text after its last '='. Every element whose text contains that key is
-            // selected. For example, with "Alias = Home", an element holding "HomeOffice" also
-            // matches. If no line contains "Alias", the call throws.
-            return section?.Elements().Where((element) => element.Value.Contains(item.ToString().Split(Environment.NewLine.ToCharArray()).FirstOrDefault(s => s.Contains("Alias")).Split('=').LastOrDefault().Trim()));
+            // taking the text after its last '='. Every element whose item equals that key, as T
+            // compares itself to a string, is selected. If no line contains "Alias", the call
+            // throws.
+            return section?.Elements().Where((element) => Deserialize(element, new XmlSerializer(typeof(T))).Equals(item.ToString().Split(Environment.NewLine.ToCharArray()).FirstOrDefault(s => s.Contains("Alias")).Split('=').LastOrDefault().Trim()));
         }
 
         private static XElement Serialize(T value)
