@@ -208,6 +208,14 @@ namespace TalbeRia.Tests.Core
             Assert.Equal("Arial", selection.GetPropertyValue("FontFamily"));
             Assert.Null(selection.GetPropertyValue("IsBold"));
             Assert.Equal(new RectangleF(0, 0, 30, 10), selection.Bounds);
+
+            // Cleared and selected again, an item's change reaches the selection once.
+            graph.SelectionService.ClearSelection();
+            graph.SelectionService.SelectMany(new IDiagramItem[] { a, b });
+            var changes = 0;
+            selection.PropertyChanged += (s, e) => changes += e.PropertyName == "FontFamily" ? 1 : 0;
+            a.FontFamily = "Georgia";
+            Assert.Equal(1, changes);
         }
     }
 }

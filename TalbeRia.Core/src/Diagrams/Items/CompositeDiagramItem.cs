@@ -277,10 +277,12 @@ namespace TalbeRia.Core.Diagrams.Items
 			if (hasChildren)
 			{
 				// A copy is taken so OnChildRemoved may change the collection without breaking the
-				// enumeration.
+				// enumeration. The Reset below carries no old items, so the children are
+				// unsubscribed here.
 				foreach (var child in children.Cast<IDiagramItem>().ToArray())
 				{
 					OnChildRemoved(child);
+					child.PropertyChanged -= OnChildPropertyChanged;
 				}
 			}
 			children.Clear();
