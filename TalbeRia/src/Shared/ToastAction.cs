@@ -90,8 +90,8 @@ namespace TalbeRia.Shared
                 toastNotification.ExpirationTime = new DateTimeOffset(DateTime.Now.Add(this.DisplayTime));
             }
 
-            // If showing fails, the entry and its handlers stay in place; no callback runs until
-            // the toast raises an event.
+            // If showing fails, the toast is dismissed as when it fails to display, so the
+            // callback still runs.
             try
             {
                 // Sends the toast notification
@@ -99,7 +99,7 @@ namespace TalbeRia.Shared
             }
             catch (Exception)
             {
-                // Ignore
+                this.DismissToast(toastNotification, false, null);
             }
         }
 
