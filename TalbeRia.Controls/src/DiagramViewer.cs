@@ -303,12 +303,11 @@ namespace TalbeRia.Controls
 
                 newDocument.Presenter = this;
 
-                // Runs before mGraph is set, so OnZoomChanged returns early and the fitted zoom is
-                // not yet pushed to the new document.
+                mGraph = newDocument.Graph;
+                // Runs once mGraph is set, so OnZoomChanged pushes the fitted zoom to the new
+                // document.
                 if (ZoomToFit)
                     UpdateZoomToFitValue();
-
-                mGraph = newDocument.Graph;
                 mGraph.SurfaceAreaSizeChanged += OnSurfaceAreaSizeChanged;
                 if (mScrollViewer != null)
                 {
