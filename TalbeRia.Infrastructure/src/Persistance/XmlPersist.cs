@@ -165,7 +165,8 @@ namespace TalbeRia.Infrastructure.Persistance
             // taking the text after its last '='. Every element whose item equals that key, as T
             // compares itself to a string, is selected. If no line contains "Alias", the call
             // throws.
-            return section?.Elements().Where((element) => Deserialize(element, new XmlSerializer(typeof(T))).Equals(item.ToString().Split(Environment.NewLine.ToCharArray()).FirstOrDefault(s => s.Contains("Alias")).Split('=').LastOrDefault().Trim()));
+            XmlSerializer serializer = new XmlSerializer(typeof(T));
+            return section?.Elements().Where((element) => Deserialize(element, serializer).Equals(item.ToString().Split(Environment.NewLine.ToCharArray()).FirstOrDefault(s => s.Contains("Alias")).Split('=').LastOrDefault().Trim()));
         }
 
         private static XElement Serialize(T value)
